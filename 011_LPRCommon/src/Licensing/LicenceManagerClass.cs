@@ -15,6 +15,7 @@ using LPRCommon.Utility.SystemTools;
 using System.Net.Http;
 using LPRCommon.Config;
 using LPRCommon.Utility.ErrorHandler;
+using ErrorHandler = LPRCommon.Utility.ErrorHandler;
 using Newtonsoft.Json;
 
 namespace LPRCommon.Licensing

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using ErrorHandler;
+using LPRCommon.Utility.ErrorHandler;
 
 namespace LPRCommon.Utility
 {

@@ -5,7 +5,7 @@
 using System;
 using System.Diagnostics;
 using System.Windows.Forms;
-using ErrorHandler;
+using LPRCommon.Utility.ErrorHandler;
 
 namespace LPRCommon.Utility
 {

@@ -9,7 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Win32;
-using ErrorHandler;
+using LPRCommon.Utility.ErrorHandler;
 
 namespace LPRCommon.Utility
 {

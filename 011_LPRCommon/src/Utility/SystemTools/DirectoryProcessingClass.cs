@@ -4,7 +4,7 @@
  */
 using System;
 
-using ErrorHandler;
+using LPRCommon.Utility.ErrorHandler;
 using System.IO;
 
 namespace LPRCommon.Utility.SystemTools

@@ -11,7 +11,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading;
 using System.Runtime.InteropServices;
-using ErrorHandler;
+using LPRCommon.Utility.ErrorHandler;
 
 namespace LPRCommon.Utility.SystemTools
 {
