@@ -1159,7 +1159,7 @@ namespace CATBROWSERLib {
         public void Dispose() {
             // Finalize is called directly here, so this cleanup runs at disposal time instead of
             // at garbage collection.
-            this.Finalize();
+            this.ReleaseAllSinks();
             // After this, the garbage collector does not call the finalizer again for this
             // instance.
             System.GC.SuppressFinalize(this);

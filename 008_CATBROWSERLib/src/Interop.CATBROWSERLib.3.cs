@@ -13,7 +13,6 @@ namespace CATBROWSERLib
     using System.Runtime.InteropServices;
     using System.Runtime.InteropServices.CustomMarshalers;
     using System.Runtime.CompilerServices;
-    using stdole;
     
     
     /// <summary>
@@ -24,7 +23,7 @@ namespace CATBROWSERLib
     [TypeLibType(TypeLibTypeFlags.FCanCreate | TypeLibTypeFlags.FControl)]
     [ClassInterface(ClassInterfaceType.None)]
     [ComSourceInterfaces(typeof(CATBROWSERLib._DCatbrowserEvents))]
-    public class CatbrowserClass : _DCatbrowser, Catbrowser, CATBROWSERLib._DCatbrowserEvents_Event
+    public partial class CatbrowserClass : _DCatbrowser, Catbrowser, CATBROWSERLib._DCatbrowserEvents_Event
     {
         
         // Methods
