@@ -344,7 +344,10 @@ namespace VRCLibrary.NET
         public enum ReceiverProtocol
         {
             STANDARD = 0,
-            STRING = 1
+            STRING = 1,
+            // The names LPRCommon's Tattile camera uses: V1 decodes like STANDARD, V2 like STRING.
+            V1 = STANDARD,
+            V2 = STRING
         }
 
         public delegate void VRCReceiverStoppedEventHandler(object sender, EventArgs e);
