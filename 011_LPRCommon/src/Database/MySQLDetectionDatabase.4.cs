@@ -9,7 +9,6 @@ using System.Text;
 using MySql.Data.MySqlClient;
 using LPRCommon.Alerts;
 using LPRCommon.Utility.ErrorHandler;
-using LPRCommon.ImageProcessing;
 using Emgu.CV;
 using CND::Emgu.CV.Structure;
 using System.Drawing;
