@@ -27,8 +27,6 @@ using LPRCommon.Config;
 using LPRCommon.Utility.ErrorHandler;
 using LPRCommon.Utility;
 using LPRCommon.Licensing;
-using LPRCommon.Config.ImageOverlay;
-using LPRCommon.Config.Scheduler;
 using LPRCommon.UI;
 using DTKANPRLib;
 

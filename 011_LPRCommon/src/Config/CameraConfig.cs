@@ -8,7 +8,6 @@
 using System;
 using System.Xml.Serialization;
 using LPRCommon.Utility;
-using LPRCommon.VideoCodecs;
 
 namespace LPRCommon.Config
 {

@@ -10,7 +10,6 @@ using System;
 using System.IO;
 using System.Xml.Serialization;
 using LPRCommon.Utility;
-using LPRCommon.VideoCodecs;
 
 namespace LPRCommon.Config
 {

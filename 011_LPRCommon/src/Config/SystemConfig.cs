@@ -1,8 +1,6 @@
 using CsvHelper.Configuration;
 using LPRCommon.CentralDatabase.Types;
 using LPRCommon.Utility.ErrorHandler;
-using LPRCommon.Utility.XmlConfigurationTools.ConfigSections;
-using LPRCommon.VOIList;
 using ObvoBex.WebClient.Types;
 using System;
 using System.Collections.Concurrent;

@@ -30,9 +30,7 @@ using VideoOS.Platform.Data;
 using VALMENO.LPR;
 using VideoOS.Platform;
 using Aurecon;
-using LPRCommon.LPRServer;
 using ObvoBex.WebClient;
-using LPRCommon.LPRApi;
 using LPRCommon.Database;
 
 namespace LPRCommon.Database

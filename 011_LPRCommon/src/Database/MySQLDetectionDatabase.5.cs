@@ -3,7 +3,6 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
-using LPRCommon.Configuration;
 using LPRCommon.Utility.ErrorHandler;
 using AForge.Vision.Motion;
 using LPRCommon.Utility;

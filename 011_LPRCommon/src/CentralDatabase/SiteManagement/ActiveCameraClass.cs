@@ -2,10 +2,7 @@
  * Declares ActiveCameraClass for site management; it has no fields or methods of its own.
  */
 using LPRCommon.CentralDatabase.Types;
-using LPRCommon.Database.RemoteDatabase;
 
-using ObvoBex.WebClient.Messages;
-using ObvoBex.WebClient.Wrapper;
 
 using Newtonsoft.Json.Linq;
 

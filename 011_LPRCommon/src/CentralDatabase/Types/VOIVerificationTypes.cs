@@ -7,7 +7,6 @@
  * optional delay. Fields and properties are serialized alike, since each one is marked with
  * JsonProperty.
  */
-using ObvoBex.WebClient.Helpers;
 using ObvoBex.WebClient.Types;
 
 using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 using LPRCommon.CentralDatabase.Types;
-using LPRCommon.VOIList;
 using ObvoBex.WebClient.Types;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -4,7 +4,6 @@ using Emgu.CV.Structure;
 using LPRCommon.Alerts;
 using LPRCommon.Config;
 using LPRCommon.Database;
-using LPRCommon.Database.Reporting;
 using LPRCommon.LPR.CameraLPR;
 using LPRCommon.Utility;
 using LPRCommon.Utility.ErrorHandler;

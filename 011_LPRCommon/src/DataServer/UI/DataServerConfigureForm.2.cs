@@ -22,11 +22,9 @@ using LPRCommon.LPR.CameraLPR.HikVision;
 using LPRCommon.LPR.CameraLPR.TMT;
 using LPRCommon.Config.Device.NetSDK.LPRCam;
 using LPRCommon.Config.Device.NetSDK.GPS;
-using LPRCommon.Vision;
 using LPRCommon.LPR.CameraLPR.Tattile;
 using LPRCommon.LPR.CameraLPR.GeoVision;
 using AForge;
-using LPRCommon.Database.UI;
 using LPRCommon.GPS;
 using LPRCommon.Config.Device.NetSDK.VDevice;
 

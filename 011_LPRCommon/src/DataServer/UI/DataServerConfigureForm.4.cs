@@ -12,7 +12,6 @@ using System.Windows.Forms;
 
 using System.Drawing;
 
-using LPRCommon.DataServer.NetworkEntities;
 using LPRCommon.Config;
 using LPRCommon.DataServer;
 

@@ -6,7 +6,6 @@
  */
 using LPRCommon;
 using LPRCommon.Alerts;
-using LPRCommon.BoxerVMS;
 using NetSDKCS;
 using System;
 using System.Collections.Generic;

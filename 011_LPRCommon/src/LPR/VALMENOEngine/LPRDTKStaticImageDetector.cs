@@ -11,8 +11,6 @@ using System.Threading;
 using Emgu.CV;
 using Emgu.CV.Structure;
 using Emgu.CV.CvEnum;
-using LPRCommon.Settings;
-using LPRCommon.LPR.Settings;
 using System.Runtime.InteropServices;
 using DTKANPRLib;
 

@@ -23,7 +23,6 @@ using AForge.Vision;
 using AForge.Vision.Motion;
 using AForge.Imaging;
 using AForge.Imaging.Filters;
-using LPRCommon.StreamReader;
 using LPRCommon.LPR;
 using LPRCommon.Utility.ErrorHandler;
 using System.Runtime.InteropServices;

@@ -2,8 +2,6 @@
  * Holds one web session's state: a new GUID, start and last-activity times, and a status that
  * starts as Active. Shutdown records why the session ended and then raises SessionEnding.
  */
-using LPRCommon.Utility.Logging;
-using LPRCommon.Utility.Telemetry;
 using System;
 
 namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer

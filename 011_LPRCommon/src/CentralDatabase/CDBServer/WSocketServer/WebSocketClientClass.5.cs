@@ -15,8 +15,6 @@ using LPRCommon.CentralDatabase.Types;
 using LPRCommon.CentralDatabase.Configuration;
 using System.Security.Cryptography;
 using LPRCommon.CentralDatabase.Classes;
-using LPRCommon.Defaults;
-using LPRCommon.Configuration;
 using LPRCommon.CentralDatabase.VOIManagement;
 using LPRCommon.CentralDatabase.SecurityClasses;
 using LPRCommon.Utility.ErrorHandler;

@@ -12,7 +12,6 @@ using LPRCommon.CentralDatabase.VOIManagement;
 using LPRCommon.CentralDatabase.WebAPIProvider.WSocketServer;
 using LPRCommon.Utility.ErrorHandler;
 using LPRCommon.Utility.SystemTools;
-using LPRCommon.Utility.WebClient;
 using ObvoBex.WebClient.Types;
 using Newtonsoft.Json;
 

@@ -10,7 +10,6 @@ using LPRCommon.CentralDatabase.CDBServer;
 using LPRCommon.CentralDatabase.SiteManagement;
 using LPRCommon.CentralDatabase.Types;
 using LPRCommon.Config;
-using LPRCommon.protocols;
 using LPRCommon.Utility;
 using LPRCommon.Utility.ErrorHandler;
 using ObvoBex.WebClient.Types;

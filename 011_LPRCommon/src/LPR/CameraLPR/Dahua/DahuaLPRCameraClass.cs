@@ -9,8 +9,6 @@
  */
 using LPRCommon.Config;
 using LPRCommon.GPS;
-using LPRCommon.LPRServer;
-using LPRCommon.Utility.BufferedIO;
 using LPRCommon.Utility.ErrorHandler;
 using LPRCommon.Utility.SystemTools;
 using NetSDKCS;
