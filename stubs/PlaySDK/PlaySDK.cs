@@ -24,5 +24,3 @@ namespace PlaySDK
     }
 }
 
-// Imported by a caller without using anything from it.
-namespace PlaySDKCS { internal static class NamespaceAnchor { } }

@@ -50,9 +50,6 @@ namespace VideoOS.Platform
         public InvalidCredentialsMIPException(string message) : base(message) { }
     }
 
-    // Namespaces that callers import without using anything from them.
-    namespace Data { internal static class NamespaceAnchor { } }
-    namespace SDK.Export.Gateways { internal static class NamespaceAnchor { } }
 }
 
 namespace VideoOS.Platform.SDK

@@ -21,7 +21,6 @@ using System.Net.Http;
 using System.Runtime.Serialization;
 using System.Text;
 using VideoOS.Platform;
-using VideoOS.Platform.SDK.Export.Gateways;
 using VideoOS.Platform.SDK.Media;
 
 namespace LPRCommon.DataServer.UploadDataSync
