@@ -45,7 +45,9 @@ namespace HikVisionSupport
         HIK_INFO = 3,
         HIK_WARNING = 4,
         HIK_ERROR = 5,
-        HIK_CRITICAL = 6
+        HIK_CRITICAL = 6,
+        // The names LPRCommon's callers use for the same levels.
+        Debug = HIK_DEBUG, Info = HIK_INFO, Warning = HIK_WARNING, Error = HIK_ERROR, Critical = HIK_CRITICAL
     };
 
 
@@ -75,6 +77,9 @@ namespace HikVisionSupport
             LPRPlateResult = 1,
             LineCrossing = 2,
             FaceDetected = 3,
+            // The names LPRCommon's callers use: a plate read, and a vehicle without a readable plate.
+            PlateDetected = LPRPlateResult,
+            NoPlateDetected = 4,
         }
 
         /// <summary>

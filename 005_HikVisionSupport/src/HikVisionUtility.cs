@@ -3,7 +3,7 @@
  */
 namespace HikVisionSupport
 {
-   public class HikVisionUtility
+   public partial class HikVisionUtility
     {
         public HikVisionUtility()
         {}
