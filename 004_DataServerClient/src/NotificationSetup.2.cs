@@ -16,7 +16,6 @@ using System.IO;
 
 using Emgu.CV;
 using Emgu.CV.Structure;
-using Emgu.CV.Face;
 
 
 using LPRCommon;

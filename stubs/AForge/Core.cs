@@ -57,5 +57,3 @@ namespace AForge.Imaging
     }
 }
 
-// Namespace the suite imports with a using line but takes no member from.
-namespace AForge.Imaging.Filters { internal static class NamespaceHolder { } }

@@ -80,7 +80,3 @@ namespace Emgu.CV.UI
     }
 }
 
-// Namespaces the suite imports with a using line but takes no member from.
-namespace Emgu.CV.Util { internal static class NamespaceHolder { } }
-namespace Emgu.CV.Face { internal static class NamespaceHolder { } }
-namespace Emgu.Util { internal static class NamespaceHolder { } }

@@ -14,7 +14,6 @@ using System.Drawing;
 using Emgu.CV;
 using DTKANPRLib;
 using Emgu.CV.Structure;
-using Emgu.CV.Util;
 using LPRCommon.Utility.ErrorHandler;
 using VALMENO.LPR;
 namespace LPRCommon.LPR

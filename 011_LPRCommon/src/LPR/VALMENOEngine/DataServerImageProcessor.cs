@@ -13,7 +13,6 @@ using System.Linq;
 using System.Drawing;
 using Emgu.CV;
 using Emgu.CV.Structure;
-using Emgu.Util;
 using System.Threading;
 using System.Runtime.InteropServices;
 using LPRCommon.Utility.ErrorHandler;

@@ -22,7 +22,6 @@ using Emgu.CV.Structure;
 using AForge.Vision;
 using AForge.Vision.Motion;
 using AForge.Imaging;
-using AForge.Imaging.Filters;
 using LPRCommon.LPR;
 using LPRCommon.Utility.ErrorHandler;
 using System.Runtime.InteropServices;
