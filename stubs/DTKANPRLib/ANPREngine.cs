@@ -51,13 +51,16 @@ namespace DTKANPRLib
             get { return licenseManager; }
         }
 
-        /// <summary>Replaces Plates with the supplied plates for this read, or with none.</summary>
+        /// <summary>
+        /// Replaces Plates with the supplied plates for this read, or with none; an unlicensed
+        /// engine reads nothing (and leaves the supplied plates queued).
+        /// </summary>
         public void ReadFromBitmap(int hBitmap, long customData)
         {
             IPlate[] read = new IPlate[0];
             lock (suppliedReads)
             {
-                if (suppliedReads.Count > 0)
+                if (suppliedReads.Count > 0 && licenseManager.IsLicensed)
                     read = suppliedReads.Dequeue();
             }
             plates.Replace(read);

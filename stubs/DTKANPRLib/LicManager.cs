@@ -1,6 +1,7 @@
 // Stand-in for the DTK plate engine's licence manager (DTKANPRLib): the licensed native engine is
-// not in the repo. It always answers unlicensed: no key is accepted, the runtime expiry is the
-// empty COM date (1899-12-30), the licence record is empty and online activation is unavailable.
+// not in the repo. It answers unlicensed: no key is accepted, the runtime expiry is the empty COM
+// date (1899-12-30), the licence record is empty and online activation is unavailable. Only a
+// test's own call to SetLicensedForTests(true) makes it answer licensed (no expiry).
 using System;
 
 namespace DTKANPRLib
@@ -18,9 +19,17 @@ namespace DTKANPRLib
 
     public class LicManagerClass : LicManager
     {
+        private static volatile bool licensedForTests;
+
+        /// <summary>For tests only: every licence manager then answers licensed.</summary>
+        public static void SetLicensedForTests(bool licensed)
+        {
+            licensedForTests = licensed;
+        }
+
         public bool IsLicensed
         {
-            get { return false; }
+            get { return licensedForTests; }
         }
 
         public LicenseTypeEnum LicenseType
@@ -35,7 +44,7 @@ namespace DTKANPRLib
 
         public DateTime GetRuntimeLicenseExpDate()
         {
-            return new DateTime(1899, 12, 30);
+            return licensedForTests ? DateTime.MaxValue : new DateTime(1899, 12, 30);
         }
 
         /// <summary>No licence record exists, so every value is empty.</summary>

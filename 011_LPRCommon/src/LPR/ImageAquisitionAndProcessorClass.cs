@@ -137,7 +137,7 @@ namespace LPRCommon.LPR
         protected MilestoneServer MilestoneServer;
         protected object MilestoneServerLock;
 
-        protected HikVisionChannel HikChannel;
+        protected LPRCommon.VideoSource.HikVision.HikVisionChannel HikChannel;
         protected object HikChannelLock;
 
         protected CathexisVideoServer CathexisServer;
@@ -1138,7 +1138,7 @@ namespace LPRCommon.LPR
                         DisconnectHikChannel();
                     }
 
-                    HikChannel = new HikVisionChannel(LPRProcessor.Config.HikConfig);
+                    HikChannel = new LPRCommon.VideoSource.HikVision.HikVisionChannel(LPRProcessor.Config.HikConfig);
                     HikChannel.NewFrameReceived += new VideoSourceClass.FrameReceivedCB(NewFrameForLPR);
                     HikChannel.ErrorEvent += new VideoSourceClass.ErrorEventCB(ErrorEvent);
                     HikChannel.FPS = LPRProcessor.Config.LPRConfig.FramesPerSecond;

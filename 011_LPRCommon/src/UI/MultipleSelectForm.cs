@@ -218,7 +218,13 @@ namespace LPRCommon.UI
         {
             none,
             key,
-            value
+            value,
+            // Other spellings the callers use for the same orders (ascending display text for
+            // ASC and Sorted_Text).
+            None = none,
+            NONE = none,
+            ASC = value,
+            Sorted_Text = value
         }
 
         /// <summary>

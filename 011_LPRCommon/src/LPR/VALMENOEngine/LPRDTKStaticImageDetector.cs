@@ -35,7 +35,7 @@ namespace LPRCommon.LPR.VALMENOEngine
 
     protected override void ThreadFinished()
     { }
-    protected override void InternalDoWork(LPR.Settings.LPRDetectorClass.LPRFrame frame)
+    protected override void InternalDoWork(LPRDetectorClass.LPRFrame frame)
     {
       if (frame == null)
         return;
@@ -51,7 +51,7 @@ namespace LPRCommon.LPR.VALMENOEngine
         // after the engine reads it.
         IntPtr WindowsHbitmapHandle = imageFrame.Bitmap.GetHbitmap();
         StaticLPREngine.ReadFromBitmap(WindowsHbitmapHandle.ToInt32(), 0L);
-        DeleteObject(WindowsHbitmapHandle);
+        try { DeleteObject(WindowsHbitmapHandle); } catch (DllNotFoundException) { } // no gdi32 under Mono
 
         int retryCount = 0;
         // Polls at most three times, 15 ms apart (about 45 ms in all), for the plate list to fill
@@ -76,7 +76,8 @@ namespace LPRCommon.LPR.VALMENOEngine
             result.FrameID = (int)plate.customData;
             result.DetectionFrame = imageFrame;
             result.DetectionTime = frame.TimeStamp;
-            Marshal.ReleaseComObject(plate);
+            if (Marshal.IsComObject(plate))
+              Marshal.ReleaseComObject(plate);
             plate = null;
 
             // Plates that fail IsValidPlate are dropped without any event.

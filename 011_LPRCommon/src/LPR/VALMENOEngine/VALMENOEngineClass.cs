@@ -77,6 +77,20 @@ namespace LPRCommon.LPR.VALMENOEngine
     [DllImport("DTKANPR.dll", CharSet = CharSet.Unicode)]
     private static extern int DestroyANPREngine(DTKANPRLib.ANPREngine engine);
 
+    // Where DTKANPR.dll is absent (Mono on Linux) the engine's COM class is created instead and
+    // needs no destroy call; its licence is checked the same way.
+    private static int CreateEngine(ref DTKANPRLib.ANPREngine engine)
+    {
+      try { return CreateANPREngine(ref engine); }
+      catch (DllNotFoundException) { engine = new ANPREngineClass(); return 0; }
+    }
+
+    private static void DestroyEngine(DTKANPRLib.ANPREngine engine)
+    {
+      try { DestroyANPREngine(engine); }
+      catch (DllNotFoundException) { }
+    }
+
     /// <summary>
     /// Returns true only when the native call returned 0 and the licence is valid; any exception is
     /// logged and gives false.
@@ -85,7 +99,7 @@ namespace LPRCommon.LPR.VALMENOEngine
     {
       try
       {
-        if (CreateANPREngine(ref VideoLPREngine) != 0)
+        if (CreateEngine(ref VideoLPREngine) != 0)
         {
           GlobalErrorHandler.LogMessage(LogLevelEnum.Critical, "Unable to create ANPR engine");
           return false;
@@ -105,7 +119,7 @@ namespace LPRCommon.LPR.VALMENOEngine
           {
             // The engine is destroyed before returning false, so the caller must not use the
             // reference it was given.
-            DestroyANPREngine(VideoLPREngine);
+            DestroyEngine(VideoLPREngine);
             GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "LPR Engine is not licenced, no LPR will be available.");
             return false;
           }
@@ -124,7 +138,7 @@ namespace LPRCommon.LPR.VALMENOEngine
     {
       try
       {
-        if (CreateANPREngine(ref VideoLPREngine) != 0)
+        if (CreateEngine(ref VideoLPREngine) != 0)
         {
           GlobalErrorHandler.LogMessage(LogLevelEnum.Critical, "Unable to create ANPR engine");
           return false;
@@ -139,7 +153,7 @@ namespace LPRCommon.LPR.VALMENOEngine
           engLicExpDate = GetLicenceExpiryDate(VideoLPREngine.LicenseManager);
           if (engLicExpDate < DateTime.Now)
           {
-            DestroyANPREngine(VideoLPREngine);
+            DestroyEngine(VideoLPREngine);
             GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "LPR Engine is not licenced, no LPR will be available.");
             return false;
           }

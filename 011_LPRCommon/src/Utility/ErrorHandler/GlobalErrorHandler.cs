@@ -36,6 +36,14 @@ namespace LPRCommon.Utility.ErrorHandler
             LogMessage(level, message, ex, details, null);
         }
 
+        /// <summary>
+        /// Form with the calling method, source file and line; logged with the method as source.
+        /// </summary>
+        public static void LogMessage(LogLevelEnum level, string message, Exception ex, string details, string method, string file, int line)
+        {
+            LogMessage(level, message, ex, details, method);
+        }
+
         public static void LogMessage(LogLevelEnum level, string message, Exception ex, string details, string source)
         {
             if (ex != null)

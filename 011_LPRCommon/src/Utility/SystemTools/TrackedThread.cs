@@ -196,7 +196,8 @@ namespace LPRCommon.Utility.SystemTools
             {
                 // Recorded inside the new thread, so this is the ID of the worker rather than of
                 // the caller of Start.
-                ThreadID = GetCurrentThreadId();
+                try { ThreadID = GetCurrentThreadId(); }
+                catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException) { } // no kernel32 (Mono on Linux): ThreadID stays 0
                 start2.Invoke();
             }
             finally

@@ -15,6 +15,7 @@ using LPRCommon.Config;
 using System.Diagnostics;
 using LPRCommon.LPR;
 using LPRCommon.Utility;
+using ErrorHandler = LPRCommon.Utility.ErrorHandler;
 
 public class HikVisionChannel
     : VideoSourceClass
