@@ -6,6 +6,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using Emgu.CV;
 using Emgu.CV.Structure;
+using LPRCommon;
 using LPRCommon.Config;
 using LPRCommon.LPR;
 using LPRCommon.Networking;
@@ -194,7 +195,7 @@ namespace LPRSingleChannelClient
                 LPRNetworkPacket packet = new LPRNetworkPacket();
 
                 packet.ID = ID;
-                packet.Command = LPRNetworkPacket.CommandEnum.NewLPRDetection;
+                packet.Command = LPRNetworkPacket.CommandEnum.NewNumberPlate;
                 packet.NumberPlate = Numberplate;
 
                 if (SendPacket(packet) == false)
@@ -260,7 +261,7 @@ namespace LPRSingleChannelClient
                     LPRNetworkPacket packet = new LPRNetworkPacket();
 
                     packet.ID = ID;
-                    packet.Command = LPRNetworkPacket.CommandEnum.SendFrame;
+                    packet.Command = LPRNetworkPacket.CommandEnum.NewFrame;
 
                     //Resize the image to 25% Full Size
                     int W = Frame.Width / 4;
@@ -323,7 +324,7 @@ namespace LPRSingleChannelClient
                     {
                         switch (packet.Command)
                         {
-                            case LPRNetworkPacket.CommandEnum.SendConfig:
+                            case LPRNetworkPacket.CommandEnum.UpdateConfig:
                                 CameraSettings = ObjectCopier.Clone(packet.Config);
                                 GlobalErrorHandler.LogMessage(LogLevelEnum.Debug, "Received camera settings for: " + CameraSettings.CameraName);
 
@@ -352,7 +353,7 @@ namespace LPRSingleChannelClient
                     {
                         packet = new LPRNetworkPacket();
                         packet.ID = ID;
-                        packet.Command = LPRNetworkPacket.CommandEnum.SendUpdate;
+                        packet.Command = LPRNetworkPacket.CommandEnum.UpdateStatus;
                         packet.LPRFrameQueueSize = Program.Manager.LPRFrameQueueSize;
                         packet.MaxLPRFrameQueueSize = Program.MaxFrameBufferSize;
                         packet.DroppedFrames = Program.Manager.DroppedFrames;
