@@ -369,6 +369,7 @@ namespace LPRSingleChannelClient
                         {
                             GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Error sending update packet.");
                         }
+                        StatusUpdateTimer.Restart(); // one status packet per 500 ms
                     }
 
                     //Send the latest frame (if we have one to send)

@@ -117,7 +117,9 @@ namespace LPRSingleChannelClient
             Application.ThreadExit += Application_ThreadExit;
             Application.ApplicationExit += Application_ApplicationExit;
 
-            DisableCrashReport();
+            // kernel32 is absent under Mono on Linux: there is no crash dialog to disable there.
+            try { DisableCrashReport(); }
+            catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException) { }
 
             int clientID = 0;
             // Defaults used when no option overrides them: port 6282 and the loopback address.

@@ -644,6 +644,10 @@ namespace LPRCommon.LPR
                         // recognition, ErrorEvent feeds the log, and the display's SetFrame, when
                         // a display is attached, receives every frame directly without the render
                         // throttle.
+                        if (VideoFile != null)
+                        {
+                            VideoFile.StopPlaying(); // a second start must not leave the first file playing
+                        }
                         VideoFile = new VideoFileClass();
                         VideoFile.NewFrameReceived += new VideoSourceClass.FrameReceivedCB(NewFrameForLPR);
                         VideoFile.ErrorEvent += new VideoSourceClass.ErrorEventCB(ErrorEvent);

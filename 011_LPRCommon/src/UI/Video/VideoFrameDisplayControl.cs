@@ -100,7 +100,7 @@ namespace LPRCommon.UI.Video
         private Bitmap DisplayNameBitmap;
         private Bitmap NumberPlateBitmap;
         private Bitmap LPRStatsBitmap;
-        private object CurrentFrameLock;
+        private object CurrentFrameLock = new object();
         /// <summary>
         /// Notice state set by SetStatusMessage. When DisappearOnFirstFrame is true, the next frame
         /// accepted by SetFrame clears the notice.
