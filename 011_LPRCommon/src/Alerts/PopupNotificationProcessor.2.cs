@@ -196,7 +196,7 @@ namespace LPRCommon.Alerts
                                         if (vvd.VerificationStatus.ToLower() == "unconfirmed")
                                         {
                                             LPRCommon.Database.DetectionDatabase.VehicleVerificationUpdateStatus updateStatus = Database.VerifyRecordVehicleOfInterestDetection(notify.Detection.VerificationID, 0L, "auto", null);
-                                            if (updateStatus == LPRCommon.Database.DetectionDatabase.VehicleVerificationUpdateStatus.success)
+                                            if (updateStatus == LPRCommon.Database.DetectionDatabase.VehicleVerificationUpdateStatus.noerror)
                                             {
                                                 vvd = Database.GetVehicleVerification(notify.Detection.VerificationID, out voidetection);
                                                 AlertChecker.VerificationVehicleAlert(notify.Detection.VerificationID, notify.VerificationNotification, vvd);
@@ -554,7 +554,7 @@ namespace LPRCommon.Alerts
                 // If the user verified the detection then see if the auto notification is still waiting
                 // on the list and check if it should be cleared out. WE also need to pass it back through so the client 
                 // updates it's information
-                if (voidetection.VerificationStatus == ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.UserVerified)
+                if (voidetection.VerificationStatus == ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.Accept)
                 {
                     lock (AutoNotificationsLock)
                     {

@@ -656,7 +656,7 @@ namespace LPRCommon.Alerts
 
         protected bool ProcessUnicodeNotification(DetectionResult dr, VehicleOfInterest vi, ZonkeUnicodeNotificationConfig conf)
         {
-            if (dr.DetectionResultType != DetectionResult.DetectionResultTypeEnum.Normal)
+            if (dr.DetectionResultType != DetectionResult.DetectionResultTypeEnum.LPRPlateResult)
             {
                 return false;
             }
@@ -674,7 +674,7 @@ namespace LPRCommon.Alerts
 
         protected bool ProcessSeldelorHttpNotification(DetectionResult dr, VehicleOfInterest vi, SeldelorHttpNotificationConfig conf)
         {
-            if (dr.DetectionResultType != DetectionResult.DetectionResultTypeEnum.Normal)
+            if (dr.DetectionResultType != DetectionResult.DetectionResultTypeEnum.LPRPlateResult)
             {
                 return false;
             }

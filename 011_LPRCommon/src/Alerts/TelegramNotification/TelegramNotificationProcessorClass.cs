@@ -17,7 +17,7 @@ using LPRCommon.Scheduler;
 using LPRCommon.Utility.ErrorHandler;
 using LPRCommon.Scheduler.Tasks.TelegramTask;
 using Telegram.Bot;
-using Telegram.Bot.Types.InputFiles;
+using Telegram.Bot.Types;
 using Telegram.Bot.Types.Enums;
 using LPRCommon.Utility;
 using LPRCommon.Utility.SystemTools;
@@ -85,7 +85,7 @@ public string GetChatID(TelegramNotificationConfig conf)
         var botClient = new TelegramBotClient(conf.BotAPIKey);
         // Blocks until the updates arrive; a failed call throws from Result and ends in the catch,
         // which leaves the id empty.
-        var me = botClient.GetUpdatesAsync(0, 0, 0).Result;
+        var me = botClient.GetUpdates(0, 0, 0).Result;
         GlobalErrorHandler.LogMessage(LogLevelEnum.Debug, "Telegram GetChatID:" + me.ToString());
 
         foreach (var item in me)
@@ -123,14 +123,14 @@ public string GetChatID(TelegramNotificationConfig conf)
     // upload.
     var waterimg = ImageProcessing.WatermarkImage(imgdat,"");
         var ms = new MemoryStream(waterimg);
-         var fileToSend = new InputOnlineFile(ms);
-       var sent =  botClient.SendPhotoAsync(chatId: conf.ChatID, photo: fileToSend,caption: message,ParseMode.Html).Result;
+         var fileToSend = InputFile.FromStream(ms);
+       var sent =  botClient.SendPhoto(chatId: conf.ChatID, photo: fileToSend,caption: message,ParseMode.Html).Result;
 	
 	
    }
    else
    {
-	var sendmessage = botClient.SendTextMessageAsync(chatId: conf.ChatID, text: message,ParseMode.Html).Result;
+	var sendmessage = botClient.SendMessage(chatId: conf.ChatID, text: message,ParseMode.Html).Result;
    }
    }
    catch(Exception ex)

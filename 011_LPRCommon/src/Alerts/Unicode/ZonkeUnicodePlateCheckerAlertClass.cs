@@ -22,7 +22,7 @@ using LPRCommon.Utility.ErrorHandler;
 using LPRCommon.Utility.SystemTools;
 using Newtonsoft.Json;
 using RestSharp;
-using static LPRCommon.PopupNotificationProcessor;
+using static LPRCommon.Alerts.PopupNotificationProcessor;
 
 
 namespace LPRCommon.Alerts.Unicode
@@ -31,7 +31,7 @@ namespace LPRCommon.Alerts.Unicode
     /// Each instance handles a single detection, and oSignalEvent is never reset, so Start should
     /// be called only once per instance.
     /// </summary>
-    public class ZonkeUnicodePlateCheckerAlertClass : BaseNotificationClass
+    public partial class ZonkeUnicodePlateCheckerAlertClass : BaseNotificationClass
     {
         /// <summary>
         /// Written by CompleteCallback on the popup processor's thread and read by the worker only
