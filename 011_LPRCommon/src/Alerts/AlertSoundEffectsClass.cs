@@ -32,6 +32,8 @@ namespace LPRCommon.Alerts
         {
             WaveOut w = new WaveOut();
             w.PlaybackStopped += tmp_PlaybackStopped;
+            // Without winmm (Mono on Linux) the device's finalizer would throw and end the process.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT) GC.SuppressFinalize(w);
             return w;
         }
 

@@ -13,6 +13,7 @@ using System.Drawing.Drawing2D;
 using System.IO;
 using System.Net;
 using System.Net.Mail;
+using System.Text.RegularExpressions;
 using System.Threading;
 using LPRCommon.Config;
 using LPRCommon.Database;
@@ -215,7 +216,11 @@ namespace LPRCommon.Alerts.Email
                             msg.To.Add(address.Trim());
                     }
                     msg.Subject = subject;
-                    msg.IsBodyHtml = true;
+                    // A plain-text body first and the HTML view (with its inline images) as the
+                    // alternative: mail readers show the HTML, and Mono only sends linked resources
+                    // this way.
+                    msg.Body = WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(body ?? "", "<br\\s*/?>", Environment.NewLine, RegexOptions.IgnoreCase), "<[^>]+>", ""));
+                    msg.IsBodyHtml = false;
 
                     AlternateView htmlView = AlternateView.CreateAlternateViewFromString(body, null, "text/html");
                     if (images != null)

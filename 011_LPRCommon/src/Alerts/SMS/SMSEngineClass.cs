@@ -58,7 +58,10 @@ public abstract class SMSEngineClass : BaseNotificationClass
  {
   TrackedThread scheduler = new TrackedThread(new ThreadStart(()=>{
    string Error = "";
-   bool success = SendMessage(Message, cellnumber, out Error);
+   bool success;
+   // A gateway reply that cannot be parsed is reported as a failed send, not thrown on this thread.
+   try { success = SendMessage(Message, cellnumber, out Error); }
+   catch (System.Exception ex) { success = false; Error = ex.Message; }
    if (SMSSendComplete!=null)
    {
    SMSSendComplete(success,Error);
