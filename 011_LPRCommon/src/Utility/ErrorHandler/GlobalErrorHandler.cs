@@ -15,6 +15,7 @@ namespace LPRCommon.Utility.ErrorHandler
         private static readonly object logLock = new object();
         private static readonly Dictionary<string, int> exceptionCounts = new Dictionary<string, int>();
         private static int criticalErrorCount;
+        private static readonly string[] levelNames = { "Fatal", "Critical", "Error", "Warning", "Info", "Debug", "VerboseDebug", "VeryVerboseDebug" };
 
         public static string FileName { get; set; }
         public static LogLevelEnum Level { get; set; } = LogLevelEnum.Info;
@@ -59,7 +60,7 @@ namespace LPRCommon.Utility.ErrorHandler
             }
             if (level > Level)
                 return;
-            string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + level + "] "
+            string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + ((int)level < levelNames.Length ? levelNames[(int)level] : level.ToString()) + "] "
                 + (source != null ? source + ": " : "") + message + (details != null ? " | " + details : "");
             WriteLine(line);
             try
