@@ -296,7 +296,10 @@ namespace LPRCommon.Licensing
             Revoked,
             [Abbreviation("Error")]
             [ShortName("Error")] [Description("There is an error in determining the licence.")]
-            Error
+            Error,
+            [Abbreviation("NoLicenceValidationComplete")]
+            [ShortName("No Licence")] [Description("Validation with the licence server is complete and found no licence.")]
+            NoLicenceValidationComplete
          }
 
          public enum ValidApplicationEnum

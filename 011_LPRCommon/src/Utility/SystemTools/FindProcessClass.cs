@@ -66,6 +66,10 @@ namespace LPRCommon.Utility.SystemTools
         public static string GetProcessExecutePathFromID(int ID)
         {
             string executeString = "";
+            // WMI is missing under Mono: there the path comes from the process itself (for this
+            // process, the entry assembly, since the native executable is the mono runtime).
+            if (Type.GetType("Mono.Runtime") != null)
+                return ID == Process.GetCurrentProcess().Id ? System.Reflection.Assembly.GetEntryAssembly().Location : Process.GetProcessById(ID).MainModule.FileName;
             ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_Process");
             foreach (ManagementObject queryObj in searcher.Get())
             {

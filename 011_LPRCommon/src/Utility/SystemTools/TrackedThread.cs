@@ -196,7 +196,7 @@ namespace LPRCommon.Utility.SystemTools
             {
                 // Recorded inside the new thread, so this is the ID of the worker rather than of
                 // the caller of Start.
-                ThreadID = GetCurrentThreadId();
+                try { ThreadID = GetCurrentThreadId(); } catch (Exception) { } // no kernel32 under Mono: ThreadID stays 0
                 start2.Invoke();
             }
             finally
