@@ -90,7 +90,9 @@ namespace LPRServer
 
             // The first call uses the normal DLL search order; if that fails, the second call uses
             // the full path under the application base directory.
-            int result = LoadLibrary("DTKANPR.DLL");
+            int result;
+            try { result = LoadLibrary("DTKANPR.DLL"); }
+            catch (Exception ex) { result = -1; GlobalErrorHandler.LogMessage(LogLevelEnum.Warning, "LoadLibrary is not available (not Windows): " + ex.Message, ex); }
             
             if (result == 0)
             {
@@ -549,7 +551,7 @@ namespace LPRServer
         /// <param name="e"></param>
 		private void licensingToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-            ANPRLicensingForm alForm = new ANPRLicensingForm(Program.DTKLPREngine.LicenseManager);
+            ANPRLicensingForm alForm = new ANPRLicensingForm(Program.DTKLPREngine?.LicenseManager);
             alForm.ShowDialog();
 		}
 

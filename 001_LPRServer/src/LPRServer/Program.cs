@@ -486,7 +486,7 @@ namespace LPRServer
             // instance if Shutdown has not ended it within five seconds.
             Process CurrentProcess = System.Diagnostics.Process.GetCurrentProcess();
             int myid = CurrentProcess.Id;
-            string ExecutingPath = SystemTools.FindProcessClass.GetProcessExecutePathFromID(CurrentProcess.Id);
+            string ExecutingPath = LPRCommon.Utility.SystemTools.FindProcessClass.GetProcessExecutePathFromID(CurrentProcess.Id);
 
 
             Process.Start(new ProcessStartInfo { FileName = ExecutingPath, Arguments = " --clobber " + myid.ToString() });
