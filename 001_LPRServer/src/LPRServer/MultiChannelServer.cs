@@ -127,6 +127,9 @@ namespace LPRServer
                 connection = new LPRNetworkClientConnection(id, conf, dsconf);
                 Channels[id] = connection;
                 IssuedIDs.Add(id);
+                // Counts as a launch now, so the processing thread does not start a second client
+                // before LaunchClient below has set ProcessInfo.
+                LastLaunch[id] = DateTime.Now;
             }
             if (connection.StartClientProcess())
                 LaunchClient(connection);

@@ -54,7 +54,9 @@ namespace LPRCommon.UI
             Process ProcessID = Process.GetProcessById(this.ProcessID);
             if (ProcessID != null)
             {
-                if (ProcessID.Responding)
+                // Mono always reports false here (it cannot tell), so there a running child counts
+                // as responding.
+                if (ProcessID.Responding || Type.GetType("Mono.Runtime") != null)
                 {
                     // Responding
                     return true;
