@@ -20,13 +20,10 @@ using LPRCommon.Database;
 using LPRCommon.LPR.CameraLPR;
 using LPRCommon.LPR.CameraLPR.HikVision;
 using LPRCommon.LPR.CameraLPR.TMT;
-using LPRCommon.Config.Device.NetSDK.LPRCam;
-using LPRCommon.Config.Device.NetSDK.GPS;
 using LPRCommon.LPR.CameraLPR.Tattile;
 using LPRCommon.LPR.CameraLPR.GeoVision;
 using AForge;
 using LPRCommon.GPS;
-using LPRCommon.Config.Device.NetSDK.VDevice;
 
 namespace LPRCommon.DataServer.UI
 {

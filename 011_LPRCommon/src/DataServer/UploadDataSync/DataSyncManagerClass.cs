@@ -513,7 +513,7 @@ namespace LPRCommon.DataServer.UploadDataSync
 
                 if(notification.VOI != null)
                 {
-                    if(notification.VOI.IsLevel((int)LPRCommon.Alerts.VehicleOfInterest.VehicleOfInterestTypeEnum.ResidentialVehicle) == true)
+                    if(notification.VOI.IsLevel(49 /* resident level */) == true)
                     {
                         vdv.VOI.ResidentDetails = new VOIResidentDetails();
                         vdv.VOI.ResidentDetails.Address = notification.VOI.ResidentAddress;
@@ -599,18 +599,18 @@ namespace LPRCommon.DataServer.UploadDataSync
             {
                 case "accept":
                 case "positive":
-                    vstatus = ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.VerifiedPositive;
+                    vstatus = ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.Accept;
                     break;
                 case "reject":
                 case "negative":
-                    vstatus = ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.VerifiedNegative;
+                    vstatus = ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.Reject;
                     break;
                 case "autoaccept":
                 case "auto":
-                    vstatus = ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.AutomaticPositive;
+                    vstatus = ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.AutoAccept;
                     break;
                 case "autoreject":
-                    vstatus = ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.AutomaticNegative;
+                    vstatus = ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.AutoReject;
                     break;
                 case "validitycheck":
                     vstatus = ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.ValidityCheck;
@@ -626,7 +626,7 @@ namespace LPRCommon.DataServer.UploadDataSync
                     vstatus = ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.NotApplicable;
                     break;
                 case "dismiss":
-                    vstatus = ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.Dismissed;
+                    vstatus = ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.Dismiss;
                     break;
                 default:
                     vstatus = ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.Pending;
@@ -645,11 +645,11 @@ namespace LPRCommon.DataServer.UploadDataSync
                         // Only final outcomes (verified or automatic positive or negative, or
                         // dismissed) remove the request from the pending list. Statuses such as
                         // InProgress, Stale or ValidityCheck leave it there for later updates.
-                        if(vstatus == ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.VerifiedPositive ||
-                            vstatus == ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.VerifiedNegative ||
-                            vstatus == ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.AutomaticPositive ||
-                            vstatus == ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.AutomaticNegative ||
-                            vstatus == ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.Dismissed)
+                        if(vstatus == ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.Accept ||
+                            vstatus == ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.Reject ||
+                            vstatus == ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.AutoAccept ||
+                            vstatus == ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.AutoReject ||
+                            vstatus == ObvoBex.WebClient.Types.WSDefaults.VerificationStatusEnum.Dismiss)
                         {
                             this.PendingVerifications.Remove(d);
                         }
@@ -688,7 +688,7 @@ namespace LPRCommon.DataServer.UploadDataSync
                 sendMessage.VOI = ClassConversionTool.Convert<VOI>(voi);
                 if (sendMessage.VOI != null)
                 {
-                    if (voi.IsLevel((int)LPRCommon.Alerts.VehicleOfInterest.VehicleOfInterestTypeEnum.ResidentialVehicle) == true)
+                    if (voi.IsLevel(49 /* resident level */) == true)
                     {
                         sendMessage.VOI.ResidentDetails = new VOIResidentDetails();
                         sendMessage.VOI.ResidentDetails.Address = voi.ResidentAddress;

@@ -18,7 +18,7 @@ using System.Net.Http.Headers;
 
 namespace LPRCommon.DataServer.UploadDataSync
 {
-    public abstract class DataSyncUploadServerBase
+    public abstract partial class DataSyncUploadServerBase
     {
         public int HistoricalSyncPeriod { get { return Config.HistoricalSyncPeriod; } }
         public int UniqueID { get { return Config.UniqueID; } }

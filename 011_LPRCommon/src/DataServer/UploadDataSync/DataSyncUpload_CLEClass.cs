@@ -8,6 +8,8 @@
  */
 using CLE.External.Api.Contracts;
 using CLE.External.Api.Contracts.VehicleSightingRequests;
+using VehicleSightingRequests = CLE.External.Api.Contracts.VehicleSightingRequests;
+using LPRCommon.Alerts;
 using LPRCommon.Utility.ErrorHandler;
 using Microsoft.ServiceBus;
 using Microsoft.ServiceBus.Messaging;
@@ -161,17 +163,17 @@ namespace LPRCommon.DataServer.UploadDataSync
                 {
                     case (DetectionResult.VehicleTravelDirectionEnum.Towards):
                         {
-                            pr.VehicleDirection = CLE.External.Api.Contracts.CommonTypes.VehicleDirection.Towards;
+                            pr.VehicleDirection = CLE.External.Api.Contracts.CommonTypes.VehicleDirection.towards;
                             break;
                         }
                     case (DetectionResult.VehicleTravelDirectionEnum.Away):
                         {
-                            pr.VehicleDirection = CLE.External.Api.Contracts.CommonTypes.VehicleDirection.Away;
+                            pr.VehicleDirection = CLE.External.Api.Contracts.CommonTypes.VehicleDirection.away;
                             break;
                         }
                     default:
                         {
-                            pr.VehicleDirection = CLE.External.Api.Contracts.CommonTypes.VehicleDirection.Undefined;
+                            pr.VehicleDirection = CLE.External.Api.Contracts.CommonTypes.VehicleDirection.unknown;
                             break;
                         }
                 }
@@ -183,7 +185,7 @@ namespace LPRCommon.DataServer.UploadDataSync
                 if (btp != null)
                 {
                     i = new VehicleSightingRequests.Image();
-                    i.ImageType = CLE.External.Api.Contracts.CommonTypes.ImageType.Landscape;
+                    i.ImageType = CLE.External.Api.Contracts.CommonTypes.ImageType.overviewImage;
                     i.InstanceID = (ulong)dr.DatabaseID;
                     i.LaneID = 0; // zero for landscape images
                     i.TimeStamp = DetectionTime;
@@ -203,7 +205,7 @@ namespace LPRCommon.DataServer.UploadDataSync
                 if (numberPlateImage != null)
                 {
                     i = new VehicleSightingRequests.Image();
-                    i.ImageType = CLE.External.Api.Contracts.CommonTypes.ImageType.Portrait; // Raw number plate image
+                    i.ImageType = CLE.External.Api.Contracts.CommonTypes.ImageType.platePatch; // Raw number plate image
                     i.InstanceID = (ulong)dr.DatabaseID;
                     i.LaneID = 0;
                     i.TimeStamp = DetectionTime;
@@ -241,7 +243,7 @@ namespace LPRCommon.DataServer.UploadDataSync
                     byte[] imgData = img.ToJpegData();
 
                     i = new VehicleSightingRequests.Image();
-                    i.ImageType = CLE.External.Api.Contracts.CommonTypes.ImageType.Portrait;
+                    i.ImageType = CLE.External.Api.Contracts.CommonTypes.ImageType.platePatch;
                     i.InstanceID = (ulong)dr.DatabaseID;
                     i.LaneID = 0;
                     i.TimeStamp = DetectionTime;

@@ -26,6 +26,7 @@ namespace LPRCommon.DataServer.UploadDataSync
 		protected Config.DataSync_UploadITS Config = null;
 
 		protected string BaseAddress = @"https://itsgateway.example/";
+		protected override string RestBaseAddress { get { return BaseAddress; } }
 		protected string GUID;
 
 		private DateTime LastPlateSent;

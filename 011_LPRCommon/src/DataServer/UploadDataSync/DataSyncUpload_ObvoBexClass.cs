@@ -12,10 +12,9 @@ using LPRCommon.CentralDatabase.VOIManagement;
 using LPRCommon.Config;
 using LPRCommon.DataServer;
 using LPRCommon.Database;
-using LPRCommon.Database.DetectionDatabase;
+using static LPRCommon.Database.DetectionDatabase;
 using LPRCommon.Utility.ErrorHandler;
 using LPRCommon.Utility.SystemTools;
-using ObvoBex.WebClient.ClientToCentralDatabaseClient.DataContracts;
 using ObvoBex.WebClient.Types;
 
 namespace LPRCommon.DataServer.UploadDataSync
@@ -328,10 +327,10 @@ namespace LPRCommon.DataServer.UploadDataSync
 		}
 		private void CentralDatabaseClient_VOIVerificationResult(LPRCommon.CentralDatabase.Types.VOIDetectionVerificationClass vdv)
 		{
-			if(vdv.VerificationStatus == WSDefaults.VerificationStatusEnum.positive || vdv.VerificationStatus == WSDefaults.VerificationStatusEnum.negative)
+			if(vdv.VerificationStatus == WSDefaults.VerificationStatusEnum.Accept || vdv.VerificationStatus == WSDefaults.VerificationStatusEnum.Reject)
 			{
 				long verifyingUserID = -1;
-				string verifyingUserName = vdv.VerificationStatus == WSDefaults.VerificationStatusEnum.positive ? "positive" : "negative";
+				string verifyingUserName = vdv.VerificationStatus == WSDefaults.VerificationStatusEnum.Accept ? "positive" : "negative";
 				VehicleOfInterestDetectionDetails vvd = null;
 			   
 				DataServer.Database.GetVehicleVerification(vdv.VOIDetectionDatabaseID, out vvd);
@@ -345,7 +344,7 @@ namespace LPRCommon.DataServer.UploadDataSync
 
 				VehicleVerificationUpdateStatus res = DataServer.Database.VerifyRecordVehicleOfInterestDetection(vdv.VOIDetectionDatabaseID, verifyingUserID, verifyingUserName, vvd);
 
-				if (res == VehicleVerificationUpdateStatus.succes)
+				if (res == VehicleVerificationUpdateStatus.noerror)
 				{
 					//Get the verification details again to get the vehicle alert with the correct index
 					vvd = null;

@@ -30,6 +30,7 @@ namespace LPRCommon.DataServer.UploadDataSync
         /// Default address, replaced by Config.URL when Start runs.
         /// </summary>
         protected string BaseAddress = "https://reddot-api.example/";
+        protected override string RestBaseAddress { get { return BaseAddress; } }
 
         DateTime LastPlateSent;
 		

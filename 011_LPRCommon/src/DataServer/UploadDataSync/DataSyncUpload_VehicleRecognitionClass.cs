@@ -17,6 +17,7 @@ using LPRCommon.Alerts;
 using DetectionFrameEnum = LPRCommon.Database.DetectionDatabase.DetectionFrameEnum;
 using LPRCommon.VehicleRecognition;
 using LPRCommon.Utility;
+using SystemTools = LPRCommon.Utility.SystemTools;
 using LPRCommon.Utility.ErrorHandler;
 using RestSharp;
 using LPRCommon.Config;
@@ -47,6 +48,7 @@ namespace LPRCommon.DataServer.UploadDataSync
 		protected LPRCommon.Config.DataSync_VehicleRecognition Config;
 
 		protected string BaseAddress = "https://vehicle-auth.example/";
+		protected override string RestBaseAddress { get { return BaseAddress; } }
 
 		public DataSyncUpload_VehicleRecognitionClass(DataSync_VehicleRecognition cnf, DataServerClass ds, DataServerConfig dsconf) : base(cnf)
 		{

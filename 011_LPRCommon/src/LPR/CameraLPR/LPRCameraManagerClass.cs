@@ -5,7 +5,6 @@ using LPRCommon.Alerts;
 using LPRCommon.Config;
 using LPRCommon.GPS;
 using LPRCommon.Licensing;
-using LPRCommon.Licensing.LicenceServerClass;
 using LPRCommon.LPR.CameraLPR.Axis;
 using LPRCommon.LPR.CameraLPR.Dahua;
 using LPRCommon.LPR.CameraLPR.GateKeeper;

@@ -237,7 +237,7 @@ namespace LPRCommon.LPR.CameraLPR.HikVision
 
         private void CameraDevice_ErrorEvent(HikVisionSupport.ErrorLevel Level, string errmsg, string description)
         {
-            GlobalErrorHandler.LogMessage(Level, Config.CameraName + ":" + errmsg, null, description);
+            GlobalErrorHandler.LogMessage((LogLevelEnum)(LogLevelEnum.VeryVerboseDebug - (int)Level), Config.CameraName + ":" + errmsg, null, description);
         }
 
         protected void CameraDevice_NewLPRResultEvent(HikVisionSupport.HikVisionLPRResult LPRResult)
@@ -260,7 +260,7 @@ namespace LPRCommon.LPR.CameraLPR.HikVision
                     }
 
                     // We've had a plate detected within the last n seconds, Ignore this
-                    if (LastPlateDetectTime.AddSeconds(2) > LPRResult.DetectionTime)
+                    if (LastPlateDetectTime.AddSeconds(2) > (DateTime)LPRResult.DetectionTime)
                     {
                         return;
                     }
@@ -276,7 +276,7 @@ namespace LPRCommon.LPR.CameraLPR.HikVision
                         // Only a real plate moves this time forward. Both the 2-second filter
                         // above and the stale-entry check in ProcessUnknownList compare against
                         // it.
-                        LastPlateDetectTime = LPRResult.DetectionTime;
+                        LastPlateDetectTime = (DateTime)LPRResult.DetectionTime;
 
                         // We've detected a plate. Clear the UnknownPlate list
                         if (Monitor.TryEnter(UnknownListSyncObject, 200))
@@ -296,7 +296,7 @@ namespace LPRCommon.LPR.CameraLPR.HikVision
                         break;
                 }
 
-                NewDetectionResult.DetectionTime = LPRResult.DetectionTime;
+                NewDetectionResult.DetectionTime = (DateTime)LPRResult.DetectionTime;
 
                 // The position comes from one source in priority order: the camera's own fix, then
                 // the linked GPS device (which adds height, speed and heading), then the fixed
@@ -330,7 +330,7 @@ namespace LPRCommon.LPR.CameraLPR.HikVision
 
                 if (LPRResult.PlateRect != null)
                 {
-                    RectangleF rect = LPRResult.PlateRect;
+                    RectangleF rect = (RectangleF)LPRResult.PlateRect;
                     NewDetectionResult.NumberPlateBoundingBox = rect;
                 }
 
