@@ -37,6 +37,12 @@ namespace LPRCommon.LPR.CameraLPR
         
         protected DataServer.DataServerClass DataServer;
         
+        /// <summary>
+        /// Checks each camera's plate against DataServerConfig.PlateFiltering before it is passed on;
+        /// built from the configuration on every Start.
+        /// </summary>
+        protected PlateFilteringProcessorClass PlateFilter;
+
         protected TrackedThread StartUpAndMonitoringThread;
         protected bool bQuitCameraMonitorThread;
         
@@ -76,6 +82,8 @@ namespace LPRCommon.LPR.CameraLPR
             
             CameraCount = 0;
             HandheldCount = 0;
+
+            PlateFilter = DataServer.Configuration.PlateFiltering != null ? new PlateFilteringProcessorClass(DataServer.Configuration.PlateFiltering) : null;
             
             foreach (var camconfig in DataServer.Configuration.LPRCameras )
             {
@@ -470,9 +478,44 @@ namespace LPRCommon.LPR.CameraLPR
         
         private void cam_NewDetectionResultCallback(DetectionResult dr)
         {
+            // Plates that the filtering rules mark invalid_discard go no further (their frame is kept in
+            // SaveRejectedImagesPath when configured); invalid_record plates are passed on like valid ones.
+            // Reads without a plate (unknown plate, face, line crossing) are not filtered.
+            PlateFilteringProcessorClass filter = PlateFilter;
+            if (filter != null && dr.NumberPlate != null &&
+                dr.DetectionResultType != DetectionResult.DetectionResultTypeEnum.LPRUnknownPlate &&
+                dr.DetectionResultType != DetectionResult.DetectionResultTypeEnum.FaceDetected &&
+                dr.DetectionResultType != DetectionResult.DetectionResultTypeEnum.LineCrossing)
+            {
+                if (filter.CheckNumberPlate(dr.NumberPlate) == PlateFilteringRule.PlateStatusEnum.invalid_discard)
+                {
+                    SaveRejectedPlateImage(dr);
+                    return;
+                }
+            }
+
             if (NewDetectionResultCallback != null)
             {
                 NewDetectionResultCallback(dr);
+            }
+        }
+
+        protected void SaveRejectedPlateImage(DetectionResult dr)
+        {
+            PlateFilteringConfig conf = DataServer.Configuration.PlateFiltering;
+            if (!conf.SaveRejectedPlateImages || string.IsNullOrEmpty(conf.SaveRejectedImagesPath) || dr.DetectionFrameJPG == null)
+            {
+                return;
+            }
+            try
+            {
+                System.IO.Directory.CreateDirectory(conf.SaveRejectedImagesPath);
+                string name = dr.DetectionTime.ToString("yyyyMMdd_HHmmss_fff") + "_" + string.Join("_", dr.NumberPlate.Split(System.IO.Path.GetInvalidFileNameChars())) + ".jpg";
+                System.IO.File.WriteAllBytes(System.IO.Path.Combine(conf.SaveRejectedImagesPath, name), dr.DetectionFrameJPG);
+            }
+            catch (Exception ex)
+            {
+                GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "LPRCameraManagerClass: Unable to save rejected plate image", ex);
             }
         }
 
