@@ -1,9 +1,10 @@
 // Stand-in for AlexPilotti's FTPS client (AlexPilotti.FTPS.Client): not served by NuGet in this shape. Holds what
-// the LPR data upload (011) calls. No FTPS session can be opened: Connect throws IOException, and every other
-// call throws InvalidOperationException because the client is not connected.
+// the LPR data upload (011) calls, carried out by FluentFTP: Connect opens an explicit FTPS session (AUTH TLS) on
+// port 21 with TLS on both the control and the data channel, and checks the server certificate the usual way
+// (an untrusted certificate fails the connection). Failures throw, as the original client does.
 using System;
-using System.IO;
 using System.Net;
+using FluentFTP;
 
 namespace AlexPilotti.FTPS.Client
 {
@@ -11,17 +12,41 @@ namespace AlexPilotti.FTPS.Client
 
     public class FTPSClient
     {
+        FtpClient client;
+
         public void Connect(string hostname, NetworkCredential credential, ESSLSupportMode sslSupportMode)
         {
-            throw new IOException("Unable to connect to FTPS server " + hostname + " (stand-in client).");
+            client = new FtpClient(hostname, credential);
+            client.Config.EncryptionMode = FtpEncryptionMode.Explicit;
+            client.Config.DataConnectionEncryption = true;
+            client.Connect();
         }
 
-        public string GetCurrentDirectory() { throw NotConnected(); }
-        public void SetCurrentDirectory(string remoteDirName) { throw NotConnected(); }
-        public void MakeDir(string remoteDirName) { throw NotConnected(); }
-        public void PutFile(string localFileName, string remoteFileName) { throw NotConnected(); }
-        public void Close() { }
+        public string GetCurrentDirectory() { return Connected().GetWorkingDirectory(); }
+        public void SetCurrentDirectory(string remoteDirName) { Connected().SetWorkingDirectory(remoteDirName); }
+        public void MakeDir(string remoteDirName) { Connected().CreateDirectory(remoteDirName, false); }
 
-        static Exception NotConnected() { return new InvalidOperationException("The FTPS client is not connected."); }
+        public void PutFile(string localFileName, string remoteFileName)
+        {
+            FtpStatus status = Connected().UploadFile(localFileName, remoteFileName, FtpRemoteExists.Overwrite, false);
+            if (status == FtpStatus.Failed)
+                throw new InvalidOperationException("Upload of " + localFileName + " to " + remoteFileName + " failed.");
+        }
+
+        public void Close()
+        {
+            if (client != null)
+            {
+                client.Dispose();
+                client = null;
+            }
+        }
+
+        FtpClient Connected()
+        {
+            if (client == null || !client.IsConnected)
+                throw new InvalidOperationException("The FTPS client is not connected.");
+            return client;
+        }
     }
 }

@@ -129,7 +129,7 @@ namespace LPRCommon.LPRDataUpload
 
                 if (PI != null)
                 {
-                    VF2.ToBitmap().Save(VehFilename + "_Frm.jpg", jgpEncoder, myEncoderParameters);
+                    using (FileStream fs = File.Create(VehFilename + "_Frm.jpg")) VF2.ToBitmap().Save(fs, jgpEncoder, myEncoderParameters);
 
                     Quality = 60;
 
@@ -137,7 +137,7 @@ namespace LPRCommon.LPRDataUpload
                     myEncoderParameter = new EncoderParameter(myEncoder, Quality);
                     myEncoderParameters.Param[0] = myEncoderParameter;
 
-                    PI.ToBitmap().Save(PlateFilename + "_Plate.jpg", jgpEncoder, myEncoderParameters);
+                    using (FileStream fs = File.Create(PlateFilename + "_Plate.jpg")) PI.ToBitmap().Save(fs, jgpEncoder, myEncoderParameters);
                 }
             }
             catch (Exception E)
@@ -388,7 +388,7 @@ namespace LPRCommon.LPRDataUpload
                     {
                         // The remote name is the last backslash-separated segment of the local
                         // path, appended to the remote folder.
-                        String[] spl = FN.Split('\\');
+                        String[] spl = FN.Split('\\', '/');
 
                         String Fn = subpath + spl[spl.Length - 1];
 
