@@ -11,7 +11,7 @@ using MySql.Data.MySqlClient;
 
 namespace LPRCommon.Database
 {
-    public partial class MSSQLDetectionDatabase : DetectionDatabase
+    public abstract partial class MSSQLDetectionDatabase : DetectionDatabase
     {
         public MSSQLDetectionDatabase()
         {

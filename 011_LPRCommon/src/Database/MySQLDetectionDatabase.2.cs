@@ -23,11 +23,8 @@ using Emgu.CV;
 using Emgu.CV.Structure;
 using System.Drawing;
 using System.IO;
-using Telegram.Bot;
-using Telegram.Bot.Types;
 using VALMENO.LPR;
 using VideoOS.Platform;
-using Aurecon;
 using ObvoBex.WebClient;
 using LPRCommon.Database;
 
@@ -37,7 +34,7 @@ namespace LPRCommon.Database
     /// MySQL-backed DetectionDatabase that overrides the search, search-parameter and autocomplete
     /// population steps and adds reader helpers that treat NULL columns as missing values.
     /// </summary>
-    public class MySQLDetectionDatabase : DetectionDatabase
+    public partial class MySQLDetectionDatabase : DetectionDatabase
     {
 
         /// <summary>

@@ -11,6 +11,7 @@ using System.Net.Http.Headers;
 
 using LPRCommon.Utility;
 using LPRCommon.Alerts;
+using LPRCommon.Utility.ErrorHandler;
 
 using MySql.Data.MySqlClient;
 using System.Security;
@@ -415,6 +416,67 @@ namespace LPRCommon.Database
         }
 
         #endregion Utils
+
+        #region Camera detail statistics
+
+        /// <summary>
+        /// Reads daily_camera_reads between start and end (whole days): one entry per camera, in
+        /// camera-name order. With perHour, HourlyReads holds one pair per hour ("yyyy-MM-dd HH:00",
+        /// reads); otherwise DailyReads holds one pair per day ("yyyy-MM-dd", total reads).
+        /// </summary>
+        public override List<CameraDetailStatistics> GetCameraDetailStatistics(DateTime start, DateTime end, bool perHour)
+        {
+            List<CameraDetailStatistics> result = new List<CameraDetailStatistics>();
+            string sql = "SELECT * FROM daily_camera_reads WHERE ReadDate >= ?start AND ReadDate <= ?end ORDER BY CameraName, ReadDate";
+            MySqlConnection connection = null;
+            try
+            {
+                connection = Connect();
+                if (connection != null)
+                {
+                    using (MySqlCommand cmd = new MySqlCommand(sql, connection))
+                    {
+                        cmd.Parameters.AddWithValue("start", start.Date);
+                        cmd.Parameters.AddWithValue("end", end.Date);
+                        using (MySqlDataReader reader = cmd.ExecuteReader())
+                        {
+                            string camera = null;
+                            CameraDetailStatistics stats = null;
+                            while (reader.Read())
+                            {
+                                if (stats == null || reader.GetString("CameraName") != camera)
+                                {
+                                    camera = reader.GetString("CameraName");
+                                    stats = new CameraDetailStatistics() { HourlyReads = new List<KeyValuePair<string, int>>(), DailyReads = new List<KeyValuePair<string, int>>() };
+                                    result.Add(stats);
+                                }
+                                DateTime day = reader.GetDateTime("ReadDate");
+                                if (perHour)
+                                {
+                                    for (int hour = 0; hour < 24; hour++)
+                                    {
+                                        DateTime slot = day.AddHours(hour);
+                                        if (slot >= start.Date.AddHours(start.Hour) && slot <= end)
+                                            stats.HourlyReads.Add(new KeyValuePair<string, int>(slot.ToString("yyyy-MM-dd HH:00"), reader.GetInt32(hour.ToString("Reads_00"))));
+                                    }
+                                }
+                                else
+                                    stats.DailyReads.Add(new KeyValuePair<string, int>(day.ToString("yyyy-MM-dd"), reader.GetInt32("Total")));
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "GetCameraDetailStatistics: " + ex.Message, ex, sql);
+            }
+            if (connection != null)
+                connection.Close();
+            return result;
+        }
+
+        #endregion
 
         #region Constants
 

@@ -17,11 +17,9 @@ namespace LPRCommon.Database
         protected int HouseKeepingRunPeriodInHours = 6;
         protected object RemoveVOIListUpdateSync;
 
-        protected List<string> CachedCameraList;
         protected DateTime LastCachedCameraListUpdate;
         protected List<string> CamerasToIgnore; //These are cameras from other application instances that need to be ignored - migrated from old VRD
 
-        protected List<string> CachedServerList;
         protected DateTime LastCachedServerListUpdate;
 
         protected List<KeyValuePair<string, int[,]>> CachedHourlyAverages;
@@ -33,7 +31,6 @@ namespace LPRCommon.Database
         protected Security.StringEncryptionClass StringEncryptor = new Security.StringEncryptionClass(PasswordKey);
 
         protected string VersionStr;
-        protected int V1;
         protected int V2;
         protected int V3;
         #endregion
@@ -165,7 +162,7 @@ namespace LPRCommon.Database
         #endregion
 
         #region RecordDetection
-        public override bool RecordDetection(LPRCommon.Database.DetectionResult dr)
+        public override bool RecordDetection(LPRCommon.DetectionResult dr)
         {
             //Check permissions...
             if (dr.CheckUserNamePassword)

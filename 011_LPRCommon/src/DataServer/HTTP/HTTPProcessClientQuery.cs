@@ -1649,7 +1649,7 @@ namespace LPRCommon.DataServer.HTTP
 						string verificationstatus = status == "accept" ? "positive" : "negative";
 						DetectionDatabase.VehicleVerificationUpdateStatus result = database.VerifyRecordVehicleOfInterestDetection(verificationid, userid, verificationstatus);
 
-						if (result == DetectionDatabase.VehicleVerificationUpdateStatus.success)
+						if (result == DetectionDatabase.VehicleVerificationUpdateStatus.noerror)
 						{
 							VehicleOfInterestDetectionDetails details = null;
 							VehicleVerificationDetails verificationDetails = database.GetVehicleVerification(verificationid, out details);

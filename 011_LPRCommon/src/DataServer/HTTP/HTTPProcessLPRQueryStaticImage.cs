@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Net;
 using System.Threading;
 using Emgu.CV;
 using Emgu.CV.Structure;
-using LPRCommon.LPR.VALMENOEngine.DataServerImageProcessor;
+using static LPRCommon.LPR.VALMENOEngine.DataServerImageProcessor;
 using LPRCommon.Networking.HttpMultipartParser;
 using LPRCommon.Utility.ErrorHandler;
 

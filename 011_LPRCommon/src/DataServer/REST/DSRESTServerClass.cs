@@ -266,7 +266,7 @@ namespace LPRCommon.DataServer.REST
 
       if (DataServer.Database.GetSearchResults(parms))
       {
-        foreach (LPRCommon.Database.DetectionResult dr in parms.SearchResults.Results)
+        foreach (LPRCommon.DetectionResult dr in parms.SearchResults.Results)
         {
           LPRCommon.DataServer.REST.ReturnObjects.SearchResult result = new ReturnObjects.SearchResult();
           result.DetectionID = (Int64)(dr.DatabaseID);

@@ -182,7 +182,7 @@ namespace LPRCommon.DataServer.RemoteCommunication
                         // ClientDetailsClass and whose payload is non-empty; anything else,
                         // including silence, leaves connection null and the socket is closed
                         // below.
-                        if (ciMsg != null && ciMsg.Command == DataServerControlMessage.CommandEnum.logon && ciMsg.JsonType == typeof(ClientDetailsClass).ToString() && ciMsg.JsonData.Length > 0)
+                        if (ciMsg != null && ciMsg.Command == DataServerControlMessage.CommandEnum.clientdetails && ciMsg.JsonType == typeof(ClientDetailsClass).ToString() && ciMsg.JsonData.Length > 0)
                         {
                             ClientDetailsClass clientDetails = JsonConvert.DeserializeObject<ClientDetailsClass>(ciMsg.JsonData);
                             //  authenticate the user, get the authorization levels and create the client connection

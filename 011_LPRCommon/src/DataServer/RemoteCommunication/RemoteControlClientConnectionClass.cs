@@ -72,7 +72,7 @@ namespace LPRCommon.DataServer.RemoteCommunication
 			NewDetectionImageScalingPercentage = 100;
 			SendRealtimeData = false;
 			SendAlerts = false;
-			ProcessingThread = new TrackedThread(delegate
+			ProcessingThread = new TrackedThread(delegate ()
 			{
 				EndThread = false;
 				ProcessData();
@@ -425,7 +425,7 @@ namespace LPRCommon.DataServer.RemoteCommunication
 					long vidRowID = vehicleAlertVerificationClass.VerificationID;
 					string verificationNotification = vehicleAlertVerificationClass.VerificationNotification;
 					string text = vehicleAlertVerificationClass.Confirmed ? "positive" : "negative";
-					if (DataServer.Database.VerifyRecordVehicleOfInterestDetection(vidRowID, User.ID, text) == DetectionDatabase.DatabaseErrorCode.NoError)
+					if (DataServer.Database.VerifyRecordVehicleOfInterestDetection(vidRowID, User.ID, text) == DetectionDatabase.VehicleVerificationUpdateStatus.noerror)
 					{
 						VehicleOfInterestDetectionDetails voiddMatch;
 						VehicleVerificationDetails vehicleVerification = DataServer.Database.GetVehicleVerification(vidRowID, out voiddMatch);
@@ -453,7 +453,7 @@ namespace LPRCommon.DataServer.RemoteCommunication
 					param = JsonConvert.DeserializeObject<ReportDataRequestClass>(msg.JsonData);
 					if (param != null)
 					{
-						new TrackedThread(delegate
+						new TrackedThread(delegate ()
 						{
 							DataServerResponseMessage dataServerResponseMessage = new DataServerResponseMessage();
 							dataServerResponseMessage.Command = DataServerResponseMessage.CommandEnum.reportdata;

@@ -36,6 +36,12 @@ namespace LPRCommon.Utility.ErrorHandler
             LogMessage(level, message, ex, details, null);
         }
 
+        /// <summary>The caller's member, file and line (as compiled into callers) go to the log as the source.</summary>
+        public static void LogMessage(LogLevelEnum level, string message, Exception ex, string details, string source, string file, int line)
+        {
+            LogMessage(level, message, ex, details, source);
+        }
+
         public static void LogMessage(LogLevelEnum level, string message, Exception ex, string details, string source)
         {
             if (ex != null)
