@@ -12,6 +12,9 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
+using System.Xml;
+using System.Xml.Schema;
+using System.Xml.Serialization;
 using Emgu.CV.CvEnum;
 using Emgu.CV.Structure;
 
@@ -26,15 +29,37 @@ namespace Emgu.CV
     }
 
     [Serializable]
-    public class Image<TColor, TDepth> : IImage, ISerializable
+    public class Image<TColor, TDepth> : IImage, ISerializable, IXmlSerializable
         where TColor : struct, IColor
         where TDepth : new()
     {
         private static readonly int Ch = new TColor().Dimension;
-        private readonly PixelBuffer _buf;
+        private PixelBuffer _buf; // replaced only by ReadXml
         private Rectangle _roi; // Empty: the whole image
 
         public Image(int width, int height) { _buf = new PixelBuffer(width, height, Ch); }
+
+        /// <summary>An empty image: XmlSerializer creates images through it and ReadXml fills them in.</summary>
+        public Image() { _buf = new PixelBuffer(0, 0, Ch); }
+
+        public XmlSchema GetSchema() { return null; }
+
+        /// <summary>XML form (search results carry detection frames): Width and Height attributes, the Bytes as base64 text.</summary>
+        public void WriteXml(XmlWriter writer)
+        {
+            writer.WriteAttributeString("Width", _buf.Width.ToString());
+            writer.WriteAttributeString("Height", _buf.Height.ToString());
+            writer.WriteString(System.Convert.ToBase64String(Bytes));
+        }
+
+        public void ReadXml(XmlReader reader)
+        {
+            int width = int.Parse(reader.GetAttribute("Width") ?? "0"), height = int.Parse(reader.GetAttribute("Height") ?? "0");
+            string data = reader.ReadElementContentAsString();
+            _buf = new PixelBuffer(width, height, Ch);
+            _roi = Rectangle.Empty;
+            Bytes = System.Convert.FromBase64String(data);
+        }
 
         /// <summary>Copies height rows of width pixels from scan0 (rows stride bytes apart).</summary>
         public Image(int width, int height, int stride, IntPtr scan0) : this(width, height)

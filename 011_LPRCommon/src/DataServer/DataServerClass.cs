@@ -54,6 +54,9 @@ namespace LPRCommon.DataServer
         public LPRDataUploadProcessorClass LPRDataUploadProcessor { get; protected set; }
         public DSRESTServerClass RESTServer { get; protected set; }
         public int RESTPort { get; set; }
+        /// <summary>A database administrator account used to create the database when it does not exist yet (see MySQLDetectionDatabaseUpdate).</summary>
+        public string DatabaseAdministratorUsername { get; set; }
+        public string DatabaseAdministratorPassword { get; set; }
         public bool IsRunning { get; protected set; }
 
         /// <summary>Raised by InitiateShutdown (a remote client asked the server to stop); the program closes.</summary>
@@ -94,7 +97,10 @@ namespace LPRCommon.DataServer
         /// <summary>Opens the database, creating or updating its schema.</summary>
         protected bool OpenDatabase()
         {
-            if (!new MySQLDetectionDatabaseUpdate().CheckDatabase(Configuration, true))
+            MySQLDetectionDatabaseUpdate update = new MySQLDetectionDatabaseUpdate();
+            update.AdministratorUsername = DatabaseAdministratorUsername;
+            update.AdministratorPassword = DatabaseAdministratorPassword;
+            if (!update.CheckDatabase(Configuration, true))
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "The detection database could not be checked or created.");
 
             MySQLDetectionDatabase db = new MySQLDetectionDatabase();

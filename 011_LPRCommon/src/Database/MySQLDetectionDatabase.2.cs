@@ -627,13 +627,13 @@ namespace LPRCommon.Database
                 // "Red" also matches "Dark Red".
                 if (qp.Color != "[all]")
                 {
-                    query += "AND Color like @color";
+                    query += "AND Color like @color ";
                     parameters.Add("@color", "%" + qp.Color + "%");
                 }
                 // Same "[all]" rule and substring match for the vehicle make.
                 if (qp.Make != "[all]")
                 {
-                    query += "AND Make like @make";
+                    query += "AND Make like @make ";
                     parameters.Add("@make", "%" + qp.Make + "%");
                 }
 

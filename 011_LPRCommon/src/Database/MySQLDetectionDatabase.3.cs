@@ -136,7 +136,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand(SQL, conn))
                     {
-                        cmd.Prepare();
 
                         if (ListName != null)
                         {
@@ -377,7 +376,6 @@ namespace LPRCommon.Database
 
                     using (MySqlCommand cmd = new MySqlCommand(sql, myconn))
                     {
-                        cmd.Prepare();
 
                         cmd.Parameters.AddWithValue("ID", DatabaseID);
                         // Plates are stored upper-cased with every space removed, so " ab 12 cd "
@@ -448,7 +446,6 @@ namespace LPRCommon.Database
                         // this method began one.
                         using (MySqlCommand cmd = new MySqlCommand("SELECT * FROM voi_annotation WHERE GUID = ?guid", myconn))
                         {
-                            cmd.Prepare();
                             cmd.Parameters.AddWithValue("guid", vehicle.VehicleGUID);
 
                             using (MySqlDataReader reader = cmd.ExecuteReader())
@@ -466,7 +463,6 @@ namespace LPRCommon.Database
 
                         using (MySqlCommand cmd = new MySqlCommand(annotationsql, myconn))
                         {
-                            cmd.Prepare();
                             cmd.Parameters.AddWithValue("guid", vehicle.VehicleGUID);
                             cmd.Parameters.AddWithValue("comments", vehicle.Annotation.Comments);
                             cmd.Parameters.AddWithValue("exclude", vehicle.Annotation.ExcludeFromNotification ? 1 : 0);
@@ -612,7 +608,6 @@ namespace LPRCommon.Database
                     {
                         using (MySqlCommand cmd = new MySqlCommand(archiveSQL, myconn))
                         {
-                            cmd.Prepare();
                             // The archive row is selected by the GUID argument passed to this
                             // method.
                             cmd.Parameters.AddWithValue("ArchiveGUID", GUID);
@@ -624,7 +619,6 @@ namespace LPRCommon.Database
 
                     using (MySqlCommand cmd = new MySqlCommand(sql, myconn))
                     {
-                        cmd.Prepare();
 
                         cmd.Parameters.AddWithValue("NumberPlate", vehicle.NumberPlate);
                         cmd.Parameters.AddWithValue("Make", vehicle.Make);
@@ -735,7 +729,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand(SQL, conn))
                     {
-                        cmd.Prepare();
 
                         if (listname != null)
                         {

@@ -51,7 +51,6 @@ namespace LPRCommon.Database
                   {
                      using (MySqlCommand commandDatabase = new MySqlCommand(sQuery, mysqlconn))
                      {
-                        commandDatabase.Prepare();
 
                         if (listname != null)
                         {
@@ -83,7 +82,6 @@ namespace LPRCommon.Database
                      //Duplicate. This should not happen so we log an error and try to delete the duplicate?
                      using (MySqlCommand commandDatabase = new MySqlCommand("DELETE FROM vehicleofinterest WHERE GUID=?GUID", mysqlconn))
                      {
-                        commandDatabase.Prepare();
 
                         commandDatabase.Parameters.AddWithValue("GUID", voi.VehicleGUID);
                         commandDatabase.ExecuteNonQuery();
@@ -174,7 +172,6 @@ namespace LPRCommon.Database
             {
                using (MySqlCommand commandDatabase = new MySqlCommand(sQuery, mysqlconn))
                {
-                  commandDatabase.Prepare();
 
                   string plate = vehicle.NumberPlate.ToUpper();
                   plate = plate.Trim();
@@ -263,7 +260,6 @@ namespace LPRCommon.Database
             {
                using (MySqlCommand commandDatabase = new MySqlCommand(sQuery, conn))
                {
-                  commandDatabase.Prepare();
 
                   commandDatabase.Parameters.AddWithValue("ID", vehicle.DatabaseID);
 
@@ -333,7 +329,6 @@ namespace LPRCommon.Database
             {
                using (MySqlCommand commandDatabase = new MySqlCommand(sQuery, conn))
                {
-                  commandDatabase.Prepare();
 
                   commandDatabase.Parameters.AddWithValue("lprentryid", lprentryID);
                   commandDatabase.Parameters.AddWithValue("vehichleofinterestid", vehicleofinterestID);
@@ -408,7 +403,6 @@ namespace LPRCommon.Database
                   {
                      using (MySqlCommand commandDatabase = new MySqlCommand(sQuery, conn))
                      {
-                        commandDatabase.Prepare();
 
                         commandDatabase.Parameters.AddWithValue("ID", VOIDetectionID);
                         commandDatabase.Parameters.AddWithValue("userid", UserID);

@@ -47,7 +47,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand mySQLCommand = new MySqlCommand(sql, connection))
                     {
-                        mySQLCommand.Prepare();
                         string Password = StringEncryptor.Encrypt(user.Password);
 
                         mySQLCommand.Parameters.AddWithValue("Password", Password);
@@ -343,7 +342,6 @@ namespace LPRCommon.Database
 
                     using (MySqlCommand mySQLCommand = new MySqlCommand(sql, connection))
                     {
-                        mySQLCommand.Prepare();
                         mySQLCommand.Parameters.AddWithValue("ListName", ListName ?? "");
                         mySQLCommand.ExecuteNonQuery();
                     }
@@ -375,7 +373,6 @@ namespace LPRCommon.Database
 
                     using (MySqlCommand m = new MySqlCommand(sql, connection))
                     {
-                        m.Prepare();
                         m.Parameters.AddWithValue("GUID", GUID);
 
                         using (MySqlDataReader reader = m.ExecuteReader())
@@ -523,7 +520,6 @@ namespace LPRCommon.Database
                 long lastinsertedid = -1;
                 using (MySqlCommand mySQLCommand = new MySqlCommand(sql, connection))
                 {
-                    mySQLCommand.Prepare();
 
                     mySQLCommand.Parameters.AddWithValue("param_frametype", (int)frametype);
                     mySQLCommand.Parameters.AddWithValue("param_date", dr.DetectionTime);
@@ -552,7 +548,6 @@ namespace LPRCommon.Database
                     sql = "UPDATE LPRFrame SET ImageFile=@imagefilename WHERE ID = @id";
                     using (MySqlCommand mySQLCommand = new MySqlCommand(sql, connection))
                     {
-                        mySQLCommand.Prepare();
                         mySQLCommand.Parameters.AddWithValue("imagefilename", imageFileName);
                         mySQLCommand.Parameters.AddWithValue("id", lastinsertedid);
                         mySQLCommand.ExecuteNonQuery();

@@ -84,7 +84,6 @@ namespace LPRCommon.Database
 
                     using (MySqlCommand curLoadData = new MySqlCommand(curSqlCommand, curConnection))
                     {
-                        curLoadData.Prepare();
 
                         if (number == 0)
                         {
@@ -259,7 +258,6 @@ namespace LPRCommon.Database
 
                     using (MySqlCommand curLoadData = new MySqlCommand(curSqlCommand, curConnection))
                     {
-                        curLoadData.Prepare();
 
                         curLoadData.Parameters.AddWithValue("date", olderThan);
 
@@ -367,7 +365,6 @@ namespace LPRCommon.Database
 
                     using (MySqlCommand curLoadData = new MySqlCommand(curSqlCommand, curConnection))
                     {
-                        curLoadData.Prepare();
 
                         curLoadData.Parameters.AddWithValue("date", olderThan);
 
@@ -681,7 +678,6 @@ namespace LPRCommon.Database
                     {
                         using(MySqlCommand curSaveData=new MySqlCommand(SqlCommand, curConnection))
                         {
-                            curSaveData.Prepare();
 
                             curSaveData.Parameters.AddWithValue("FirstName", contact.FirstName);
                             curSaveData.Parameters.AddWithValue("Surname", contact.Surname);
@@ -717,7 +713,6 @@ namespace LPRCommon.Database
                     {
                         using (MySqlCommand curSaveData = new MySqlCommand(SqlCommand, curConnection))
                         {
-                            curSaveData.Prepare();
 
                             curSaveData.Parameters.AddWithValue("ID", contact.ID);
                             curSaveData.Parameters.AddWithValue("FirstName", contact.FirstName);
@@ -754,7 +749,6 @@ namespace LPRCommon.Database
                     String SqlCommand = "DELETE FROM contactgroupmembership WHERE ContactID=?ID";
                     using (MySqlCommand curSaveData = new MySqlCommand(SqlCommand, curConnection))
                     {
-                        curSaveData.Prepare();
 
                         curSaveData.Parameters.AddWithValue("ID", contact.ID);
 
@@ -839,7 +833,6 @@ namespace LPRCommon.Database
                     {
                         using (MySqlCommand curSaveData = new MySqlCommand(SqlCommand, curConnection))
                         {
-                            curSaveData.Prepare();
 
                             curSaveData.Parameters.AddWithValue("Name", group.Name);
                             curSaveData.Parameters.AddWithValue("GUID", group.GUID.ToString());
@@ -869,7 +862,6 @@ namespace LPRCommon.Database
                     {
                         using (MySqlCommand curSaveData = new MySqlCommand(SqlCommand, curConnection))
                         {
-                            curSaveData.Prepare();
 
                             curSaveData.Parameters.AddWithValue("ID", group.ID);
                             curSaveData.Parameters.AddWithValue("Name", group.Name);
@@ -905,7 +897,6 @@ namespace LPRCommon.Database
                     String SqlCommand = "DELETE FROM contactgroupmembership WHERE GroupID=?ID";
                     using (MySqlCommand curSaveData = new MySqlCommand(SqlCommand, curConnection))
                     {
-                        curSaveData.Prepare();
 
                         curSaveData.Parameters.AddWithValue("ID", group.ID);
 
@@ -979,7 +970,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand curSaveData = new MySqlCommand(SqlCommand, curConnection))
                     {
-                        curSaveData.Prepare();
 
                         curSaveData.Parameters.AddWithValue("ID", contact.ID);
 
@@ -992,7 +982,6 @@ namespace LPRCommon.Database
                     SqlCommand = "DELETE FROM contactgroupmembership WHERE ContactID=?ID";
                     using (MySqlCommand curSaveData = new MySqlCommand(SqlCommand, curConnection))
                     {
-                        curSaveData.Prepare();
 
                         curSaveData.Parameters.AddWithValue("ID", contact.ID);
 

@@ -42,7 +42,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand command = new MySqlCommand(query, connection))
                     {
-                        command.Prepare();
 
                         command.Parameters.AddWithValue("ID", group.ID);
 
@@ -55,7 +54,6 @@ namespace LPRCommon.Database
 
                     using (MySqlCommand command = new MySqlCommand(query, connection))
                     {
-                        command.Prepare();
 
                         command.Parameters.AddWithValue("ID", group.ID);
 
@@ -553,7 +551,6 @@ namespace LPRCommon.Database
                 query += "WHERE CameraName = ?CameraName AND ReadDate = STR_TO_DATE('" + date.ToString("yyyy-MM-dd 00:00:00") + "', '%Y-%m-%d %H:%i:%s')";
                 using (MySqlCommand command = new MySqlCommand(query, connection))
                 {
-                    command.Prepare();
                     command.Parameters.AddWithValue("CameraName", CameraName);
                     command.CommandTimeout = 600;
 
@@ -729,7 +726,6 @@ namespace LPRCommon.Database
                             // run.
                             GlobalErrorHandler.LogMessage(LogLevelEnum.VeryVerboseDebug, "SQL update statistics query:", null, query);
 
-                            command.Prepare();
                             command.Parameters.AddWithValue("CameraName", kvp.Key);
 
                             command.ExecuteNonQuery();

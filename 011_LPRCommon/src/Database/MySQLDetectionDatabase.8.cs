@@ -633,7 +633,6 @@ namespace LPRCommon.Database
                                                     {
                                                         using (MySqlCommand Command2 = new MySqlCommand(stm2, Connection2))
                                                         {
-                                                            Command2.Prepare();
                                                             Command2.Parameters.AddWithValue("cameraname", CameraName);
                                                             Command2.CommandTimeout = 240; // 4 minutes
                                                             using (MySqlDataReader Reader2 = Command2.ExecuteReader())
@@ -810,7 +809,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand Command = new MySqlCommand(Stm, Connection))
                     {
-                        Command.Prepare();
                         Command.Parameters.AddWithValue("date", Start);
                         Command.Parameters.AddWithValue("count", MaxSyncs);
                         // The 7200-second timeout allows for a long scan of lprentry.
@@ -879,7 +877,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand Command = new MySqlCommand(Stm, Connection))
                     {
-                        Command.Prepare();
                         // The parameter names omit the ? prefix and bind to ?id, ?count and ?ids
                         // in the statement.
                         Command.Parameters.AddWithValue("id", id);

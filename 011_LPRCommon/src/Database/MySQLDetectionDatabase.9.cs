@@ -53,7 +53,6 @@ namespace LPRCommon.Database
                     {
                         using (MySqlCommand cmd = new MySqlCommand(sql, cn))
                         {
-                            cmd.Prepare();
                             cmd.Parameters.AddWithValue("NumberPlate", vehicle.NumberPlate);
                             cmd.Parameters.AddWithValue("UserID", vehicle.UserID);
                             cmd.Parameters.AddWithValue("Reason", vehicle.Reason);
@@ -82,7 +81,6 @@ namespace LPRCommon.Database
                     {
                         using (MySqlCommand cmd = new MySqlCommand(sql, cn))
                         {
-                            cmd.Prepare();
                             cmd.Parameters.AddWithValue("ID", vehicle.DatabaseID);
                             cmd.Parameters.AddWithValue("NumberPlate", vehicle.NumberPlate);
                             cmd.Parameters.AddWithValue("UserID", vehicle.UserID);
@@ -135,7 +133,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand(sql, cn))
                     {
-                        cmd.Prepare();
                         cmd.Parameters.AddWithValue("newname", newname);
                         cmd.Parameters.AddWithValue("oldname", oldname);
                         cmd.CommandTimeout = 7200;
@@ -144,7 +141,6 @@ namespace LPRCommon.Database
                     sql = "DELETE FROM daily_camera_reads WHERE cameraname = ?newname OR cameraname =?oldname";
                     using (MySqlCommand cmd = new MySqlCommand(sql, cn))
                     {
-                        cmd.Prepare();
                         cmd.Parameters.AddWithValue("newname", newname);
                         cmd.Parameters.AddWithValue("oldname", oldname);
                         cmd.CommandTimeout = 7200;
@@ -182,7 +178,6 @@ namespace LPRCommon.Database
                     List<long> frameid = new List<long>();
                     using (MySqlCommand cmd = new MySqlCommand("SELECT * FROM lprentry WHERE cameraname = ?name", cn))
                     {
-                        cmd.Prepare();
                         cmd.Parameters.AddWithValue("name", name);
                         cmd.CommandTimeout = 7200; // 2 hours
 
@@ -232,7 +227,6 @@ namespace LPRCommon.Database
                                 // Delete files first.
                                 using (MySqlCommand cmd2 = new MySqlCommand("SELECT * FROM lprframe WHERE ID in (" + toDelete + ")", cn))
                                 {
-                                    cmd2.Prepare();
                                     cmd2.Parameters.AddWithValue("name", name);
                                     cmd2.CommandTimeout = 7200; // 2 hours
 
@@ -286,7 +280,6 @@ namespace LPRCommon.Database
 
                         using (MySqlCommand cmd2 = new MySqlCommand("DELETE FROM lprentry WHERE cameraname = ?name", cn))
                         {
-                            cmd2.Prepare();
                             cmd2.Parameters.AddWithValue("name", name);
                             cmd2.CommandTimeout = 7200; // 2 hours
                             cmd2.ExecuteNonQuery();
@@ -294,7 +287,6 @@ namespace LPRCommon.Database
 
                         using (MySqlCommand cmd2 = new MySqlCommand("DELETE FROM daily_camera_reads WHERE cameraname = ?name", cn))
                         {
-                            cmd2.Prepare();
                             cmd2.Parameters.AddWithValue("name", name);
                             cmd2.CommandTimeout = 7200; // 2 hours
                             cmd2.ExecuteNonQuery();

@@ -216,7 +216,6 @@ namespace LPRCommon.Database
 
                         using (MySqlCommand cmd = new MySqlCommand(query, conn))
                         {
-                            cmd.Prepare();
                             cmd.Parameters.AddWithValue("numberplate", dr.NumberPlate);
                             cmd.Parameters.AddWithValue("cameraname", edit_cameraName);
                             cmd.Parameters.AddWithValue("servername", edit_serverName);
@@ -324,7 +323,6 @@ namespace LPRCommon.Database
                 {                    
                     using (MySqlCommand cmd = new MySqlCommand(sql, conn))
                     {
-                        cmd.Prepare();
                         cmd.Parameters.AddWithValue("lprEntryId", lprEntryId);
                         cmd.CommandTimeout = 10;
                         result = cmd.ExecuteNonQuery() > 0;
@@ -363,7 +361,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand(sql, conn))
                     {
-                        cmd.Prepare();
                         cmd.Parameters.AddWithValue("lprEntryId", lprEntryId);
                         cmd.CommandTimeout = 10;
                         result = cmd.ExecuteNonQuery() > 0;
@@ -402,7 +399,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand(sql, conn))
                     {
-                        cmd.Prepare();
                         cmd.Parameters.AddWithValue("lprEntryId", lprEntryId);
                         cmd.CommandTimeout = 10;
                         result = cmd.ExecuteNonQuery() > 0;
@@ -457,7 +453,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand(sql, conn))
                     {
-                        cmd.Prepare();
                         cmd.Parameters.AddWithValue("dateTime", dateTime);
                         cmd.CommandTimeout = 10;
                         using (MySqlDataReader reader = cmd.ExecuteReader())

@@ -55,6 +55,14 @@ namespace LPRCommon.Database
         }
 
         /// <summary>
+        /// A database administrator account for a server without a user interface: when set and the
+        /// database cannot be opened, CheckDatabase creates it with these credentials instead of
+        /// asking for them.
+        /// </summary>
+        public string AdministratorUsername { get; set; }
+        public string AdministratorPassword { get; set; }
+
+        /// <summary>
         /// Describes one index that CheckDatabase ensures. Existence is checked by Name within
         /// Table, so the same Name may appear on different tables. The order of Fields is the
         /// column order of a composite index.
@@ -1139,6 +1147,10 @@ namespace LPRCommon.Database
             MySqlConnection connection = this.Connect();
             if (connection == null)
             {
+                string adminUsername = AdministratorUsername;
+                AdministratorUsername = null;
+                if (adminUsername != null)
+                    return CreateDatabase(adminUsername, AdministratorPassword);
                 // Reached after Connect has given up. The administrator credentials entered in
                 // DatabaseLoginDetailsForm go only to CreateDatabase and are never stored in the
                 // fields.
@@ -1293,7 +1305,7 @@ namespace LPRCommon.Database
 
                 using (MySqlCommand cmd = new MySqlCommand(sql, connection))
                 {
-                    cmd.Prepare();
+                    // Not prepared: four statements in one command cannot be prepared on the server (MySql.Data 8.0.23+ no longer ignores Prepare).
                     cmd.ExecuteNonQuery();
                 }
 

@@ -293,10 +293,9 @@ namespace LPRCommon.DataServer.HTTP
 					// Query the database
 					if (database.GetSearchResults(queryParameters))
 					{
-						// Send the results back to client
-						CompressedResultsHelperClass.SendResults<DBSearchResults>(queryParameters.SearchResults, ListenerContext, compression);
-
+						// Send the results back to client (the status first: it cannot change once the body is sent)
 						ListenerContext.Response.StatusCode = (int)HttpStatusCode.OK;
+						CompressedResultsHelperClass.SendResults<DBSearchResults>(queryParameters.SearchResults, ListenerContext, compression);
 					}
 					else
 					{
@@ -457,7 +456,8 @@ namespace LPRCommon.DataServer.HTTP
 								image = new Bitmap(image, imagesize);
 							}
 
-							// Send the image to the client
+							// Send the image to the client (the status first: it cannot change once the body is sent)
+							ListenerContext.Response.StatusCode = (int)HttpStatusCode.OK;
 							if (quality != "default")
 							{
 
@@ -483,8 +483,6 @@ namespace LPRCommon.DataServer.HTTP
 								ListenerContext.Response.ContentType = "img/jpg";
 								image.Save(ListenerContext.Response.OutputStream, ImageFormat.Jpeg);
 							}
-
-							ListenerContext.Response.StatusCode = (int)HttpStatusCode.OK;
 						}
 						else
 							ListenerContext.Response.StatusCode = (int)HttpStatusCode.NotFound;
@@ -3101,7 +3099,7 @@ namespace LPRCommon.DataServer.HTTP
 						all.DataServerName = DataServer.Configuration.DataServerName;
 
 						byte[] data = null;
-						Bitmap image = ApplicationConfig.GlobalApplicationConfig.GetLogo();
+						Bitmap image = ApplicationConfig.GlobalApplicationConfig.GetLogo() ?? new Bitmap(400, 400); // no logo art ships: a blank one
 						MemoryStream stream = new MemoryStream();
 						image.Save(stream, ImageFormat.Png);
 						data = stream.GetBuffer();

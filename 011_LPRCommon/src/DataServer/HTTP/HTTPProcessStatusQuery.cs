@@ -124,7 +124,7 @@ namespace LPRCommon.DataServer.HTTP
 
                         System.Byte[] logo = null;
 
-                        System.Drawing.Bitmap image = ApplicationConfig.GlobalApplicationConfig.GetLogo();
+                        System.Drawing.Bitmap image = ApplicationConfig.GlobalApplicationConfig.GetLogo() ?? new System.Drawing.Bitmap(400, 400); // no logo art ships: a blank one
                         System.IO.MemoryStream mem = new System.IO.MemoryStream();
                         image.Save(mem, System.Drawing.Imaging.ImageFormat.Png);
                         logo = mem.GetBuffer();
