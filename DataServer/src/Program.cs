@@ -58,6 +58,7 @@ namespace DataServer
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Fatal, "Unhandled exception.", e.ExceptionObject as Exception);
 
             DataServerClass server = null;
+            int exitCode = 0;
             try
             {
                 bool newConfig = !File.Exists(configFile);
@@ -90,7 +91,7 @@ namespace DataServer
             {
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Fatal, "The data server failed: " + ex.Message, ex);
                 Console.Error.WriteLine(ex);
-                return 1;
+                exitCode = 1;
             }
             finally
             {
@@ -98,7 +99,9 @@ namespace DataServer
                     server.Stop();
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Info, applicationName + " stopped.");
             }
-            return 0;
+            // Ends the threads that parts of the server may leave behind.
+            Environment.Exit(exitCode);
+            return exitCode;
         }
     }
 }

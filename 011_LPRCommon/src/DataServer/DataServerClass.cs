@@ -125,6 +125,7 @@ namespace LPRCommon.DataServer
         public bool Start()
         {
             GlobalErrorHandler.LogMessage(LogLevelEnum.Info, "Starting the data server '" + Configuration.DataServerName + "'.");
+            IsRunning = true;
             bool ok = OpenDatabase();
             if (!ok)
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Critical, "Unable to open the detection database.");
@@ -160,12 +161,11 @@ namespace LPRCommon.DataServer
             StartPart("REST server", () => { RESTServer = new DSRESTServerClass(this, "*", RESTPort); RESTServer.Start(); });
             StartHousekeeping();
 
-            IsRunning = true;
             GlobalErrorHandler.LogMessage(LogLevelEnum.Info, "Data server started.");
             return ok && listening;
         }
 
-        /// <summary>Runs one start step; a part that fails (a missing device SDK, a port in use) is logged and left out.</summary>
+        /// <summary>Runs one step on a part of the server; a part that fails (a missing device SDK, a port in use) is logged and left out.</summary>
         protected void StartPart(string name, Action start)
         {
             try
@@ -174,7 +174,7 @@ namespace LPRCommon.DataServer
             }
             catch (Exception ex)
             {
-                GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Unable to start the " + name + ": " + ex.Message, ex);
+                GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Data server, " + name + ": " + ex.Message, ex);
             }
         }
 
