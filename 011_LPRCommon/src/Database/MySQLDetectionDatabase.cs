@@ -17,11 +17,9 @@ namespace LPRCommon.Database
         protected int HouseKeepingRunPeriodInHours = 6;
         protected object RemoveVOIListUpdateSync;
 
-        protected List<string> CachedCameraList;
         protected DateTime LastCachedCameraListUpdate;
         protected List<string> CamerasToIgnore; //These are cameras from other application instances that need to be ignored - migrated from old VRD
 
-        protected List<string> CachedServerList;
         protected DateTime LastCachedServerListUpdate;
 
         protected List<KeyValuePair<string, int[,]>> CachedHourlyAverages;
@@ -33,7 +31,6 @@ namespace LPRCommon.Database
         protected Security.StringEncryptionClass StringEncryptor = new Security.StringEncryptionClass(PasswordKey);
 
         protected string VersionStr;
-        protected int V1;
         protected int V2;
         protected int V3;
         #endregion
@@ -165,7 +162,7 @@ namespace LPRCommon.Database
         #endregion
 
         #region RecordDetection
-        public override bool RecordDetection(LPRCommon.Database.DetectionResult dr)
+        public override bool RecordDetection(LPRCommon.DetectionResult dr)
         {
             //Check permissions...
             if (dr.CheckUserNamePassword)
@@ -219,7 +216,6 @@ namespace LPRCommon.Database
 
                         using (MySqlCommand cmd = new MySqlCommand(query, conn))
                         {
-                            cmd.Prepare();
                             cmd.Parameters.AddWithValue("numberplate", dr.NumberPlate);
                             cmd.Parameters.AddWithValue("cameraname", edit_cameraName);
                             cmd.Parameters.AddWithValue("servername", edit_serverName);
@@ -327,7 +323,6 @@ namespace LPRCommon.Database
                 {                    
                     using (MySqlCommand cmd = new MySqlCommand(sql, conn))
                     {
-                        cmd.Prepare();
                         cmd.Parameters.AddWithValue("lprEntryId", lprEntryId);
                         cmd.CommandTimeout = 10;
                         result = cmd.ExecuteNonQuery() > 0;
@@ -366,7 +361,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand(sql, conn))
                     {
-                        cmd.Prepare();
                         cmd.Parameters.AddWithValue("lprEntryId", lprEntryId);
                         cmd.CommandTimeout = 10;
                         result = cmd.ExecuteNonQuery() > 0;
@@ -405,7 +399,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand(sql, conn))
                     {
-                        cmd.Prepare();
                         cmd.Parameters.AddWithValue("lprEntryId", lprEntryId);
                         cmd.CommandTimeout = 10;
                         result = cmd.ExecuteNonQuery() > 0;
@@ -460,7 +453,6 @@ namespace LPRCommon.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand(sql, conn))
                     {
-                        cmd.Prepare();
                         cmd.Parameters.AddWithValue("dateTime", dateTime);
                         cmd.CommandTimeout = 10;
                         using (MySqlDataReader reader = cmd.ExecuteReader())
