@@ -93,6 +93,16 @@ namespace ObvoBex.WebClient.Types
         /// last two labels are lower case, unlike the others, so text compared against GetTextValue
         /// results must use the same case.
         /// </summary>
+        /// <summary>
+        /// Special access levels of a VOI record beside the numbered levels L1, L2, ...: the
+        /// Unicode plate checkers add 48 and the resident level is 49.
+        /// </summary>
+        public enum FileVaultLevelEnum
+        {
+            eUNICODE = 48,
+            eRESIDENT = 49
+        }
+
         public enum VerificationStatusEnum
         {
             [TextValue("Unknown")]

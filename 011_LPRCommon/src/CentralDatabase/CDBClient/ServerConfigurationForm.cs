@@ -294,7 +294,7 @@ namespace LPRCommon.CentralDatabase.CDBClient
 
                     lock (CDBConnectionLock)
                     {
-                        AllUserList = CDBConnection.GetUserList(null);
+                        AllUserList = CDBConnection.GetUserList((User)null);
                     }
                     foreach (User user in AllUserList.Users)
                     {

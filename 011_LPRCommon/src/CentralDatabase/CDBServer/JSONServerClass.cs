@@ -3,7 +3,6 @@ using System.Web;
 using LPRCommon.CentralDatabase.UserManagement;
 using LPRCommon.CentralDatabase.Database;
 using LPRCommon.CentralDatabase.Types;
-using LPRCommon.CentralDatabase.Messages.JSON;
 using LPRCommon.CentralDatabase.Database.DataStore;
 using LPRCommon.CentralDatabase.SiteManagement;
 using LPRCommon.CentralDatabase.VOIManagement;

@@ -11,7 +11,6 @@ using System.Runtime.InteropServices;
 using ObvoBex.WebClient.Types;
 using LPRCommon.CentralDatabase.Database;
 using LPRCommon.Utility.SystemTools;
-using LPRCommon.CentralDatabase.DataStores;
 using LPRCommon.CentralDatabase.SiteManagement;
 using System.Net.Mail;
 

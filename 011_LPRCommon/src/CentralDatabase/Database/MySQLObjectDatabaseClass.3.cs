@@ -307,7 +307,7 @@ namespace LPRCommon.CentralDatabase.Database
                 // both flags false and returns nothing. For example, under SiteSession a session
                 // with UserID 5 and no SiteToken is dropped, while one with a SiteToken is kept
                 // whatever its UserID.
-                if (request.QueryType == AuditObjectRequest.QueryTypeEnum.AllSessions)
+                if (request.QueryType == AuditObjectRequest.QueryTypeEnum.Session)
                 {
                     return_site_sessions = true;
                     return_user_sessions = true;

@@ -305,6 +305,26 @@ namespace LPRCommon.CentralDatabase.Database
         public abstract ObjectType StoreObject<ObjectType>(SessionDetails session, ObjectType obj, ObjectDatabaceConnection localconnection = null) where ObjectType : WSDBObject;
         public abstract ObjectType GetObject<ObjectType>(SessionDetails session, long ID, ObjectDatabaceConnection localconnection = null) where ObjectType : WSDBObject;
         public abstract List<ObjectType> GetAllObjects<ObjectType>(SessionDetails session, string subtype = null, ObjectDatabaceConnection localconnection = null) where ObjectType : WSDBObject;
+        /// <summary>
+        /// Reads one object of type ObjectType by ID and subtype; null when no row matches.
+        /// </summary>
+        public ObjectType RetrieveObject<ObjectType>(SessionDetails session, long ID, string subtype) where ObjectType : WSDBObject
+        {
+            string json_str = SelectFromObjectTable(session, ID, typeof(ObjectType).ToString(), null, subtype);
+            if (string.IsNullOrEmpty(json_str))
+            {
+                return null;
+            }
+            return JsonConvert.DeserializeObject<ObjectType>(json_str);
+        }
+
+        /// <summary>
+        /// Same as the session form, read under an empty session (no user, no session ID).
+        /// </summary>
+        public List<ObjectType> GetAllObjects<ObjectType>() where ObjectType : WSDBObject
+        {
+            return GetAllObjects<ObjectType>(new SessionDetails());
+        }
 
         /// <summary>
         /// An encryptor is created only for a non-empty password. With a null or empty password,

@@ -7,7 +7,7 @@ using LPRCommon.CentralDatabase.Types;
 using Newtonsoft.Json.Linq;
 
 
-using static LPRCommon.CentralDatabase.SiteManagement.SiteStatus;
+using static LPRCommon.CentralDatabase.Types.SiteStatus;
 
 namespace LPRCommon.CentralDatabase.SiteManagement
 {

@@ -1180,25 +1180,25 @@ namespace LPRCommon.CentralDatabase.SiteManagement
                 var pendingReqs = GetAllPendingVOIRequests();
                 foreach (var req in pendingReqs)
                 {
-                    if (req.VerificationStatus == VerificationStatusEnum.ManualNotificationRequired)
+                    if (req.VerificationStatus == VerificationStatusEnum.Pending)
                     {
                         // A manual request is abandoned once its detection is more than a minute
                         // old. For example, a detection at 10:00:00 is abandoned on the first
                         // sweep after 10:01:00.
                         if (req.VOIDetectionVerificationDetails.DetectionTime.AddMinutes(1) < DateTime.Now)
                         {
-                            req.VerificationStatus = VerificationStatusEnum.Abandoned;
+                            req.VerificationStatus = VerificationStatusEnum.Stale;
                             CDBServer.VOIDetectionVerificationUpdate(this, req);
                         }
                     }
 
-                    if (req.VerificationStatus == VerificationStatusEnum.AutomaticNotificationRequired)
+                    if (req.VerificationStatus == VerificationStatusEnum.ValidityCheck)
                     {
                         // An automatic request fails once its notification time is more than 15
                         // seconds in the past.
                         if (req.AutomaticNotificationTime < DateTime.Now.AddSeconds(-15))
                         {
-                            req.VerificationStatus = VerificationStatusEnum.AutomaticNotificationFailed;
+                            req.VerificationStatus = VerificationStatusEnum.Stale;
                             CDBServer.VOIDetectionVerificationUpdate(this, req);
                         }
                     }
@@ -1279,11 +1279,11 @@ namespace LPRCommon.CentralDatabase.SiteManagement
 				}
                 // Final statuses (manually or automatically accepted or rejected, or abandoned)
                 // are not added back, so a final update simply removes the request.
-                if (request.VerificationStatus != VerificationStatusEnum.DetectionManuallyAccepted
-                && request.VerificationStatus != VerificationStatusEnum.DetectionManuallyRejected
-                && request.VerificationStatus != VerificationStatusEnum.DetectionAutomaticallyAccepted
-                && request.VerificationStatus != VerificationStatusEnum.DetectionAutomaticallyRejected
-                && request.VerificationStatus != VerificationStatusEnum.Abandoned)
+                if (request.VerificationStatus != VerificationStatusEnum.Accept
+                && request.VerificationStatus != VerificationStatusEnum.Reject
+                && request.VerificationStatus != VerificationStatusEnum.AutoAccept
+                && request.VerificationStatus != VerificationStatusEnum.AutoReject
+                && request.VerificationStatus != VerificationStatusEnum.Stale)
                 {
                     PendingVOIVerificationRequests.Add(request);
                 }
@@ -1297,7 +1297,7 @@ namespace LPRCommon.CentralDatabase.SiteManagement
         /// </summary>
         public void VOIDetectionVerificationFromWebClient(VOIDetectionVerificationClass request)
         {
-            if(request.VerificationStatus != VerificationStatusEnum.Abandoned)
+            if(request.VerificationStatus != VerificationStatusEnum.Stale)
             {
                 try
                 {

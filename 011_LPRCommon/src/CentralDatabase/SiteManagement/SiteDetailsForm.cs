@@ -138,7 +138,7 @@ namespace LPRCommon.CentralDatabase.SiteManagement
                 // Site Edit permission unlocks the text fields and the token and configure
                 // buttons. So does the account-wide CreateSite permission from whichever
                 // connection is set.
-                bool enable = requestingUserPermission.Exists(p => p == PermissionsObject.GetEnumAbbreviation(Site.PermissionsEnum.Edit));
+                bool enable = requestingUserPermission.Exists(p => p == PermissionsObject.GetEnumAbbreviation(Types.Site.PermissionsEnum.Edit));
                 if (CDBConnection != null)
                     enable |= CDBConnection.CheckUserPermission(PermissionsObject.GetEnumAbbreviation(ServerConfiguration.PermissionsEnum.CreateSite));
                 if(VaultConnection != null)
@@ -164,19 +164,19 @@ namespace LPRCommon.CentralDatabase.SiteManagement
 
                 // This overwrites the camera button state set above, so the camera editor depends
                 // only on EditCameras, not on Edit or CreateSite.
-                enable = requestingUserPermission.Exists(p => p == PermissionsObject.GetEnumAbbreviation(Site.PermissionsEnum.EditCameras));
+                enable = requestingUserPermission.Exists(p => p == PermissionsObject.GetEnumAbbreviation(Types.Site.PermissionsEnum.EditCameras));
                 btnEditCameras.Enabled = enable;
                 btnEditCameras.Visible = enable;
 
-                enable = requestingUserPermission.Exists(p => p == PermissionsObject.GetEnumAbbreviation(Site.PermissionsEnum.EditPermissions));
+                enable = requestingUserPermission.Exists(p => p == PermissionsObject.GetEnumAbbreviation(Types.Site.PermissionsEnum.EditPermissions));
                 btnSecurity.Enabled = enable;
                 btnSecurity.Visible = enable;
 
-                enable = requestingUserPermission.Exists(p => p == PermissionsObject.GetEnumAbbreviation(Site.PermissionsEnum.EditVOIDatabase));
+                enable = requestingUserPermission.Exists(p => p == PermissionsObject.GetEnumAbbreviation(Types.Site.PermissionsEnum.EditVOIDatabase));
                 btnVOIDatabases.Enabled = enable;
                 btnVOIDatabases.Visible = enable;
 
-                enable = requestingUserPermission.Exists(p => p == PermissionsObject.GetEnumAbbreviation(Site.PermissionsEnum.EditDataServerConfig));
+                enable = requestingUserPermission.Exists(p => p == PermissionsObject.GetEnumAbbreviation(Types.Site.PermissionsEnum.EditDataServerConfig));
                 btnDataServerConfiguration.Enabled = enable;
                 btnDataServerConfiguration.Visible = enable;
             }

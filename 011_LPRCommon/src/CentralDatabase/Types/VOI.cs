@@ -168,6 +168,13 @@ namespace LPRCommon.CentralDatabase.Types
         public string VOIDatabaseName { get; set; }
 
         /// <summary>
+        /// Extra JSON kept with the record; the attachment handling stores a UniqueIDClass or the
+        /// list of attachments added here.
+        /// </summary>
+        [JsonProperty(PropertyName = "AdditionalData", Required = Required.Default)]
+        public string AdditionalData { get; set; }
+
+        /// <summary>
         /// Lists start empty, ExpiryDate starts at the WSDefaults unset marker, and CreationDate
         /// starts at local time. A new vehicle is unverified, and its after-expiry status defaults
         /// to verified.
@@ -177,8 +184,8 @@ namespace LPRCommon.CentralDatabase.Types
             Levels = new List<int>();
             ExpiryDate = WSDefaults.UNSET_DATETIME;
             CreationDate = System.DateTime.Now;
-            VehicleVerificationStatus = WSDefaults.VOIVerificationStatesEnum.eUNVERIFIED;
-            VehicleVerificationStatusAfterExpiry = WSDefaults.VOIVerificationStatesEnum.eVERIFIED;
+            VehicleVerificationStatus = WSDefaults.VOIVerificationStatesEnum.Unknown;
+            VehicleVerificationStatusAfterExpiry = WSDefaults.VOIVerificationStatesEnum.Verified;
             AttachmentIDs = new List<long>();
         }
 

@@ -15,7 +15,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement
 {
     public abstract class VOIDatabaseClass
     {
-        protected CentralDatabaseServerClass CDBServer;
+        protected internal CentralDatabaseServerClass CDBServer;
         protected VOIDatabase ActiveVOIDatabase;
 
 

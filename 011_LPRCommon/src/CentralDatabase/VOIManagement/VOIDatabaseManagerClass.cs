@@ -8,7 +8,6 @@
  * handler.
  */
 using LPRCommon.CentralDatabase.CDBServer;
-using LPRCommon.CentralDatabase.VehicleSearch;
 using LPRCommon.CentralDatabase.VOIManagement.CLEInterface;
 using LPRCommon.CentralDatabase.VOIManagement.GTAP;
 using LPRCommon.CentralDatabase.VOIManagement.ITS;
@@ -93,7 +92,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement
                     {
                         VOIDatabaseClass x = null;
 
-                        if (db.ListType == VOIListType.LocalSQL)
+                        if (db.ListType == VOIListType.Internal)
                         {
                             x = new VOIListVaultDatabaseClass(CDBServer, db);
                         }
@@ -199,7 +198,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement
             {
                 VOIDatabaseClass x = null;
 
-                if (newDB.ListType == VOIListType.LocalSQL)
+                if (newDB.ListType == VOIListType.Internal)
                 {
                     x = new VOIListVaultDatabaseClass(CDBServer, newDB);
                 }

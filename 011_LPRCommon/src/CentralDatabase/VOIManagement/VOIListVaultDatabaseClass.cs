@@ -104,15 +104,15 @@ namespace LPRCommon.CentralDatabase.VOIManagement
                     // they become PENDING and are withheld from detection results until verified.
                     // Without it they become VERIFIED. The change is made only on the loaded
                     // object and is not stored here.
-                    if (voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.NOT_VERIFIED)
+                    if (voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Unknown)
                     {
                         if (ActiveVOIDatabase.VerifyVOIs)
                         {
-                            voi.VehicleVerificationStatus = WSDefaults.VOIVerificationStatesEnum.PENDING;
+                            voi.VehicleVerificationStatus = WSDefaults.VOIVerificationStatesEnum.Pending;
                         }
                         else
                         {
-                            voi.VehicleVerificationStatus = WSDefaults.VOIVerificationStatesEnum.VERIFIED;
+                            voi.VehicleVerificationStatus = WSDefaults.VOIVerificationStatesEnum.Verified;
                         }
                     }
                     // An entry that throws, for example one whose plate is null, is logged and
@@ -377,8 +377,8 @@ namespace LPRCommon.CentralDatabase.VOIManagement
                     results = new List<VOI>();
                     foreach (VOI voi in vv)
                     {
-                        if (voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.EMERGENCY_VERIFIED ||
-                            voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.VERIFIED)
+                        if (voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Emergency ||
+                            voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Verified)
                         {
                             results.Add(voi);
                         }
@@ -467,8 +467,8 @@ namespace LPRCommon.CentralDatabase.VOIManagement
                             // above.
                             if (ActiveVOIDatabase.VerifyVOIs)
                             {
-                                if (voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.EMERGENCY_VERIFIED ||
-                                    voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.VERIFIED)
+                                if (voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Emergency ||
+                                    voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Verified)
                                 {
                                     results.Add(link_voi);
                                 }
@@ -514,8 +514,8 @@ namespace LPRCommon.CentralDatabase.VOIManagement
                         {
                             if (ActiveVOIDatabase.VerifyVOIs)
                             {
-                                if (voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.EMERGENCY_VERIFIED ||
-                                    voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.VERIFIED)
+                                if (voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Emergency ||
+                                    voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Verified)
                                 {
                                     results.Add(link_voi);
                                 }
@@ -571,23 +571,23 @@ namespace LPRCommon.CentralDatabase.VOIManagement
                             // These filters go by verification status only. Expiry here means the
                             // EXPIRED status, not a comparison of ExpiryDate with a time as in the
                             // detection paths.
-                            if (!query.IncludeSuspended && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.SUSPENDED)
+                            if (!query.IncludeSuspended && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Suspended)
                             {
                                 continue;
                             }
-                            if (!query.IncludePending && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.PENDING)
+                            if (!query.IncludePending && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Pending)
                             {
                                 continue;
                             }
-                            if (!query.IncludeEmergency && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.EMERGENCY_VERIFIED)
+                            if (!query.IncludeEmergency && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Emergency)
                             {
                                 continue;
                             }
-                            if (!query.IncludeVerified && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.VERIFIED)
+                            if (!query.IncludeVerified && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Verified)
                             {
                                 continue;
                             }
-                            if (!query.IncludeExpired && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.EXPIRED)
+                            if (!query.IncludeExpired && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Expired)
                             {
                                 continue;
                             }
@@ -627,23 +627,23 @@ namespace LPRCommon.CentralDatabase.VOIManagement
                         }
                         foreach (VOI voi in RegularExpressionVOI)
                         {
-                            if (!query.IncludeSuspended && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.SUSPENDED)
+                            if (!query.IncludeSuspended && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Suspended)
                             {
                                 continue;
                             }
-                            if (!query.IncludePending && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.PENDING)
+                            if (!query.IncludePending && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Pending)
                             {
                                 continue;
                             }
-                            if (!query.IncludeEmergency && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.EMERGENCY_VERIFIED)
+                            if (!query.IncludeEmergency && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Emergency)
                             {
                                 continue;
                             }
-                            if (!query.IncludeVerified && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.VERIFIED)
+                            if (!query.IncludeVerified && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Verified)
                             {
                                 continue;
                             }
-                            if (!query.IncludeExpired && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.EXPIRED)
+                            if (!query.IncludeExpired && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Expired)
                             {
                                 continue;
                             }
@@ -681,23 +681,23 @@ namespace LPRCommon.CentralDatabase.VOIManagement
                             arl.AddRange(RegularExpressionVOI);
                             foreach (VOI voi in arl)
                             {
-                                if (!query.IncludeSuspended && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.SUSPENDED)
+                                if (!query.IncludeSuspended && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Suspended)
                                 {
                                     continue;
                                 }
-                                if (!query.IncludePending && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.PENDING)
+                                if (!query.IncludePending && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Pending)
                                 {
                                     continue;
                                 }
-                                if (!query.IncludeEmergency && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.EMERGENCY_VERIFIED)
+                                if (!query.IncludeEmergency && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Emergency)
                                 {
                                     continue;
                                 }
-                                if (!query.IncludeVerified && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.VERIFIED)
+                                if (!query.IncludeVerified && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Verified)
                                 {
                                     continue;
                                 }
-                                if (!query.IncludeExpired && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.EXPIRED)
+                                if (!query.IncludeExpired && voi.VehicleVerificationStatus == WSDefaults.VOIVerificationStatesEnum.Expired)
                                 {
                                     continue;
                                 }

@@ -15,10 +15,8 @@ using LPRCommon.CentralDatabase.SiteManagement;
 using LPRCommon.Security;
 using System.Diagnostics;
 using System.Security.Cryptography;
-using LPRCommon.CentralDatabase.Exceptions;
 using System.Web.Security;
 using System.Net.Mail;
-using LPRCommon.CentralDatabase.Notifications.Email;
 
 namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
 {

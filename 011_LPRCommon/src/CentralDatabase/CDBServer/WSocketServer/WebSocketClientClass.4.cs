@@ -12,7 +12,6 @@ using LPRCommon.Utility.ErrorHandler;
 using System.Net.Mail;
 using System.Net;
 using ObvoBex.WebClient.Types;
-using LPRCommon.CentralDatabase.CDBServer.WServer;
 using LPRCommon.Utility.SystemTools;
 
 namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer

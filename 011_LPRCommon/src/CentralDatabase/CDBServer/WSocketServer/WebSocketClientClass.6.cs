@@ -9,7 +9,6 @@ using LPRCommon.CentralDatabase.Database;
 using LPRCommon.CentralDatabase.SiteManagement;
 using LPRCommon.CentralDatabase.Types;
 using LPRCommon.CentralDatabase.VOIManagement;
-using LPRCommon.CentralDatabase.WebAPIProvider.WSocketServer;
 using LPRCommon.Utility.ErrorHandler;
 using LPRCommon.Utility.SystemTools;
 using ObvoBex.WebClient.Types;
@@ -55,7 +54,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                             voiDatabase.OwnerID = AuthenticatedUser.DatabaseID; //Set the Owner ID for this VOIDatabase.
                                             if (VaultServer.HasPermission(AuthenticatedUser, VaultServer.Configuration, ServerConfiguration.PermissionsEnum.CreateVOIDatabase))
                                             {
-                                                ArrayList objectList = VaultServer.Database.StoreObject(WebConnection.CurrentSession, voiDatabase);
+                                                var objectList = VaultServer.Database.StoreObject(WebConnection.CurrentSession, voiDatabase);
                                                 if (objectList != null)
                                                 {
                                                     responsePacket = CreateStatusPacket(WSStatusMessage.STATUS_OK, "The VOI Database has been created.", "The VOI Database '" + voiDatabase.Name + "' has been stored on the server.", packet);
@@ -74,7 +73,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                         {//Update existing Database
                                             if (VaultServer.HasPermission(AuthenticatedUser, currentDB, VOIDatabase.PermissionsEnum.EditListDetails))
                                             {
-                                                ArrayList objectList = VaultServer.Database.StoreObject(WebConnection.CurrentSession, voiDatabase);
+                                                var objectList = VaultServer.Database.StoreObject(WebConnection.CurrentSession, voiDatabase);
                                                 if (objectList != null)
                                                 {
                                                     responsePacket = CreateStatusPacket(WSStatusMessage.STATUS_OK, "The VOI Database has been update.", "The VOI Database '" + voiDatabase.Name + "' has been stored on the server.", packet);
@@ -465,7 +464,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
 
                                         if (VaultServer.HasPermission(AuthenticatedUser, storedConfiguration, ServerConfiguration.PermissionsEnum.EditServerPermissions))
                                         {
-                                            ArrayList objectList = VaultServer.Database.StoreObject(WebConnection.CurrentSession, ServerConfiguration);
+                                            var objectList = VaultServer.Database.StoreObject(WebConnection.CurrentSession, ServerConfiguration);
                                             if (objectList != null)
                                             {
                                                 responsePacket = CreateStatusPacket(WSStatusMessage.STATUS_OK, "The configuration has been udpated.", "The configration has been saved to the database and applied to the server.", packet);

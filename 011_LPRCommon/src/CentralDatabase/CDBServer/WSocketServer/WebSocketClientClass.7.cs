@@ -372,7 +372,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                 AuditObjectResults results = null;
 
                                 List<Site> sites = this.VaultServer.Database.GetAllObjects<Site>(this.WebConnection.CurrentSession, null, null);
-                                if (aoreq.QueryType == AuditObjectRequest.QueryTypeEnum.NetworkSession || aoreq.QueryType == AuditObjectRequest.QueryTypeEnum.UserSession || aoreq.QueryType == AuditObjectRequest.QueryTypeEnum.SiteSession)
+                                if (aoreq.QueryType == AuditObjectRequest.QueryTypeEnum.Session || aoreq.QueryType == AuditObjectRequest.QueryTypeEnum.UserSession || aoreq.QueryType == AuditObjectRequest.QueryTypeEnum.SiteSession)
                                 {
                                     results = this.VaultServer.Database.GetSessionList(aoreq);
                                     results.QueryID = aoreq.QueryID;

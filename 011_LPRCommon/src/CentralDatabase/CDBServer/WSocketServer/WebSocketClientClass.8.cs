@@ -17,7 +17,6 @@ using LPRCommon.CentralDatabase.SiteManagement;
 using LPRCommon.Utility.ErrorHandler;
 using LPRCommon.Utility.SystemTools;
 using ObvoBex.WebClient;
-using Utility = LPRCommon.CentralDatabase.Database.Utility;
 using LPRCommon.Utility;
 
 namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
@@ -28,12 +27,6 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
     /// </summary>
     public partial class WebSocketClientClass
     {
-        /// <summary>
-        /// Callback delegate used to return call results
-        /// </summary>
-        /// <param name="packet"></param>
-        protected delegate void CommandCallbackHandler(WSPacket packet);
-
         /// <summary>
         /// Generate a report based on the request parameters
         /// </summary>
@@ -54,14 +47,14 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                 areq.End= request.AuditSearchReportParameters.EndTime;
                 areq.QueryType = AuditObjectRequest.QueryTypeEnum.Session;
 
-                AuditRecordList description = VaultServer.Database.GetSessionList(areq);
+                AuditObjectResults description = VaultServer.Database.GetSessionList(areq);
                 foreach (AuditRecord ar in description.Records)
                 {
                     AuditObjectRequest sesreq = new AuditObjectRequest();
                     sesreq.QuerySessionID = ar.SessionID;
                     sesreq.QueryType = AuditObjectRequest.QueryTypeEnum.AuditObject;
 
-                    AuditRecordList sessionlist = VaultServer.Database.GetAuditObjects(sesreq);
+                    AuditObjectResults sessionlist = VaultServer.Database.GetAuditObjects(sesreq);
                     foreach (AuditRecord sesar in sessionlist.Records)
                     {
                         if (sesar.AuditObjectType == typeof(AuditNetworkAction).ToString())
@@ -420,7 +413,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                                 webImage.ImageData = image.ImageData;
                                                 webImage.ImageHeight = image.ImageHeight;
                                                 webImage.ImageWidth = image.ImageWidth;
-                                                webImage.RequestedImage = image.RequestedImage;
+                                                webImage.RequestedImage = (WSVehicleDetectionImage.RequestedImageEnum)image.RequestedImage;
                                                 webImage.NumberPlateRect = new Rectangle(image.NumberPlateRect.X, image.NumberPlateRect.Y, image.NumberPlateRect.Width, image.NumberPlateRect.Height);
 
                                                 outPacket = new WSPacket(packet.Parameters);
@@ -521,7 +514,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                        //Fill in any other VOI which are listed in central databse
                        PlateQuery query = new PlateQuery();
                        query.NumberPlate = vdv.VOI.NumberPlate;
-                       VOIEntryQueryResult overallresult = VaultServer.VOIDatamanager.UserCheckPlate(AuthenticatedUser, query);
+                       PlateQueryResult overallresult = VaultServer.VOIDatamanager.UserCheckPlate(AuthenticatedUser, query);
                        foreach (VOI v in overallresult.VOIList)
                        {
                            if (v.DatabaseID != 0 && v.VOIDatabaseGUID != null && v.VOIDatabaseGUID.Length > 0)

@@ -11,7 +11,6 @@
  * returning.
  */
 using LPRCommon.CentralDatabase.Types;
-using LPRCommon.CentralDatabase.Utility;
 using LPRCommon.Types;
 using LPRCommon.Utility.ErrorHandler;
 using LPRCommon.Utility.SystemTools;

@@ -230,7 +230,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement.CLEInterface
 					PlateReadRow.YCoord = query.Latitude.ToString().Replace(",", ".");
 					PlateReadRow.XCoord = query.Longitude.ToString().Replace(",", ".");
 					PlateReadRow.PlateNotRead = false;
-					PlateReadRow.VehicleDirection = CLE.External.Api.Contracts.CommonTypes.VehicleDirection.Undetermined;
+					PlateReadRow.VehicleDirection = CLE.External.Api.Contracts.CommonTypes.VehicleDirection.unknown;
 
 					CleQuery.PlateReadArray.Add(PlateReadRow);
 
@@ -241,7 +241,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement.CLEInterface
 
 					if (img != null)
 					{
-						ImageRow.ImageType = CLE.External.Api.Contracts.CommonTypes.ImageType.PlateImage;
+						ImageRow.ImageType = CLE.External.Api.Contracts.CommonTypes.ImageType.platePatch;
 						ImageRow.InstanceID = Convert.ToUInt64(0);
 						ImageRow.LaneID = Convert.ToUInt32(0);
 						ImageRow.TimeStamp = detection_time_local;
@@ -254,7 +254,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement.CLEInterface
 					if (img != null)
 					{
 						ImageRow = new CLE.External.Api.Contracts.VehicleSightingRequests.Image();
-						ImageRow.ImageType = CLE.External.Api.Contracts.CommonTypes.ImageType.OverviewImage;
+						ImageRow.ImageType = CLE.External.Api.Contracts.CommonTypes.ImageType.overviewImage;
 						ImageRow.InstanceID = Convert.ToUInt64(0);
 						ImageRow.LaneID = Convert.ToUInt32(0);
 						ImageRow.TimeStamp = detection_time_local;
