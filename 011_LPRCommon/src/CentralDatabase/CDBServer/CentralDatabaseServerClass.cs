@@ -79,6 +79,15 @@ namespace LPRCommon.CentralDatabase.CDBServer
         }
 
         string EncryptionPassword = "YOUR_ENCRYPTION_PASSWORD";
+
+        /// <summary>
+        /// Where Start finds the MySQL object store; set them before Start (a program reads them
+        /// from its settings).
+        /// </summary>
+        public string DatabaseServer { get; set; } = "127.0.0.1";
+        public string DatabaseName { get; set; } = "verifydb";
+        public string DatabaseUsername { get; set; } = "admin";
+        public string DatabasePassword { get; set; } = "YOUR_DB_PASSWORD";
         public CentralDatabaseServerClass()
         {
             this.ActiveWorkerThreads = new List<Thread>();
@@ -94,10 +103,10 @@ namespace LPRCommon.CentralDatabase.CDBServer
                 EncryptionPassword = password;
             }
             MySQLObjectDatabaseClass database = new MySQLObjectDatabaseClass(EncryptionPassword);
-            database.Database = "verifydb";
-            database.Username = "admin";
-            database.Password = "YOUR_DB_PASSWORD";
-            database.Server = "127.0.0.1";
+            database.Database = DatabaseName;
+            database.Username = DatabaseUsername;
+            database.Password = DatabasePassword;
+            database.Server = DatabaseServer;
             if (!database.CheckDatabase())
             {
                 if (MessageBox.Show("Unable to access the database, would you like to create a new database?", "Create New Database", MessageBoxButtons.YesNo) == DialogResult.Yes)

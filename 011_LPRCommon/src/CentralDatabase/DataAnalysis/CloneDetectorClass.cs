@@ -180,7 +180,6 @@ namespace LPRCommon.CentralDatabase.DataAnalysis
                         // below.
                         using (MySqlCommand cmd = new MySqlCommand("SELECT count(*) FROM " + CloneTableName +";", conn)) // Get the total number of DetectionIDs.
                         {
-                            cmd.Prepare();
                             cmd.CommandTimeout = 600;
                             using (MySqlDataReader reader = cmd.ExecuteReader())
                             {
@@ -199,7 +198,6 @@ namespace LPRCommon.CentralDatabase.DataAnalysis
                         OnProgress?.Invoke("Stage 1/3: Querying Database.", 0);
                         using (MySqlCommand cmd = new MySqlCommand(CloneDetectionQueryString, conn))
                         {
-                            cmd.Prepare();
                             cmd.CommandTimeout = 600;
                             using (MySqlDataReader reader = cmd.ExecuteReader())
                             {

@@ -183,7 +183,6 @@ namespace LPRCommon.CentralDatabase.Database
                     query_text = "INSERT INTO audit (UserID, SiteToken, SessionID, JSONObjectType, JSON) VALUES (?userid, ?sitetoken, ?sessionid, ?jsonobjtype, ?json);";
 
                     MySqlCommand cmd = new MySqlCommand(query_text, conn);
-                    cmd.Prepare();
                     // UserID 0 is stored as SQL NULL; the readers below then skip setting UserID
                     // on the record.
                     if (AuditObj.UserID == 0)
@@ -234,7 +233,6 @@ namespace LPRCommon.CentralDatabase.Database
                     query_text += "WHERE SessionID = " + request.QuerySessionID.ToString();
 
                     MySqlCommand cmd = new MySqlCommand(query_text, conn);
-                    cmd.Prepare();
 
                     using (MySqlDataReader reader = cmd.ExecuteReader())
                     {
@@ -340,7 +338,6 @@ namespace LPRCommon.CentralDatabase.Database
                     query_text += "group by SessionID order by SessionID DESC; ";
 
                     MySqlCommand cmd = new MySqlCommand(query_text, conn) { CommandTimeout = 30000}; //might take a  while if start and end date is far apart
-                    cmd.Prepare();
 
                     using (MySqlDataReader reader = cmd.ExecuteReader())
                     {
@@ -428,7 +425,6 @@ namespace LPRCommon.CentralDatabase.Database
                     query_text = "INSERT INTO " + tablename + " (ObjectType, SubType, JSON) VALUES (?type,?subtype, ?json)";
 
                     MySqlCommand cmd = new MySqlCommand(query_text, conn);
-                    cmd.Prepare();
                     cmd.Parameters.AddWithValue("type", type);
                     cmd.Parameters.AddWithValue("subtype", subtype);
                     cmd.Parameters.AddWithValue("json", Encrypt(json_str));
@@ -507,7 +503,6 @@ namespace LPRCommon.CentralDatabase.Database
                     }
 
                     MySqlCommand cmd = new MySqlCommand(query_text, conn);
-                    cmd.Prepare();
                     cmd.Parameters.AddWithValue("type", type);
                     if (subtype != null)
                     {
@@ -596,7 +591,6 @@ namespace LPRCommon.CentralDatabase.Database
                     }
 
                     MySqlCommand cmd = new MySqlCommand(query_text, conn);
-                    cmd.Prepare();
                     if (subtype != null)
                     {
                         cmd.Parameters.AddWithValue("subtype", subtype);
@@ -666,7 +660,6 @@ namespace LPRCommon.CentralDatabase.Database
                     }
 
                     MySqlCommand cmd = new MySqlCommand(query_text, conn);
-                    cmd.Prepare();
                     cmd.Parameters.AddWithValue("type", type);
                     if (subtype != null)
                     {
@@ -727,7 +720,6 @@ namespace LPRCommon.CentralDatabase.Database
                     }
 
                     MySqlCommand cmd = new MySqlCommand(query_text, conn);
-                    cmd.Prepare();
                     cmd.Parameters.AddWithValue("type", type);
                     if (subtype != null)
                     {

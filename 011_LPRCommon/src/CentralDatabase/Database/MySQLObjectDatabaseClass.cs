@@ -265,7 +265,6 @@ namespace LPRCommon.CentralDatabase.Database
 
                 using (MySqlCommand cmd = new MySqlCommand(query_text, connection))
                 {
-                    cmd.Prepare();
                     cmd.CommandTimeout = 3600; // change column can take a while - an hour should be more than enough
                     cmd.ExecuteNonQuery();
                 }
@@ -303,7 +302,6 @@ namespace LPRCommon.CentralDatabase.Database
 
                 using (MySqlCommand cmd = new MySqlCommand(create_query, conn))
                 {
-                    cmd.Prepare();
                     cmd.ExecuteNonQuery();
                 }
 

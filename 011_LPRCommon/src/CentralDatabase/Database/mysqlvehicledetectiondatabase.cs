@@ -420,7 +420,6 @@ namespace LPRCommon.CentralDatabase.Database
             {
                 using (MySqlCommand cmd = new MySqlCommand(@"ALTER TABLE `" + field.Table + "` CHANGE COLUMN `" + field.Name + "` `" + field.Name + "` " + field.Type, connection))
                 {
-                    cmd.Prepare();
                     cmd.ExecuteNonQuery();
                 }
             }
@@ -451,7 +450,6 @@ namespace LPRCommon.CentralDatabase.Database
                 connection.Open();
                 using (MySqlCommand cmd = new MySqlCommand(sql, connection))
                 {
-                    cmd.Prepare();
                     cmd.ExecuteNonQuery();
                 }
                 connection.Close();
@@ -759,7 +757,6 @@ namespace LPRCommon.CentralDatabase.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand("UPDATE " + field.Table + " SET " + field.Name + " = (YEAR(ReadDate) - 2000) * 1000000 + MONTH(ReadDate) * 10000 + DAY(ReadDate) * 100 + HourSlot", connection))
                     {
-                        cmd.Prepare();
                         cmd.ExecuteNonQuery();
                     }
                 }
@@ -1015,7 +1012,6 @@ namespace LPRCommon.CentralDatabase.Database
                     MySqlCommand cmd = new MySqlCommand("INSERT INTO detection (DetectionTime, DetectionID, NumberPlate, CameraID," +
                         "Latitude, Longitude) VALUES (" +
                         "?detectiontime,?detectionid,?numberplate,?cameraid,?latitude,?longitude)", connection);
-                    cmd.Prepare();
                     cmd.Parameters.AddWithValue("detectiontime", vd.DetectionTime);
                     cmd.Parameters.AddWithValue("detectionid", vd.DetectionID);
                     cmd.Parameters.AddWithValue("numberplate", vd.NumberPlate);
@@ -1107,7 +1103,6 @@ namespace LPRCommon.CentralDatabase.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand(sqlQuery, connection))
                     {
-                        cmd.Prepare();
                         cmd.CommandTimeout = 600;
                         using (MySqlDataReader reader = cmd.ExecuteReader())
                         {
@@ -1175,7 +1170,6 @@ namespace LPRCommon.CentralDatabase.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand(sqlQuery, connection))
                     {
-                        cmd.Prepare();
                         cmd.CommandTimeout = 600;
                         using (MySqlDataReader reader = cmd.ExecuteReader())
                         {
@@ -1253,7 +1247,6 @@ namespace LPRCommon.CentralDatabase.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand(sqlQuery, connection))
                     {
-                        cmd.Prepare();
                         cmd.CommandTimeout = 600;
                         using (MySqlDataReader reader = cmd.ExecuteReader())
                         {
@@ -1437,7 +1430,6 @@ namespace LPRCommon.CentralDatabase.Database
 
                 using (MySqlCommand cmd = new MySqlCommand(sql, connection))
                 {
-                    cmd.Prepare();
                     cmd.Parameters.AddWithValue("CameraID", cameraid);
                     cmd.CommandTimeout = 600;
                     using (MySqlDataReader reader = cmd.ExecuteReader())
@@ -1577,7 +1569,6 @@ namespace LPRCommon.CentralDatabase.Database
 
                 using (MySqlCommand cmd = new MySqlCommand(query, connection))
                 {
-                    cmd.Prepare();
                     cmd.ExecuteNonQuery();
                 }
             }
@@ -1698,7 +1689,6 @@ namespace LPRCommon.CentralDatabase.Database
 
                         using (MySqlCommand cmd = new MySqlCommand(query, connection))
                         {
-                            cmd.Prepare();
                             cmd.ExecuteNonQuery();
                         }
                     }
@@ -1737,7 +1727,6 @@ namespace LPRCommon.CentralDatabase.Database
 
                 using (MySqlCommand cmd = new MySqlCommand(sql, connection))
                 {
-                    cmd.Prepare();
                     cmd.Parameters.AddWithValue("CameraID", CameraID);
                     cmd.CommandTimeout = 600;
                     using (MySqlDataReader reader = cmd.ExecuteReader())
@@ -1781,7 +1770,6 @@ namespace LPRCommon.CentralDatabase.Database
                 if (connection != null)
                 {
                     DbCommand command = new MySqlCommand(query, connection);
-                    command.Prepare();
                     command.CommandTimeout = 600;
                     command.ExecuteNonQuery();
                 }
@@ -1916,7 +1904,6 @@ namespace LPRCommon.CentralDatabase.Database
                 {
                     using (MySqlCommand cmd = new MySqlCommand(sql, connection))
                     {
-                        cmd.Prepare();
                         cmd.CommandTimeout = 240;
                         using (MySqlDataReader reader = cmd.ExecuteReader())
                         {
@@ -1993,7 +1980,6 @@ namespace LPRCommon.CentralDatabase.Database
                     {
                         using (MySqlCommand cmd = new MySqlCommand(query, connection))
                         {
-                            cmd.Prepare();
                             cmd.CommandTimeout = 240;
                             cmd.Parameters.AddWithValue("id", DetectionID);
                             using (MySqlDataReader reader = cmd.ExecuteReader())
@@ -2075,7 +2061,6 @@ namespace LPRCommon.CentralDatabase.Database
                             "ReadDate = STR_TO_DATE('" + invalidate.Date.ToString("yyyy-MM-dd 00:00:00") + "', '%Y-%m-%d %H:%i:%s') AND " +
                             "CameraID = " + invalidate.CameraID.ToString(), connection))
                         {
-                            cmd.Prepare();
                             cmd.ExecuteNonQuery();
                         }
                     }

@@ -122,11 +122,11 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
 		{
 			try
 			{
-				if (context.Request.IsWebSocketRequest)
+				if (context.Request.IsWebSocketRequest || MonoWebSocketAccept.IsUpgradeRequest(context))
 				{
 					// Waits on this request thread for the handshake; a failed handshake goes to
 					// the catch below and no client is added.
-					var webSocketContext = context.AcceptWebSocketAsync(subProtocol: null).Result;
+					System.Net.WebSockets.WebSocketContext webSocketContext = MonoWebSocketAccept.IsNeeded ? MonoWebSocketAccept.Accept(context) : context.AcceptWebSocketAsync(subProtocol: null).Result;
 					lock (WebSocketClientsLock)
 					{
 						// Local time formatted yyMMddHHmmss with two trailing zeros gives a

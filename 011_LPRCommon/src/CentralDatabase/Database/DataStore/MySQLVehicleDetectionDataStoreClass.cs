@@ -457,7 +457,6 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
             {
                 using (MySqlCommand command = new MySqlCommand("ALTER TABLE `" + tablename + "` CHANGE COLUMN `" + field.Name + "` `" + field.Name + "` " + field.Type, connection))
                 {
-                    command.Prepare();
                     command.ExecuteNonQuery();
                 }
             }
@@ -492,7 +491,6 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
 
                 using (MySqlCommand command = new MySqlCommand(Sql, connection))
                 {
-                    command.Prepare();
                     command.ExecuteNonQuery();
                 }
                 connection.Close();
@@ -1090,7 +1088,6 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                 {
                     using (MySqlCommand command = new MySqlCommand(Sql, connection))
                     {
-                        command.Prepare();
                         command.CommandTimeout = 600;
                         using (MySqlDataReader reader = command.ExecuteReader())
                         {
@@ -1236,7 +1233,6 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                     MySqlCommand cmd = new MySqlCommand("INSERT INTO " + dtablename + " (DetectionTime, DetectionID, NumberPlate, CameraID," +
                                                         "Latitude, Longitude) VALUES (" +
                                                        "?detectiontime,?detectionid,?numberplate,?cameraid,?latitude,?longitude)", connection);
-                    cmd.Prepare();
                     cmd.Parameters.AddWithValue("detectiontime", vd.DetectionTime);
                     cmd.Parameters.AddWithValue("detectionid", vd.DetectionID);
                     cmd.Parameters.AddWithValue("numberplate", vd.NumberPlate);
@@ -1336,7 +1332,6 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                                 "WHERE CameraID = ?CameraID AND ReadDate = STR_TO_DATE('" + date.ToString("yyyy-MM-dd 00:00:00") + "', '%Y-%m-%d %H:%i:%s')";
                 using (MySqlCommand command = new MySqlCommand(Sql, connection))
                 {
-                    command.Prepare();
                     command.Parameters.AddWithValue("CameraID", cameraid);
                     command.CommandTimeout = 600;
                     using (MySqlDataReader reader = command.ExecuteReader())
@@ -1465,7 +1460,6 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                 }
                 using (MySqlCommand command = new MySqlCommand(Sql, connection))
                 {
-                    command.Prepare();
                     command.ExecuteNonQuery();
                 }
             }
@@ -1494,7 +1488,6 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                 if (connection != null)
                 {
                     DbCommand command = new MySqlCommand(Sql, connection);
-                    command.Prepare();
                     command.CommandTimeout = 600;
                     command.ExecuteNonQuery();
                 }
@@ -1552,7 +1545,6 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                 {
                     using (MySqlCommand command = new MySqlCommand(Sql, connection))
                     {
-                        command.Prepare();
                         command.CommandTimeout = 600;
                         using (MySqlDataReader reader = command.ExecuteReader())
                         {
@@ -1618,7 +1610,6 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                 {
                     using (MySqlCommand command = new MySqlCommand(Sql, connection))
                     {
-                        command.Prepare();
                         command.CommandTimeout = 600;
                         using (MySqlDataReader reader = command.ExecuteReader())
                         {
@@ -1737,7 +1728,6 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                 {
                     using (MySqlCommand command = new MySqlCommand(Sql, connection))
                     {
-                        command.Prepare();
                         command.CommandTimeout = 600;
                         using (MySqlDataReader reader = command.ExecuteReader())
                         {
@@ -1828,7 +1818,6 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                 {
                     using (MySqlCommand command = new MySqlCommand(Sql, connection))
                     {
-                        command.Prepare();
                         command.CommandTimeout = 240;
                         command.Parameters.AddWithValue("id", DetectionID);
                         using (MySqlDataReader reader = command.ExecuteReader())
@@ -1917,7 +1906,6 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                                  "CameraID = " + css.CameraID;
                         using (MySqlCommand command = new MySqlCommand(Sql, connection))
                         {
-                            command.Prepare();
                             command.ExecuteNonQuery();
                         }
                     }
