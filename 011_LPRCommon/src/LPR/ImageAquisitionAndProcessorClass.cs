@@ -137,7 +137,7 @@ namespace LPRCommon.LPR
         protected MilestoneServer MilestoneServer;
         protected object MilestoneServerLock;
 
-        protected HikVisionChannel HikChannel;
+        protected LPRCommon.VideoSource.HikVision.HikVisionChannel HikChannel;
         protected object HikChannelLock;
 
         protected CathexisVideoServer CathexisServer;
@@ -644,6 +644,10 @@ namespace LPRCommon.LPR
                         // recognition, ErrorEvent feeds the log, and the display's SetFrame, when
                         // a display is attached, receives every frame directly without the render
                         // throttle.
+                        if (VideoFile != null)
+                        {
+                            VideoFile.StopPlaying(); // a second start must not leave the first file playing
+                        }
                         VideoFile = new VideoFileClass();
                         VideoFile.NewFrameReceived += new VideoSourceClass.FrameReceivedCB(NewFrameForLPR);
                         VideoFile.ErrorEvent += new VideoSourceClass.ErrorEventCB(ErrorEvent);
@@ -1138,7 +1142,7 @@ namespace LPRCommon.LPR
                         DisconnectHikChannel();
                     }
 
-                    HikChannel = new HikVisionChannel(LPRProcessor.Config.HikConfig);
+                    HikChannel = new LPRCommon.VideoSource.HikVision.HikVisionChannel(LPRProcessor.Config.HikConfig);
                     HikChannel.NewFrameReceived += new VideoSourceClass.FrameReceivedCB(NewFrameForLPR);
                     HikChannel.ErrorEvent += new VideoSourceClass.ErrorEventCB(ErrorEvent);
                     HikChannel.FPS = LPRProcessor.Config.LPRConfig.FramesPerSecond;
