@@ -193,11 +193,13 @@ namespace LPRCommon.CentralDatabase.SiteManagement
         }
 
         /// <summary>
-        /// Sites that use the changed VOI database take their details again, so they pick up the
-        /// database as it is now.
+        /// Called when a VOI database record has been stored: the running database takes the stored
+        /// record first, then the sites that list it take their details again, so whether a site may
+        /// query it follows the new record.
         /// </summary>
         public void CheckSitesUsingVOIDatabase(VOIDatabase voidb)
         {
+            CDBServer.VOIDatamanager.ReloadDatabase(voidb.DatabaseID);
             List<ActiveSiteClass> sites;
             lock (ActiveSitesLock)
             {

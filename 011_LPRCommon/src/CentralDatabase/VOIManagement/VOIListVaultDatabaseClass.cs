@@ -83,6 +83,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement
             LastExpiryCheckRunTime = DateTime.MinValue;
             bEndHouseKeepingThread = false;
             HousekeepingThread = new TrackedThread(() => { Housekeeping(); });
+            HousekeepingThread.Start();
         }
         /// <summary>
         /// Builds new exact and wildcard lists from every stored entry of this database, then swaps
