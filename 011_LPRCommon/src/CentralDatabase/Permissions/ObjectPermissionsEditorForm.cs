@@ -150,6 +150,8 @@ namespace LPRCommon.CentralDatabase.Permissions
 
         private void InitializeComponent()
         {
+            // The size comes first, so the anchored controls keep the distances laid out here.
+            ClientSize = new Size(484, 329);
             Label lblGroups = new Label { Text = "User groups", Location = new Point(8, 8), Size = new Size(200, 16) };
             Label lblPermissions = new Label { Text = "Permissions of the selected group", Location = new Point(216, 8), Size = new Size(260, 16) };
             lbGroups = new ListBox { Location = new Point(8, 28), Size = new Size(200, 260), Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left, Name = "lbGroups" };
@@ -163,7 +165,6 @@ namespace LPRCommon.CentralDatabase.Permissions
             Controls.AddRange(new Control[] { lblGroups, lblPermissions, lbGroups, clbPermissions, btnOK, btnCancel });
             AcceptButton = btnOK;
             CancelButton = btnCancel;
-            ClientSize = new Size(484, 329);
             FormBorderStyle = FormBorderStyle.SizableToolWindow;
             StartPosition = FormStartPosition.CenterParent;
             Name = "ObjectPermissionsEditorForm";

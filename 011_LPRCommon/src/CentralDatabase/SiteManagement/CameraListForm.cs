@@ -84,6 +84,8 @@ namespace LPRCommon.CentralDatabase.SiteManagement
 
         private void InitializeComponent()
         {
+            // The size comes first, so the anchored controls keep the distances laid out here.
+            ClientSize = new Size(544, 347);
             lbCameras = new ListBox { Name = "lbCameras", Location = new Point(8, 8), Size = new Size(200, 300), Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left };
             pgCamera = new PropertyGrid { Name = "pgCamera", Location = new Point(216, 8), Size = new Size(320, 300), Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, ToolbarVisible = false };
             cbShowDeleted = new CheckBox { Name = "cbShowDeleted", Text = "Show deleted", Location = new Point(8, 316), Size = new Size(110, 20), Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
@@ -98,7 +100,6 @@ namespace LPRCommon.CentralDatabase.SiteManagement
             Controls.AddRange(new Control[] { lbCameras, pgCamera, cbShowDeleted, btnAdd, btnDelete, btnClose });
             AcceptButton = btnClose;
             CancelButton = btnClose;
-            ClientSize = new Size(544, 347);
             StartPosition = FormStartPosition.CenterParent;
             Name = "CameraListForm";
         }
