@@ -15,7 +15,6 @@ using LPRCommon.Utility;
 using LPRCommon.Utility.ErrorHandler;
 using LPRCommon.Alerts;
 using LPRCommon.Alerts.Email;
-using LPRCommon.Alerts.Integration;
 using LPRCommon.Alerts.PhpBB;
 using LPRCommon.Config;
 using LPRCommon.Licensing;

@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 
 using LPRCommon.LPR;
 using LPRCommon.LPR.CameraLPR.Wisenet;
-using LPRCommon.LPR.CameraLPR.Milestone;
 using LPRCommon.Utility;
 using LPRCommon.Utility.ErrorHandler;
 using LPRCommon.Networking.HttpMultipartParser;

@@ -101,14 +101,14 @@ namespace LPRCommon.VideoSource.HikVision
             HikVisionDevice device = new HikVisionDevice();
             try
             {
-                List<HikVisionChannel> channels = device.Connect(tbServerAddress.Text, port, tbUsername.Text, tbPassword.Text) ? device.GetChannels() : new List<HikVisionChannel>();
+                List<HikVisionSupport.HikVisionChannel> channels = device.Connect(tbServerAddress.Text, port, tbUsername.Text, tbPassword.Text) ? device.GetChannels() : new List<HikVisionSupport.HikVisionChannel>();
                 if (channels.Count == 0)
                 {
                     MessageBox.Show("Unable to retrieve list of cameras");
                     return;
                 }
                 cbCameras.Items.Clear();
-                foreach (HikVisionChannel channel in channels)
+                foreach (HikVisionSupport.HikVisionChannel channel in channels)
                     cbCameras.Items.Add(new ChannelItem { ChannelID = channel.ChannelNumber, Name = channel.Name ?? ("Channel " + channel.ChannelNumber.ToString()) });
                 cbCameras.SelectedIndex = 0;
                 cbCameras.Enabled = true;
