@@ -107,7 +107,7 @@ namespace LPRCommon.Reporting.Forms
             // 
             // ChartDataSetBindingSource
             // 
-            this.ChartDataSetBindingSource.DataSource = typeof(LPRCommon.Reporting.ReportObjects.InRowChartIndex);
+            this.ChartDataSetBindingSource.DataSource = typeof(LPRCommon.Database.CameraReads);
             this.ChartDataSetBindingSource.CurrentChanged += new System.EventHandler(this.CameraStatusClassBindingSource_CurrentChanged);
             // 
             // CameraStatusReportForm

@@ -186,8 +186,8 @@ namespace LPRCommon.Reporting.Forms
         {
             reportViewer1.Visible = false;
             ReportRequest = new DataServer.RemoteCommunication.ReportDataRequestClass();
-            ReportRequest.ReportType = DataServer.RemoteCommunication.ReportDataRequestClass.ReportTypeEnum.CameraStatus;
-            ReportRequest.ImageSize = DataServer.RemoteCommunication.ReportDataRequestClass.ImageSizeEnum.Thumbnail;
+            ReportRequest.ReportType = DataServer.RemoteCommunication.ReportDataRequestClass.ReportTypeEnum.CameraStatusReport;
+            ReportRequest.ImageSize = DataServer.RemoteCommunication.ReportDataRequestClass.ImageSizeEnum.eighth;
             // The comparison ignores case, and for the all-cameras text no Cameras list is set on
             // the request.
             if (tbCameras.Text.ToLower() != "[all cameras]")
@@ -238,7 +238,7 @@ namespace LPRCommon.Reporting.Forms
                 // a list of names.
                 AvailableCameras.Add(new KeyValuePair<string, string>(c.Name, c.Name));
             }
-            frm.SetAvailableOptions(AvailableCameras, UI.MultipleSelectForm.SortOrder.ASC);
+            frm.SetAvailableOptions(AvailableCameras, UI.MultipleSelectForm.SortOrder.key);
             // Pre-selects from the current text so reopening the picker shows the earlier choice.
             frm.SetSelectedOptions(tbCameras.Text);
 

@@ -71,7 +71,7 @@ namespace LPRCommon.Reporting.Forms
         {
             // Only refusals of report requests are handled here; re-enabling the button lets the
             // user retry after the message.
-            if (report_data.Command == DataServerControlMessage.CommandEnum.ReportRequest)
+            if (report_data.Command == DataServerControlMessage.CommandEnum.reportrequest)
             {
                 MessageBox.Show(report_data.Message, "Error Opening Report");
                 btnQuery.Enabled = true;
@@ -86,7 +86,7 @@ namespace LPRCommon.Reporting.Forms
         private void btnQuery_Click(object sender, System.EventArgs e)
         {
             ReportRequest = new ReportDataRequestClass();
-            ReportRequest.ReportType = ReportDataRequestClass.ReportTypeEnum.VOIByCamera;
+            ReportRequest.ReportType = ReportDataRequestClass.ReportTypeEnum.CameraVOIDetectionReport;
             ReportRequest.StartTime = StartDateTime.Value;
             ReportRequest.EndTime = EndDateTime.Value;
             // Any text other than the all-cameras marker is split on commas with no trimming, so

@@ -51,7 +51,7 @@ namespace LPRCommon.Reporting.Forms
       {
          // Denials for other commands are ignored; for a report request this re-enables the button
          // that btnQuery_Click disabled.
-         if (report_data.Command == DataServerControlMessage.CommandEnum.REQUEST_REPORT)
+         if (report_data.Command == DataServerControlMessage.CommandEnum.reportrequest)
          {
             MessageBox.Show(report_data.Message, "Error Opening Report");
             btnQuery.Enabled = true;
@@ -68,7 +68,7 @@ namespace LPRCommon.Reporting.Forms
          // A fresh request object per click, so an earlier query's reply no longer matches
          // ReportRequest.GUID.
          ReportRequest = new ReportDataRequestClass();
-         ReportRequest.ReportType = ReportDataRequestClass.ReportTypeEnum.VOI_DETECTION;
+         ReportRequest.ReportType = ReportDataRequestClass.ReportTypeEnum.VOIDetectionReport;
          ReportRequest.StartTime = StartDateTime.Value;
          ReportRequest.EndTime = EndDateTime.Value;
          ReportRequest.Levels = DetectionDatabase.ConvertHumanReadableLevelsToLevelString(tbLevels.Text);
@@ -236,7 +236,7 @@ namespace LPRCommon.Reporting.Forms
          items.Add(new KeyValuePair<string, string>("L15", "Level 15"));
          items.Add(new KeyValuePair<string, string>("Resident", "Resident"));
 
-         multipleSelectForm.SetAvailableOptions(items, LPRCommon.UI.MultipleSelectForm.SortOrder.NONE);
+         multipleSelectForm.SetAvailableOptions(items, LPRCommon.UI.MultipleSelectForm.SortOrder.none);
          // Preselects whatever the text box currently shows, so reopening the dialog keeps the
          // previous choice.
          multipleSelectForm.SetSelectedOptions(tbLevels.Text);
