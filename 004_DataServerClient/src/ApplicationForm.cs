@@ -148,7 +148,7 @@ namespace DataServerClient
             formData.Add(new StringContent(ddr.DatabaseID.ToString()), "DetectionID");
             switch (frame)
             {
-                case DetectionDatabase.DetectionFrameEnum.FullFrame:
+                case DetectionDatabase.DetectionFrameEnum.DetectionFrame:
                     formData.Add(new StringContent("half"), "framesize");
                     formData.Add(new StringContent("50"), "quality");
                     formData.Add(new StringContent("frame"), "frametype");
@@ -192,7 +192,7 @@ namespace DataServerClient
                     }
                     switch (frame)
                     {
-                        case DetectionDatabase.DetectionFrameEnum.FullFrame:
+                        case DetectionDatabase.DetectionFrameEnum.DetectionFrame:
                             ddr.DetectionFrame = emgufinalImage;
                             break;
                         case DetectionDatabase.DetectionFrameEnum.PreviousFrame:
@@ -280,11 +280,11 @@ namespace DataServerClient
                 DataServerControlConnection.Disconnect();
                 DataServerControlConnection = null;
                 DataServerRemoteControlLastConnectTime = DateTime.MinValue;
-                DataServerConnectionStatus = LPRCommon.DataServer.RemoteCommunication.DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_NotConnected;
+                DataServerConnectionStatus = LPRCommon.DataServer.RemoteCommunication.DataServerRemoteControlClientClass.ConnectionStatusEnum.disconnected;
             }
 
             lblServerName.Text = "Not Connected";
-            ApplicationConfig.GlobalApplicationConfig.ApplicationBranding = ApplicationConfig.ApplicationBrandingEnum.ApplicationBrandingFenteNor;
+            ApplicationConfig.GlobalApplicationConfig.ApplicationBranding = ApplicationConfig.ApplicationBrandingEnum.Default;
             detectionDisplayControl1.SetLogo(ApplicationConfig.GlobalApplicationConfig.GetLogo());
 
             Program.CurrentUser = null;
@@ -385,7 +385,7 @@ namespace DataServerClient
                 else
                 {
                     DataServerRemoteControlLastConnectTime = DateTime.Now;
-                    DataServerConnectionStatus = DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_FailedConnecting;
+                    DataServerConnectionStatus = DataServerRemoteControlClientClass.ConnectionStatusEnum.connectionlost;
                     DataServerControlConnection = null;
                 }
                 if (!GetDataServerCapabilities())
@@ -397,7 +397,7 @@ namespace DataServerClient
                 {
                     return;
                 }
-                if (!Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.WebClientLogin))
+                if (!Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.GetSearchResults))
                 {
                 }
                 else
@@ -413,7 +413,7 @@ namespace DataServerClient
                     if (Program.DataServerFeatures.CustomLogoJPG != null)
                     {
                         Bitmap mybmp = new Bitmap(new MemoryStream(Program.DataServerFeatures.CustomLogoJPG));
-                        ApplicationConfig.GlobalApplicationConfig.ApplicationBranding = ApplicationConfig.ApplicationBrandingEnum.ApplicationBrandingCustom;
+                        ApplicationConfig.GlobalApplicationConfig.ApplicationBranding = ApplicationConfig.ApplicationBrandingEnum.Custom;
                         ApplicationConfig.GlobalApplicationConfig.CustomLogo = mybmp;
                     }
                 }
@@ -434,23 +434,23 @@ namespace DataServerClient
                     this.ignoreListToolStripMenuItem.Visible = true;
                     this.ignoreListToolStripMenuItem.Enabled = true;
                 }
-                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.ClientEmailAlerts))
+                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.GetNotificationList))
                 {
                     alertsToolStripMenuItem.Visible = true;
                     notificationsToolStripMenuItem.Visible = true;
                     notificationsToolStripMenuItem.Enabled = true;
                 }
-                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.ConfigureEmails))
+                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.UpdateMailTemplates))
                 {
                     mailTemplatesToolStripMenuItem.Visible = true;
                     mailTemplatesToolStripMenuItem.Enabled = true;
                 }
-                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.ConfigureContacts))
+                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.UpdateContacts))
                 {
                     contactsToolStripMenuItem.Enabled = true;
                     contactsToolStripMenuItem.Visible = true;
                 }
-                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.ClientPopupSecurity))
+                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.ReceiveAlerts))
                 {
                     alertsToolStripMenuItem.Visible = true;
                     this.displayPopupWindowToolStripMenuItem.Enabled = true;
@@ -472,16 +472,16 @@ namespace DataServerClient
                         displayPopupWindowToolStripMenuItem.Enabled = false;
                     }
                 }
-                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.ConfigureUsers))
+                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.GetUserList))
                 {
                     userManagementToolStripMenuItem.Visible = true;
                     userManagementToolStripMenuItem.Enabled = true;
                 }
-                if (!Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.WebClientLogin))
+                if (!Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.GetSearchResults))
                 {
                     panelSearchCriteria.Enabled = false;
                 }
-                if (!Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.WebClientDisplayPopupWindow))
+                if (!Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.ViewResidentsInSearch))
                 {
                     this.cbExcludeResidents.Checked = true;
                     this.cbExcludeResidents.Enabled = false;
@@ -504,7 +504,7 @@ namespace DataServerClient
                 }
                 this.Text = title;
                 this.detectionDisplayControl1.DataServerConnection = CurrentDataServerConf;
-                if (CurrentDataServerConf.OpenPopupWindow && Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.ClientPopupSecurity))
+                if (CurrentDataServerConf.OpenPopupWindow && Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.ReceiveAlerts))
                 {
                     if (NotificationForm != null)
                     {
@@ -579,12 +579,12 @@ namespace DataServerClient
             }
             if (Program.CurrentUser != null && visible)
             {
-                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.ViewDataserverInformation))
+                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.DataServerMonitor))
                 {
                     this.dataServerToolStripMenuItem.Visible = true;
                     this.monitorToolStripMenuItem.Visible = true;
                 }
-                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.ViewReports))
+                if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.ReportRequest))
                 {
                     this.reportsToolStripMenuItem.Visible = true;
                 }
@@ -596,14 +596,14 @@ namespace DataServerClient
             LPRCommon.Utility.ErrorHandler.GlobalErrorHandler.LogMessage(LogLevelEnum.INFO, "Connection status message:" + status.ToString());
             switch (status)
             {
-                case DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_FailedConnecting:
-                    this.DataServerConnectionStatus = DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_FailedConnecting;
+                case DataServerRemoteControlClientClass.ConnectionStatusEnum.connectionlost:
+                    this.DataServerConnectionStatus = DataServerRemoteControlClientClass.ConnectionStatusEnum.connectionlost;
                     this.DataServerConnectionMenuOptionVisibility(false);
                     break;
-                case DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_Connected:
+                case DataServerRemoteControlClientClass.ConnectionStatusEnum.connected:
                     this.DataServerConnectionMenuOptionVisibility(true);
                     DataServerControlConnection.GetClientConfiguration();
-                    this.DataServerConnectionStatus = DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_Connected;
+                    this.DataServerConnectionStatus = DataServerRemoteControlClientClass.ConnectionStatusEnum.connected;
                     if (this.DSMonitorForm != null)
                     {
                         DSMonitorForm.SetDataserverControlConnection(DataServerControlConnection);
@@ -613,10 +613,10 @@ namespace DataServerClient
                         }
                     }
                     break;
-                case DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_FailedLogin:
+                case DataServerRemoteControlClientClass.ConnectionStatusEnum.not_available:
                     this.DataServerConnectionMenuOptionVisibility(false);
                     break;
-                case DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_NotConnected:
+                case DataServerRemoteControlClientClass.ConnectionStatusEnum.disconnected:
                     this.DataServerConnectionMenuOptionVisibility(false);
                     break;
             }
@@ -641,7 +641,7 @@ namespace DataServerClient
                 clientversion = cver[0] + "." + cver[1] + "." + cver[2];
             }
 
-            ApplicationConfig.GlobalApplicationConfig.ApplicationBranding = ApplicationConfig.ApplicationBrandingEnum.ApplicationBrandingFenteNor;
+            ApplicationConfig.GlobalApplicationConfig.ApplicationBranding = ApplicationConfig.ApplicationBrandingEnum.Default;
 
             string dataserverversion = null;
             bool versionok;
@@ -677,7 +677,7 @@ namespace DataServerClient
                         this.InternalDisconnectFromServer();
                     }
                     DataServerControlConnection = null;
-                    DataServerConnectionStatus = DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_VersionWrong;
+                    DataServerConnectionStatus = DataServerRemoteControlClientClass.ConnectionStatusEnum.not_available;
                     this.dataServerToolStripMenuItem.Visible = false;
                 }
             }
@@ -923,7 +923,7 @@ namespace DataServerClient
             formData.Add(new StringContent(Program.CurrentUser.Password), "Password");
             formData.Add(new StringContent(notification.Detection.VerificationID.ToString()), "VerificationID");
             formData.Add(new StringContent(notification.VerificationNotification), "VerificationNotification");
-            if (notification.IsImageVerified == NetworkClientNotification.ImageVerification.Yes)
+            if (notification.IsImageVerified == NetworkClientNotification.ImageVerification.Correct)
             {
                 formData.Add(new StringContent("correct"), "ImageVerificationStatus");
             }
@@ -1182,7 +1182,7 @@ namespace DataServerClient
 
             if (resultObj.DetectionFrame == null)
             {
-                this.PopulateDetectionFrame(resultObj, DetectionDatabase.DetectionFrameEnum.FullFrame);
+                this.PopulateDetectionFrame(resultObj, DetectionDatabase.DetectionFrameEnum.DetectionFrame);
                 detectionDisplayControl1.UpdateImages();
                 this.PopulateDetectionFrame(resultObj, DetectionDatabase.DetectionFrameEnum.NextFrame);
                 this.PopulateDetectionFrame(resultObj, DetectionDatabase.DetectionFrameEnum.PreviousFrame);
@@ -1530,7 +1530,7 @@ namespace DataServerClient
                         /// We need to update the local copy with the ID have returned
                         Stream inputstream = ip.Content.ReadAsStreamAsync().Result;
                         XmlReader xmlreader = new XmlTextReader(inputstream);
-                        XmlSerializer xmlser = new XmlSerializer(typeof(ContactGroup));
+                        xmlser = new XmlSerializer(typeof(ContactGroup));
                         ContactGroup rt = (ContactGroup)xmlser.Deserialize(xmlreader);
                         xmlreader.Close();
                         if (c.ID == -1)
@@ -1607,7 +1607,7 @@ namespace DataServerClient
                         Stream inputstream = ip.Content.ReadAsStreamAsync().Result;
                         /// We need to update the local copy with the ID have returned
                         XmlReader xmlreader = new XmlTextReader(inputstream);
-                        XmlSerializer xmlser = new XmlSerializer(typeof(Contact));
+                        xmlser = new XmlSerializer(typeof(Contact));
                         Contact rt = (Contact)xmlser.Deserialize(xmlreader);
                         xmlreader.Close();
                         if (c.ID == -1)
@@ -1995,7 +1995,7 @@ namespace DataServerClient
 
         private void HousekeepingTimer_Tick(object sender, EventArgs e)
         {
-            if (DataServerConnectionStatus == DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_FailedConnecting)
+            if (DataServerConnectionStatus == DataServerRemoteControlClientClass.ConnectionStatusEnum.connectionlost)
             {
                 if (DataServerRemoteControlLastConnectTime.AddSeconds(30) < DateTime.Now )
                 {
@@ -2023,7 +2023,7 @@ namespace DataServerClient
             {
                 return;
             }
-            if (DataServerControlConnection.ConnectionStatus != DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_Connected)
+            if (DataServerControlConnection.ConnectionStatus != DataServerRemoteControlClientClass.ConnectionStatusEnum.connected)
             {
                 return;
             }
@@ -2036,7 +2036,7 @@ namespace DataServerClient
             {
                 return;
             }
-            if (DataServerControlConnection.ConnectionStatus != DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_Connected)
+            if (DataServerControlConnection.ConnectionStatus != DataServerRemoteControlClientClass.ConnectionStatusEnum.connected)
             {
                 return;
             }
@@ -2051,7 +2051,7 @@ namespace DataServerClient
             {
                 return;
             }
-            if (DataServerControlConnection.ConnectionStatus != DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_Connected)
+            if (DataServerControlConnection.ConnectionStatus != DataServerRemoteControlClientClass.ConnectionStatusEnum.connected)
             {
                 return;
             }
@@ -2227,7 +2227,7 @@ namespace DataServerClient
             {
                 return;
             }
-            if (DataServerControlConnection.ConnectionStatus != DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_Connected)
+            if (DataServerControlConnection.ConnectionStatus != DataServerRemoteControlClientClass.ConnectionStatusEnum.connected)
             {
                 return;
             }
@@ -2241,7 +2241,7 @@ namespace DataServerClient
             {
                 return;
             }
-            if (DataServerControlConnection.ConnectionStatus != DataServerRemoteControlClientClass.ConnectionStatusEnum.ConnectionStatus_Connected)
+            if (DataServerControlConnection.ConnectionStatus != DataServerRemoteControlClientClass.ConnectionStatusEnum.connected)
             {
                 return;
             }

@@ -72,7 +72,7 @@ namespace DataServerClient
             this.RetrieveNotificationsFromDataserver();
             this.RetrieveContactInformationFromDataserver();
 
-            if (!Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.Edit_Notification))
+            if (!Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.UpdateNotification))
             {
                 this.btAdd.Enabled = false;
                 this.cbNewNotificationType.Enabled = false;
@@ -525,7 +525,7 @@ namespace DataServerClient
 
         private void NotificationList_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.Edit_Notification))
+            if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.UpdateNotification))
             {
                 if (lvNotificationQueue.SelectedIndices.Count == 1)
                 {
@@ -629,7 +629,7 @@ namespace DataServerClient
 
         private void lvManualNotifications_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.Edit_Notification))
+            if (Program.CurrentUser.GetPermission(DetectionDatabase.PermissionEnum.UpdateNotification))
             {
                 if (lvManualNotifications.SelectedIndices.Count == 1)
                 {

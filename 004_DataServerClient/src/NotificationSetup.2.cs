@@ -21,8 +21,6 @@ using Emgu.CV.Structure;
 using LPRCommon;
 using LPRCommon.Config;
 using LPRCommon.Alerts.Email;
-using LPRCommon.Alerts.Popup;
-using LPRCommon.Alerts.Wanway;
 using LPRCommon.Database;
 using LPRCommon.Alerts.PhpBB;
 
@@ -53,7 +51,7 @@ namespace DataServerClient
             tbAudioVisualTimeout.Text = conf.AudioVisualTimeout.ToString();
             // ReturnVerified shows as Accept. Any other timeout action shows as Reject, which
             // SavePopupConfig stores back as Reject.
-            if (conf.VerificationTimeOutAction == PopupNotificationConfig.TimeOutActionEnum.ReturnVerified)
+            if (conf.VerificationTimeOutAction == PopupNotificationConfig.TimeOutActionEnum.accept)
             {
                 rbAccept.Checked = true;
                 rbReject.Checked = false;
@@ -133,14 +131,14 @@ namespace DataServerClient
             // SaveBulkSMSConfig then stores ContactList.
             switch (BulkSMSConfig.AddressListSource)
             {
-                case BulkSMSNotificationConfig.BulkSMSListSource.SpecifiedList:
+                case BulkSMSNotificationConfig.BulkSMSListSource.LocalCellAddressList:
                     rbBulkSMSCellNumbers.Checked = true;
                     tbBulkSMSCellNumbers.Text = BulkSMSConfig.DestinationCellNumbers;
                     break;
-                case BulkSMSNotificationConfig.BulkSMSListSource.PrimaryAddressList:
+                case BulkSMSNotificationConfig.BulkSMSListSource.VOIPrimaryEmailAddressList:
                     rbBulkSMSPrimaryAddress.Checked = true;
                     break;
-                case BulkSMSNotificationConfig.BulkSMSListSource.SecondaryAddressList:
+                case BulkSMSNotificationConfig.BulkSMSListSource.VOISecondaryEmailAddressList:
                     rbBulkSMSSecondaryAddress.Checked = true;
                     break;
                 case BulkSMSNotificationConfig.BulkSMSListSource.ContactList:
@@ -165,14 +163,14 @@ namespace DataServerClient
             tbClickatellSMSMessage.Text = conf.Message;
             switch (ClickatellSMSConfig.AddressListSource)
             {
-                case ClickatellSMSNotificationConfig.ClickatellListSource.SpecifiedList:
+                case ClickatellSMSNotificationConfig.ClickatellListSource.LocalCellAddressList:
                     rbClickatellSMSCellNumbers.Checked = true;
                     tbClickatellSMSCellNumbers.Text = ClickatellSMSConfig.DestinationCellNumbers;
                     break;
-                case ClickatellSMSNotificationConfig.ClickatellListSource.PrimaryAddressList:
+                case ClickatellSMSNotificationConfig.ClickatellListSource.VOIPrimaryEmailAddressList:
                     rbClickatellSMSPrimaryAddress.Checked = true;
                     break;
-                case ClickatellSMSNotificationConfig.ClickatellListSource.SecondaryAddressList:
+                case ClickatellSMSNotificationConfig.ClickatellListSource.VOISecondaryEmailAddressList:
                     rbClickatellSMSSecondaryAddress.Checked = true;
                     break;
                 case ClickatellSMSNotificationConfig.ClickatellListSource.ContactList:
@@ -626,16 +624,16 @@ namespace DataServerClient
             if (this.rbCustomAddressList.Checked)
             {
                 conf.DestinationEmailAddresses = tbAddressList.Text;
-                conf.AddressListSource = EmailNotificationConfig.EmailAddressListSource.Specified;
+                conf.AddressListSource = EmailNotificationConfig.EmailAddressListSource.LocalEmailAddressList;
 
             }
             else if (this.rbLongEmailListInVOI.Checked)
             {
-                conf.AddressListSource = EmailNotificationConfig.EmailAddressListSource.PrimaryAddressList;
+                conf.AddressListSource = EmailNotificationConfig.EmailAddressListSource.VOIFullEmailAddressList;
             }
             else if (this.rbShortEmailListInVOI.Checked)
             {
-                conf.AddressListSource = EmailNotificationConfig.EmailAddressListSource.SecondaryAddressList;
+                conf.AddressListSource = EmailNotificationConfig.EmailAddressListSource.VOIShortEmailAddressList;
 
             }
             else
@@ -698,8 +696,8 @@ namespace DataServerClient
             // Parsed with Convert.ToInt32, so non-numeric text throws and leaves the dialog open.
             conf.AudioVisualTimeout = Convert.ToInt32(tbAudioVisualTimeout.Text);
             conf.CheckPlateImageFirst = this.cbNumberPlateImageVerification.Checked;
-            if (rbReject.Checked) conf.VerificationTimeOutAction = PopupNotificationConfig.TimeOutActionEnum.Reject;
-            else conf.VerificationTimeOutAction = PopupNotificationConfig.TimeOutActionEnum.ReturnVerified;
+            if (rbReject.Checked) conf.VerificationTimeOutAction = PopupNotificationConfig.TimeOutActionEnum.reject;
+            else conf.VerificationTimeOutAction = PopupNotificationConfig.TimeOutActionEnum.accept;
             // An unticked auto-verify box stores 0, which InitialisePopupConfig reads as
             // "automatic verification off".
             if (cbEnableAutoVerification.Checked)
@@ -732,15 +730,15 @@ namespace DataServerClient
             if (rbBulkSMSCellNumbers.Checked)
             {
                 conf.DestinationCellNumbers = tbBulkSMSCellNumbers.Text;
-                conf.AddressListSource = BulkSMSNotificationConfig.BulkSMSListSource.SpecifiedList;
+                conf.AddressListSource = BulkSMSNotificationConfig.BulkSMSListSource.LocalCellAddressList;
             }
             else if (rbBulkSMSPrimaryAddress.Checked)
             {
-                conf.AddressListSource = BulkSMSNotificationConfig.BulkSMSListSource.PrimaryAddressList;
+                conf.AddressListSource = BulkSMSNotificationConfig.BulkSMSListSource.VOIPrimaryEmailAddressList;
             }
             else if (rbBulkSMSSecondaryAddress.Checked)
             {
-                conf.AddressListSource = BulkSMSNotificationConfig.BulkSMSListSource.SecondaryAddressList;
+                conf.AddressListSource = BulkSMSNotificationConfig.BulkSMSListSource.VOISecondaryEmailAddressList;
             }
             else
             {
@@ -757,15 +755,15 @@ namespace DataServerClient
             if (rbClickatellSMSCellNumbers.Checked)
             {
                 conf.DestinationCellNumbers = tbClickatellSMSCellNumbers.Text;
-                conf.AddressListSource = ClickatellSMSNotificationConfig.ClickatellListSource.SpecifiedList;
+                conf.AddressListSource = ClickatellSMSNotificationConfig.ClickatellListSource.LocalCellAddressList;
             }
             else if (rbClickatellSMSPrimaryAddress.Checked)
             {
-                conf.AddressListSource = ClickatellSMSNotificationConfig.ClickatellListSource.PrimaryAddressList;
+                conf.AddressListSource = ClickatellSMSNotificationConfig.ClickatellListSource.VOIPrimaryEmailAddressList;
             }
             else if (rbClickatellSMSSecondaryAddress.Checked)
             {
-                conf.AddressListSource = ClickatellSMSNotificationConfig.ClickatellListSource.SecondaryAddressList;
+                conf.AddressListSource = ClickatellSMSNotificationConfig.ClickatellListSource.VOISecondaryEmailAddressList;
             }
             else
             {

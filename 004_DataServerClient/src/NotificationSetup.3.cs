@@ -20,21 +20,15 @@ using Emgu.CV.Structure;
 using LPRCommon;
 using LPRCommon.Config;
 using LPRCommon.Alerts.SMS;
-using LPRCommon.Alerts.SMS.BulkSMS;
 using LPRCommon.UI;
 using LPRCommon.UI.Contacts;
 using LPRCommon.Database;
 using LPRCommon.Alerts;
-using LPRCommon.Alerts.HIKVide.HIKVisionSender;
-using LPRCommon.Alerts.TwitterClient;
-using LPRCommon.Alerts.TwitterClient.TwitterClassWrapper;
 
 using System.Net.Http;
 using LPRCommon.Alerts.JustPark;
-using LPRCommon.Alerts.MIPVMS;
 using LPRCommon.Alerts.TelegramNotification;
 using LPRCommon.Alerts.PhpBB;
-using LPRCommon.Alerts.UnicodeOrganisation;
 
 namespace DataServerClient
 {
@@ -438,7 +432,7 @@ namespace DataServerClient
         /// Chooses which notifications run after a verification. Each option's key is either the
         /// braced guid of the notification or, when bUseGuidsForPopupNotifications is false, its
         /// name; the value is always the name. The list is sorted by name here and passed with
-        /// SortOrder.None so the form keeps that order. On OK the selected keys are stored in
+        /// SortOrder.none so the form keeps that order. On OK the selected keys are stored in
         /// PopupNextNotificationsGUIDS and shown through NamesFromGuids.
         /// </summary>
         private void btVerificationSelect_Click(object sender, EventArgs e)
@@ -470,7 +464,7 @@ namespace DataServerClient
                 }
             }
             notificationList.Sort(KeyValuePairCompare);
-            multipleSelectForm.SetAvailableOptions(notificationList, MultipleSelectForm.SortOrder.None);
+            multipleSelectForm.SetAvailableOptions(notificationList, MultipleSelectForm.SortOrder.none);
             multipleSelectForm.SetSelectedOptions(PopupNextNotificationsGUIDS);
             if (multipleSelectForm.ShowDialog() == DialogResult.OK)
             {
@@ -883,7 +877,7 @@ namespace DataServerClient
             {
                 notificationList.Add(new KeyValuePair<string, string>("{" + notificationConfig.GuidID.ToString() + "}", notificationConfig.NotificationName));
             }
-            multipleSelectForm.SetAvailableOptions(notificationList, MultipleSelectForm.SortOrder.None);
+            multipleSelectForm.SetAvailableOptions(notificationList, MultipleSelectForm.SortOrder.none);
             multipleSelectForm.SetSelectedOptions(UnicodePositiveNotificationsGUIDS);
             if (multipleSelectForm.ShowDialog() == DialogResult.OK)
             {

@@ -157,7 +157,7 @@ namespace DataServerClient
 
             var levelOptions = DetectionDatabase.LevelOptionsForMultipleSelectForm(true);
 
-            dlg.SetAvailableOptions(levelOptions, MultipleSelectForm.SortOrder.Sorted_Text);
+            dlg.SetAvailableOptions(levelOptions, MultipleSelectForm.SortOrder.value);
             dlg.SetSelectedOptions(tbLevels.Text);
             if (dlg.ShowDialog() == DialogResult.OK)
             {
@@ -185,7 +185,7 @@ namespace DataServerClient
                 selectNotificationOptions.Add(new KeyValuePair<string, string>("{" + n.GuidID + "}", n.NotificationName));
             }
 
-            dlg.SetAvailableOptions(selectNotificationOptions, MultipleSelectForm.SortOrder.Sorted_Text);
+            dlg.SetAvailableOptions(selectNotificationOptions, MultipleSelectForm.SortOrder.value);
             dlg.SetSelectedOptions(UnicodePositiveNotificationsGUIDS);
             if (dlg.ShowDialog() == DialogResult.OK)
             {
@@ -303,27 +303,6 @@ namespace DataServerClient
             // single placeholder.
             tbIVEventNum.Text = "{" + field.Field + "}";
         }
-
-        #region Nested type: ForumDropDownItem
-
-        /// <summary>
-        /// Holds one forum from AvailableForums: its key as ForumID and its value as Name. ForumID
-        /// is compared against the saved config.
-        /// </summary>
-        public class ForumDropDownItem
-        {
-            public ForumDropDownItem(string id, string name)
-            {
-                ForumID = id;
-                Name = name;
-            }
-
-            public string ForumID { get; }
-
-            public string Name { get; }
-        }
-
-        #endregion
 
         #region Dispose
 

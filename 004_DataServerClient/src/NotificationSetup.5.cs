@@ -11,7 +11,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.IO;
 using LPRCommon;
-using DataServerClient.Properties;
 using System.Text.RegularExpressions;
 using DataServerClient;
 

@@ -573,7 +573,7 @@ namespace DataServerClient
 			}
 
 			//Disable items for read-only people
-			if(Program.CurrentUser.GetPermission(LPRCommon.Database.DetectionDatabase.PermissionEnum.EditNotifications) == false)
+			if(Program.CurrentUser.GetPermission(LPRCommon.Database.DetectionDatabase.PermissionEnum.UpdateNotification) == false)
 			{
 				btSave.Visible = false;
 				NotificationTabPane.Enabled = false;
@@ -639,19 +639,19 @@ namespace DataServerClient
 			// value ticks no radio at all.
 			switch(EmailConfig.AddressListSource)
 			{
-			case LPRCommon.Config.EmailNotificationConfig.EmailAddressListSource.CustomAddressList: // Custom address list
+			case LPRCommon.Config.EmailNotificationConfig.EmailAddressListSource.LocalEmailAddressList: // Custom address list
 				rbCustomAddressList.Checked = true;
 				tbAddressList.Enabled = true;
 				btContactList.Enabled = true;
 				tbAddressList.Text = EmailConfig.DestinationEmailAddresses;
 				break;
-			case LPRCommon.Config.EmailNotificationConfig.EmailAddressListSource.VOIEmailTable: // List from Detection Table
+			case LPRCommon.Config.EmailNotificationConfig.EmailAddressListSource.VOIFullEmailAddressList: // List from Detection Table
 				rbLongEmailListInVOI.Checked = true;
 				break;
-			case LPRCommon.Config.EmailNotificationConfig.EmailAddressListSource.VOIInfoTable: // List from Detection Table
+			case LPRCommon.Config.EmailNotificationConfig.EmailAddressListSource.VOIShortEmailAddressList: // List from Detection Table
 				rbShortEmailListInVOI.Checked = true;
 				break;
-			case LPRCommon.Config.EmailNotificationConfig.EmailAddressListSource.ContactsList:
+			case LPRCommon.Config.EmailNotificationConfig.EmailAddressListSource.ContactList:
 				rbContactList.Checked = true;
 				break;
 			}

@@ -9,7 +9,7 @@ namespace DataServerClient
         {
             InitializeComponent();
 
-            if (!Program.CurrentUser.GetPermission(LPRCommon.Database.DetectionDatabase.PermissionEnum.RecordVerify))
+            if (!Program.CurrentUser.GetPermission(LPRCommon.Database.DetectionDatabase.PermissionEnum.VerifyDetection))
             {
                 vehicleNotificationControl1.VerifyButtonVisible = false;
             }

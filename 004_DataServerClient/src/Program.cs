@@ -87,7 +87,7 @@ namespace DataServerClient
             config = new ClientConfig();
 
             // Set the Branding for the ApplicationConfig
-            ApplicationConfig.GlobalApplicationConfig.ApplicationBranding = ApplicationConfig.ApplicationBrandingEnum.RenteTraLPR;
+            ApplicationConfig.GlobalApplicationConfig.ApplicationBranding = ApplicationConfig.ApplicationBrandingEnum.Default;
 
             // Create the program data directory or load our config from it.
             string dir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\RenteTraLPR";
@@ -116,12 +116,20 @@ namespace DataServerClient
 
             
             // Check installed .NET version
-            if (SystemQueryTools.GetDotNetVersion() < 4.72)
+            try
             {
-                MessageBox.Show("This application requires .Net Frameword 4.7.2 or later be installed.");
-                // Returning here skips LoadConfig and SaveConfig, so any existing settings file is
-                // left untouched.
-                return;
+                if (SystemQueryTools.GetDotNetVersion() < 4.72)
+                {
+                    MessageBox.Show("This application requires .Net Frameword 4.7.2 or later be installed.");
+                    // Returning here skips LoadConfig and SaveConfig, so any existing settings file is
+                    // left untouched.
+                    return;
+                }
+            }
+            catch (Exception ex)
+            {
+                // No .NET registry keys to read (as under Mono): log it and start anyway.
+                GlobalErrorHandler.LogMessage(LogLevelEnum.Warning, "Unable to check the .NET version: " + ex.Message, ex);
             }
 
             System.Net.ServicePointManager.Expect100Continue = true;
