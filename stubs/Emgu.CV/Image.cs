@@ -26,15 +26,19 @@ namespace Emgu.CV
     }
 
     [Serializable]
-    public class Image<TColor, TDepth> : IImage, ISerializable
+    public class Image<TColor, TDepth> : IImage, ISerializable, System.Xml.Serialization.IXmlSerializable
         where TColor : struct, IColor
         where TDepth : new()
     {
         private static readonly int Ch = new TColor().Dimension;
-        private readonly PixelBuffer _buf;
+        private PixelBuffer _buf;
         private Rectangle _roi; // Empty: the whole image
 
         public Image(int width, int height) { _buf = new PixelBuffer(width, height, Ch); }
+
+        /// <summary>An empty image, for XmlSerializer: the suite's XML messages (DBSearchQueryParameters,
+        /// DetectionResult) have image fields, and the real Image is XML-serialisable.</summary>
+        public Image() : this(0, 0) { }
 
         /// <summary>Copies height rows of width pixels from scan0 (rows stride bytes apart).</summary>
         public Image(int width, int height, int stride, IntPtr scan0) : this(width, height)
@@ -65,6 +69,28 @@ namespace Emgu.CV
             info.AddValue("Width", _buf.Width);
             info.AddValue("Height", _buf.Height);
             info.AddValue("Bytes", Bytes);
+        }
+
+        System.Xml.Schema.XmlSchema System.Xml.Serialization.IXmlSerializable.GetSchema() { return null; }
+
+        /// <summary>Reads what WriteXml writes: Width, Height and the Bytes in base64.</summary>
+        public void ReadXml(System.Xml.XmlReader reader)
+        {
+            reader.ReadStartElement();
+            int w = reader.ReadElementContentAsInt("Width", "");
+            int h = reader.ReadElementContentAsInt("Height", "");
+            byte[] bytes = System.Convert.FromBase64String(reader.ReadElementContentAsString("Bytes", ""));
+            reader.ReadEndElement();
+            _buf = new PixelBuffer(w, h, Ch);
+            _roi = Rectangle.Empty;
+            Bytes = bytes;
+        }
+
+        public void WriteXml(System.Xml.XmlWriter writer)
+        {
+            writer.WriteElementString("Width", _buf.Width.ToString());
+            writer.WriteElementString("Height", _buf.Height.ToString());
+            writer.WriteElementString("Bytes", System.Convert.ToBase64String(Bytes));
         }
 
         private Rectangle Roi => _roi.IsEmpty ? new Rectangle(0, 0, _buf.Width, _buf.Height) : _roi;

@@ -196,7 +196,7 @@ namespace LPRCommon.Utility.SystemTools
             {
                 // Recorded inside the new thread, so this is the ID of the worker rather than of
                 // the caller of Start.
-                ThreadID = GetCurrentThreadId();
+                try { ThreadID = GetCurrentThreadId(); } catch (Exception) { ThreadID = (uint)Thread.CurrentThread.ManagedThreadId; } // no kernel32 under Mono on Linux
                 start2.Invoke();
             }
             finally
