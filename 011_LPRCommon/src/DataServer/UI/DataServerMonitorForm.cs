@@ -126,6 +126,7 @@ namespace LPRCommon.DataServer.UI
 
         private void InitializeComponent()
         {
+            ClientSize = new Size(876, 556);
             Controls.Add(new Label { Text = "Connected clients", Location = new Point(12, 9), AutoSize = true });
             lbClients = new ListBox { Location = new Point(12, 28), Size = new Size(220, 160) };
             lblCDB = new Label { Text = "Central database: Unknown", Location = new Point(12, 194), Size = new Size(220, 20) };
@@ -141,7 +142,6 @@ namespace LPRCommon.DataServer.UI
             lbLog = new ListBox { Location = new Point(424, 244), Size = new Size(440, 300), HorizontalScrollbar = true };
             lbLog.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             Controls.AddRange(new Control[] { lbClients, lblCDB, lvCameras, lblDetection, pbDetection, lbLog });
-            ClientSize = new Size(876, 556);
             ShowIcon = false;
             Text = "Data Server Monitor";
         }

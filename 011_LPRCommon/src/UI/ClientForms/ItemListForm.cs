@@ -21,6 +21,7 @@ namespace LPRCommon.UI.ClientForms
 
         public ItemListForm()
         {
+            ClientSize = new Size(681, 404);
             lvItems = new ListView();
             lvItems.View = View.Details;
             lvItems.FullRowSelect = true;
@@ -47,7 +48,6 @@ namespace LPRCommon.UI.ClientForms
             Controls.Add(btnClose);
             CancelButton = btnClose;
 
-            ClientSize = new Size(681, 404);
             MinimizeBox = false;
             ShowIcon = false;
             ShowInTaskbar = false;

@@ -44,6 +44,7 @@ namespace LPRCommon.UI.ClientForms
 
         private void InitializeComponent()
         {
+            ClientSize = new Size(572, 416);
             Controls.Add(new Label { Text = "Name", Location = new Point(12, 15), AutoSize = true });
             tbName = new TextBox { Location = new Point(80, 12), Size = new Size(480, 20), Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right };
             Controls.Add(new Label { Text = "Subject", Location = new Point(12, 41), AutoSize = true });
@@ -57,7 +58,6 @@ namespace LPRCommon.UI.ClientForms
             Button cancel = new Button { Text = "Cancel", Location = new Point(485, 382), Size = new Size(75, 23), DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
             Controls.AddRange(new Control[] { tbName, tbSubject, cbFields, tbBody, ok, cancel });
             CancelButton = cancel;
-            ClientSize = new Size(572, 416);
             ShowIcon = false;
             StartPosition = FormStartPosition.CenterParent;
         }

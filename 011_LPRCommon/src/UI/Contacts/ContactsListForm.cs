@@ -150,6 +150,7 @@ namespace LPRCommon.UI.Contacts
 
         private void InitializeComponent()
         {
+            ClientSize = new Size(620, 418);
             TabControl tabs = new TabControl { Location = new Point(8, 8), Size = new Size(604, 370) };
             tabs.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             lvContacts = AddTab(tabs, "Contacts", new[] { "First Name", "Surname", "Email", "Cell Phone" }, AddContact, EditContact, DeleteContact);
@@ -159,7 +160,6 @@ namespace LPRCommon.UI.Contacts
             Controls.Add(tabs);
             Controls.Add(close);
             CancelButton = close;
-            ClientSize = new Size(620, 418);
             ShowIcon = false;
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
