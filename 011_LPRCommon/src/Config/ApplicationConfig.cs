@@ -68,14 +68,14 @@ namespace LPRCommon.Config
 
         public ApplicationConfig()
         {
-            _DefaultLogo = Resources.Logo400;
+            _DefaultLogo = Resources.Logo400 ?? new Bitmap(400, 100); // the logo art does not ship: a blank placeholder
             _ADTLogo = Resources.Logo400;
             _EdgeLogo = Resources.EdgeLogo400;
             _NorviVioLogo= Resources.NorviVioLogo400;
             // The custom slot starts with a different resource from the default one, so Custom
             // branding shows that image until CustomLogo is assigned; two other brandings share
             // the default resource.
-            _CustomLogo = Resources.EdgeLogo400;
+            _CustomLogo = Resources.EdgeLogo400 ?? _DefaultLogo;
 
             ApplicationBranding = ApplicationBrandingEnum.Default;
 
