@@ -125,26 +125,26 @@ namespace LPRCommon.UI.Contacts
         private static ListView AddTab(TabControl tabs, string title, string[] columns, Action add, Action edit, Action delete)
         {
             TabPage page = new TabPage(title);
-            ListView lv = new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false };
-            lv.Location = new Point(6, 6);
-            lv.Size = new Size(500, 330);
-            lv.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            tabs.TabPages.Add(page);
+            ListView lv = new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false, Dock = DockStyle.Fill };
             foreach (string c in columns)
             {
                 lv.Columns.Add(c, 120);
             }
             lv.DoubleClick += (s, e) => edit();
-            page.Controls.Add(lv);
+            // Docked rather than anchored: the page has no size of its own until it is shown.
+            Panel buttons = new Panel { Dock = DockStyle.Right, Width = 88 };
             string[] names = { "Add", "Edit", "Delete" };
             Action[] actions = { add, edit, delete };
             for (int i = 0; i < 3; i++)
             {
                 Action a = actions[i];
-                Button b = new Button { Text = names[i], Location = new Point(514, 6 + 29 * i), Size = new Size(75, 23), Anchor = AnchorStyles.Top | AnchorStyles.Right };
+                Button b = new Button { Text = names[i], Location = new Point(8, 6 + 29 * i), Size = new Size(75, 23) };
                 b.Click += (s, e) => a();
-                page.Controls.Add(b);
+                buttons.Controls.Add(b);
             }
-            tabs.TabPages.Add(page);
+            page.Controls.Add(lv);
+            page.Controls.Add(buttons);
             return lv;
         }
 
