@@ -71,7 +71,7 @@ namespace LPRCommon.CentralDatabase.Database
         /// built in Connect and CreateDatabase, and the schema name for the INFORMATION_SCHEMA
         /// checks.
         /// </summary>
-        protected MySQLVehicleDetectionDatabaseConfiguration Config;
+        protected MySQLVehicleDetectionDataStoreConfiguration Config;
         protected string ErrorMessage;
         /// <summary>
         /// Holds the message that CreateDatabase sets when it fails; no other method in this class
@@ -633,7 +633,7 @@ namespace LPRCommon.CentralDatabase.Database
         /// Keeps the configuration for every later connection and starts an empty invalidation list
         /// with its own lock object. No database access happens until a method is called.
         /// </summary>
-        public MySQLVehicleDetectionDatabase(MySQLVehicleDetectionDatabaseConfiguration config, Types.Site site) : base(site)
+        public MySQLVehicleDetectionDatabase(MySQLVehicleDetectionDataStoreConfiguration config, Types.Site site) : base(site)
         {
             this.Config = config;
             this.CameraStatRecordsToBeInvalidated = new List<CameraStatsInvalidationClass>();

@@ -856,7 +856,7 @@ namespace LPRCommon.CentralDatabase.SiteManagement
                 {
                     // StorageDatabaseServerConnection holds JSON here. If parsing fails or yields
                     // null, the previous storage is kept.
-                    var connectionString = JsonConvert.DeserializeObject<MySQLVehicleDetectionDatabaseConfiguration>(SiteDetails.StorageDatabaseServerConnection);
+                    var connectionString = JsonConvert.DeserializeObject<MySQLVehicleDetectionDataStoreConfiguration>(SiteDetails.StorageDatabaseServerConnection);
                     if (connectionString != null)
                     {
                         DetectionStorage = new MySQLVehicleDetectionDatabase(connectionString, SiteDetails);

@@ -346,11 +346,11 @@ namespace LPRCommon.CentralDatabase.SiteManagement
         {
             if (cbDatabaseType.Text.ToLower() == "mysql")
             {
-                MySQLVehicleDetectionDatabaseConfiguration mysqlConfig = null;
+                MySQLVehicleDetectionDataStoreConfiguration mysqlConfig = null;
 
                 try
                 {
-                    mysqlConfig = JsonConvert.DeserializeObject<MySQLVehicleDetectionDatabaseConfiguration>(SiteDetails.StorageDatabaseServerConnection);
+                    mysqlConfig = JsonConvert.DeserializeObject<MySQLVehicleDetectionDataStoreConfiguration>(SiteDetails.StorageDatabaseServerConnection);
                 }
                 catch(Exception ex)
                 {
@@ -362,7 +362,7 @@ namespace LPRCommon.CentralDatabase.SiteManagement
 
                 // This also covers text that parses to null, so the editor always gets an object.
                 if (mysqlConfig == null)
-                    mysqlConfig = new MySQLVehicleDetectionDatabaseConfiguration();
+                    mysqlConfig = new MySQLVehicleDetectionDataStoreConfiguration();
 
                 MySQLDetectionDBConfigure mysqlEdit = new MySQLDetectionDBConfigure(mysqlConfig);
                 if(mysqlEdit.ShowDialog() == System.Windows.Forms.DialogResult.OK)
