@@ -164,9 +164,6 @@ namespace LPRCommon.Database
                  new DBIndex(){Name = "DateIndex",Table = "lprframe",Fields = new string[]{"Date"}},
 
                  new DBIndex(){Name = "LPREntryIndex",Table = "voi_detection",Fields = new string[]{"LPREntryID"}},
-
-                 new DBIndex(){Name = "CameraReadTimeSlotIndex",Table = "camera_reads",Fields = new string[]{"TimeSlot"}},
-                 new DBIndex(){Name = "CameraReadTimeSlotCameraNameIndex",Table = "camera_reads",Fields = new string[]{"TimeSlot","CameraName"}},
         };
 
         /// <summary>

@@ -305,6 +305,8 @@ namespace LPRCommon.DataServer.HTTP
 					ListenerContext.Response.OutputStream.Flush();
 					ListenerContext.Response.OutputStream.Close();
 				}
+				else
+					ListenerContext.Response.Close();
 
 			}
 			catch (Exception exception)

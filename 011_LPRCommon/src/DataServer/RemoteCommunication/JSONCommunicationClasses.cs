@@ -31,7 +31,7 @@ namespace LPRCommon.DataServer.RemoteCommunication
     public ClientDetailsClass()
     {
       Assembly ass = Assembly.GetExecutingAssembly();
-      Version ver = Assembly.GetEntryAssembly().GetName().Version;
+      Version ver = (Assembly.GetEntryAssembly() ?? ass).GetName().Version;
       SoftwareVersion = ver.ToString();
     }
   }

@@ -1,0 +1,316 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using LPRCommon;
+using LPRCommon.Config;
+using LPRCommon.Database;
+using LPRCommon.DataServer;
+using LPRCommon.DataServer.RemoteCommunication;
+using LPRCommon.Licensing;
+using LPRCommon.Networking;
+using LPRCommon.Utility.ErrorHandler;
+using LPRCommon.Utility.SystemTools;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace LPRSuite.Tests
+{
+    /// <summary>The data server: detections posted and found again, users and permissions, remote control, schema, licence.</summary>
+    public class DataServerTests : IClassFixture<DataServerTests.RunningServer>
+    {
+        private const string Admin = "Server=127.0.0.1;Uid=lpradmin;Pwd=lpradmin_password;";
+
+        /// <summary>One data server for the class, started as DataServer.exe starts it, on a database of its own that Start creates.</summary>
+        public class RunningServer : IDisposable
+        {
+            public readonly string Database = "lprtest_ds_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            public readonly string Images = Path.Combine(Path.GetTempPath(), "lprtest_ds_" + Guid.NewGuid().ToString("N"));
+            public readonly LicenceManagerClass Licence;
+            public readonly DataServerClass Server;
+            public readonly bool Started;
+
+            public RunningServer()
+            {
+                Directory.CreateDirectory(Images);
+                DataServerConfig config = new DataServerConfig
+                {
+                    ListenInterface = "127.0.0.1", ListenPort = ChannelTests.FreePort(), PopupListenPort = ChannelTests.FreePort(),
+                    RemoteManagerPort = ChannelTests.FreePort(), DatabaseServer = "127.0.0.1", DatabaseDatabase = Database,
+                    DatabaseUsername = Database, DatabasePassword = "ds_password", ImageStorageDirectory = Images, DataServerName = "Test site"
+                };
+                Licence = new LicenceManagerClass(LicenceServerClass.LicenceEntry.DATASERVER_APPLICATION, "1.5.0", null,
+                    LicenceServerClass.LicenceEntry.ValidApplicationEnum.DataServer);
+                Licence.CurrentStatus.LicenceStatus = LicenceServerClass.LicenceEntry.LicenceStatusEnum.FullLicence;
+                Server = new DataServerClass(config, Licence)
+                {
+                    DatabaseAdministratorUsername = "lpradmin", DatabaseAdministratorPassword = "lpradmin_password", RESTPort = ChannelTests.FreePort()
+                };
+                Started = Server.Start();
+                WaitForSchemaThreads();
+            }
+
+            public void Dispose()
+            {
+                Server.Stop();
+                Sql("DROP DATABASE IF EXISTS `" + Database + "`; DROP USER IF EXISTS `" + Database + "`;");
+                Directory.Delete(Images, true);
+            }
+        }
+
+        private readonly RunningServer ds;
+
+        public DataServerTests(RunningServer server)
+        {
+            ds = server;
+            Assert.True(ds.Started, "the data server did not start");
+        }
+
+        private static void WaitForSchemaThreads()
+        {
+            foreach (TrackedThread t in TrackedThread.ThreadListClone.Where(t => t.Name == "MySQL Check database"))
+                t.Join(30000);
+        }
+
+        private static List<string> Sql(string sql, string database = null)
+        {
+            List<string> rows = new List<string>();
+            using (MySqlConnection c = new MySqlConnection(Admin + (database != null ? "Database=" + database + ";" : "")))
+            {
+                c.Open();
+                using (MySqlCommand cmd = new MySqlCommand(sql, c))
+                using (MySqlDataReader r = cmd.ExecuteReader())
+                    while (r.Read())
+                        rows.Add(r.GetValue(0).ToString());
+            }
+            return rows;
+        }
+
+        private DataServerConnectionConfig Connection(string user = "admin", string password = "admin_password")
+        {
+            return new DataServerConnectionConfig { Server = "127.0.0.1", Port = ds.Server.Configuration.ListenPort, Username = user, Password = password };
+        }
+
+        /// <summary>A multipart POST as the suite's clients send them, its answer read in full.</summary>
+        private HttpResponseMessage Post(string path, params string[] fields)
+        {
+            MultipartFormDataContent form = new MultipartFormDataContent();
+            for (int i = 0; i < fields.Length; i += 2)
+                form.Add(new StringContent(fields[i + 1]), fields[i]);
+            using (HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
+            {
+                HttpResponseMessage response = client.PostAsync("http://127.0.0.1:" + ds.Server.Configuration.ListenPort + path, form).Result;
+                response.Content.LoadIntoBufferAsync().Wait();
+                return response;
+            }
+        }
+
+        private static byte[] Body(HttpResponseMessage response)
+        {
+            return response.Content.ReadAsByteArrayAsync().Result;
+        }
+
+        private static byte[] Jpeg(int width, int height)
+        {
+            using (Bitmap b = new Bitmap(width, height))
+            using (MemoryStream m = new MemoryStream())
+            {
+                using (Graphics g = Graphics.FromImage(b))
+                    g.Clear(Color.SteelBlue);
+                b.Save(m, ImageFormat.Jpeg);
+                return m.ToArray();
+            }
+        }
+
+        private static DetectionResult Detection(string plate, string camera)
+        {
+            return new DetectionResult { NumberPlate = plate, CameraName = camera, LPRServerName = "LPR1", CountryCode = "ZA", DetectionFrameJPG = Jpeg(320, 240) };
+        }
+
+        [Fact]
+        public void ADetectionPostedByTheChannelIsStoredAndFoundBySearchAndItsFrameByGetFrame()
+        {
+            ManualResetEvent recorded = new ManualResetEvent(false), connected = new ManualResetEvent(false);
+            WhileWatchingDetections(dr => { if (dr.NumberPlate == "CA123456") recorded.Set(); }, () =>
+            {
+                DataServerWorkerThread poster = new DataServerWorkerThread { Config = Connection("lprserver", "lprserver_password") };
+                poster.UpdateStatus += status => { if (status == "Connected") connected.Set(); };
+                poster.Start();
+                try
+                {
+                    poster.AddResult(Detection("CA123456", "Gate"));
+                    Assert.True(connected.WaitOne(20000), "the post was not accepted");
+                    Assert.True(recorded.WaitOne(20000), "the detection was not recorded");
+                }
+                finally
+                {
+                    poster.RequestStop(5000);
+                }
+            });
+
+            UserDetails user = DataServerQueryClass.GetUserDetails(Connection(), "admin", "admin_password");
+            Assert.Equal("admin", user.Username);
+            DBSearchResults found = DataServerQueryClass.GetSearchResults(Connection(), user, new DBSearchQueryParameters
+            {
+                Start = DateTime.Now.AddHours(-1), End = DateTime.Now.AddHours(1), NumberPlate = "CA123*", UseRegularExpressions = true, Color = "[all]", Make = "[all]"
+            });
+            DetectionResult hit = Assert.Single(found.Results);
+            Assert.Equal("CA123456", hit.NumberPlate);
+            Assert.Equal("Gate", hit.CameraName);
+            Assert.Equal(320, hit.FrameWidth);
+
+            HttpResponseMessage frame = Post("/client/getframe", "Username", "admin", "Password", "admin_password", "DetectionID", hit.DatabaseID.ToString());
+            Assert.Equal(HttpStatusCode.OK, frame.StatusCode);
+            using (Image image = Image.FromStream(new MemoryStream(Body(frame))))
+                Assert.Equal(new Size(320, 240), image.Size);
+        }
+
+        /// <summary>Runs body with handler attached to the server's NewDetection event.</summary>
+        private void WhileWatchingDetections(Action<DetectionResult> handler, Action body)
+        {
+            LPRCommon.LPR.VALMENOEngine.DataServerImageProcessor.NewDetectionResultHandler h = dr => handler(dr);
+            ds.Server.NewDetection += h;
+            try
+            {
+                body();
+            }
+            finally
+            {
+                ds.Server.NewDetection -= h;
+            }
+        }
+
+        [Fact]
+        public void UsersAreCheckedForPasswordAndPermissionOnEveryEntry()
+        {
+            int recorded = 0;
+            WhileWatchingDetections(dr => Interlocked.Increment(ref recorded), () =>
+            {
+                // a wrong password is refused by each entry point
+                Assert.Equal(HttpStatusCode.Unauthorized, Post("/client/getuserdetails", "Username", "admin", "Password", "wrong").StatusCode);
+                Assert.Equal(HttpStatusCode.Unauthorized, Post("/status/getcamerastatus", "Username", "admin", "Password", "wrong").StatusCode);
+                Assert.Equal(HttpStatusCode.Unauthorized, Post("/lpr/rentetra", "Username", "lprserver", "Password", "wrong", "NumberPlate", "XX999").StatusCode);
+                Assert.Equal(HttpStatusCode.Unauthorized, Post("/client/getsearchresults", "Username", "nobody", "Password", "x").StatusCode);
+                // the LPR server user may record detections but not search them or fetch their frames
+                Assert.Equal(HttpStatusCode.Forbidden, Post("/client/getsearchresults", "Username", "lprserver", "Password", "lprserver_password").StatusCode);
+                Assert.Equal(HttpStatusCode.Forbidden, Post("/client/getframe", "Username", "lprserver", "Password", "lprserver_password", "DetectionID", "1").StatusCode);
+                Thread.Sleep(500);
+            });
+            Assert.Equal(0, recorded);
+
+            HttpResponseMessage status = Post("/status/getcamerastatus", "Username", "admin", "Password", "admin_password");
+            Assert.Equal(HttpStatusCode.OK, status.StatusCode);
+            Assert.Contains("Test site", System.Text.Encoding.Unicode.GetString(Body(status)));
+        }
+
+        [Fact]
+        public void RemoteControlLogsInUsersAndAnswersACameraStatusReportToThoseAllowed()
+        {
+            DetectionResult dr = Detection("ND55555", "Remote lane");
+            ds.Server.RecordDetection(dr);
+            int port = ds.Server.Configuration.RemoteManagerPort;
+            ReportDataRequestClass request = new ReportDataRequestClass
+            {
+                ReportType = ReportDataRequestClass.ReportTypeEnum.CameraStatusReport, Cameras = new List<string> { "Remote lane" }
+            };
+
+            DataServerRemoteControlClientClass intruder = new DataServerRemoteControlClientClass(), lpr = new DataServerRemoteControlClientClass(), admin = new DataServerRemoteControlClientClass();
+            int intruderAnswers = 0;
+            intruder.ReportDataReceived += r => intruderAnswers++;
+            intruder.PermissionDenied += r => intruderAnswers++;
+            PermissionDeniedResponseClass denied = null;
+            ManualResetEvent deniedEvent = new ManualResetEvent(false), reportEvent = new ManualResetEvent(false);
+            lpr.PermissionDenied += r => { denied = r; deniedEvent.Set(); };
+            ReportDataResponseClass report = null;
+            admin.ReportDataReceived += r => { report = r; reportEvent.Set(); };
+            try
+            {
+                Assert.True(intruder.Connect("127.0.0.1", port, "admin", "wrong"));
+                intruder.RequestReport(request);
+                Assert.True(lpr.Connect("127.0.0.1", port, "lprserver", "lprserver_password"));
+                lpr.RequestReport(request);
+                Assert.True(admin.Connect("127.0.0.1", port, "admin", "admin_password"));
+                admin.RequestReport(request);
+
+                Assert.True(deniedEvent.WaitOne(20000), "the LPR server user was not refused");
+                Assert.Equal(DataServerControlMessage.CommandEnum.reportrequest, denied.Command);
+                Assert.True(reportEvent.WaitOne(20000), "no report came back");
+                Assert.Equal(request.GUID, report.GUID);
+                CameraStatusClass camera = Assert.Single(report.GetReportData<CameraStatusReport_ReportDataClass>().Records);
+                Assert.Equal("Remote lane", camera.CameraName);
+                Assert.Equal(dr.DatabaseID, camera.DetectionID);
+                using (Image image = Image.FromStream(new MemoryStream(camera.DetectionJpg)))
+                    Assert.Equal(new Size(320, 240), image.Size);
+                Assert.Equal(0, intruderAnswers);
+            }
+            finally
+            {
+                intruder.Disconnect();
+                lpr.Disconnect();
+                admin.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void UnlicensedTheServerAnswers503AndRecordsNothing()
+        {
+            int recorded = 0;
+            ds.Licence.CurrentStatus.LicenceStatus = LicenceServerClass.LicenceEntry.LicenceStatusEnum.Unlicensed;
+            try
+            {
+                Assert.False(ds.Licence.IsLicensed);
+                WhileWatchingDetections(dr => Interlocked.Increment(ref recorded), () =>
+                {
+                    Assert.Equal(HttpStatusCode.ServiceUnavailable, Post("/status/getcamerastatus", "Username", "admin", "Password", "admin_password").StatusCode);
+                    Assert.Equal(HttpStatusCode.ServiceUnavailable, Post("/client/getuserdetails", "Username", "admin", "Password", "admin_password").StatusCode);
+                    Assert.Equal(HttpStatusCode.ServiceUnavailable, Post("/lpr/rentetra", "Username", "lprserver", "Password", "lprserver_password", "NumberPlate", "UN503").StatusCode);
+                    Thread.Sleep(500);
+                });
+            }
+            finally
+            {
+                ds.Licence.CurrentStatus.LicenceStatus = LicenceServerClass.LicenceEntry.LicenceStatusEnum.FullLicence;
+            }
+            Assert.Equal(0, recorded);
+            Assert.Empty(Sql("SELECT ID FROM lprentry WHERE NumberPlate = 'UN503'", ds.Database));
+        }
+
+        [Fact]
+        public void CheckDatabaseBuildsTheWholeSchemaInAnEmptyDatabaseWithoutErrors()
+        {
+            string database = "lprtest_dsempty_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            List<string> errors = new List<string>();
+            NewErrorHandlerEventHandler listener = (level, message, details, ex) => { if (level <= LogLevelEnum.Error) lock (errors) errors.Add(message); };
+            Sql("CREATE DATABASE `" + database + "`;");
+            GlobalErrorHandler.NewLoggerEvent += listener;
+            try
+            {
+                DataServerConfig config = new DataServerConfig
+                {
+                    DatabaseServer = "127.0.0.1", DatabaseDatabase = database, DatabaseUsername = "lpradmin", DatabasePassword = "lpradmin_password"
+                };
+                Assert.True(new MySQLDetectionDatabaseUpdate().CheckDatabase(config, true));
+                WaitForSchemaThreads();
+
+                List<string> tables = Sql("SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_SCHEMA = '" + database + "'");
+                foreach (string table in new[] { "lprentry", "lprentry_metadata", "lprframe", "users", "systemconfig", "vehicleofinterest", "vehicleofinterest_archive",
+                    "voi_detection", "voi_annotation", "ignore_vehicles", "contact", "contactgroup", "contactgroupmembership", "daily_camera_reads" })
+                    Assert.Contains(table, tables);
+                Assert.Equal(new[] { "1.1" }, Sql("SELECT Value FROM systemconfig WHERE Parameter = 'dbversion'", database));
+                Assert.Contains("NumberPlateINDEX", Sql("SELECT INDEX_NAME FROM INFORMATION_SCHEMA.STATISTICS WHERE TABLE_SCHEMA = '" + database + "' AND TABLE_NAME = 'lprentry'"));
+                Assert.Contains("Levels", Sql("SELECT COLUMN_NAME FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA = '" + database + "' AND TABLE_NAME = 'voi_detection'"));
+                Assert.Empty(errors);
+            }
+            finally
+            {
+                GlobalErrorHandler.NewLoggerEvent -= listener;
+                Sql("DROP DATABASE IF EXISTS `" + database + "`;");
+            }
+        }
+    }
+}
