@@ -423,7 +423,8 @@ namespace LPRSingleChannelClient
                             {
                                 if (Stream.CanWrite)
                                 {
-                                    if (Stream.BeginWrite(MemoryStream.GetBuffer(), 0, (int)MemoryStream.Length, null, null).AsyncWaitHandle.WaitOne(5000) == false)
+                                    IAsyncResult write = Stream.BeginWrite(MemoryStream.GetBuffer(), 0, (int)MemoryStream.Length, null, null);
+                                    if (write.AsyncWaitHandle.WaitOne(5000) == false)
                                     {
                                         ClientConnection.Close();
                                         ClientConnection = null;
@@ -431,6 +432,8 @@ namespace LPRSingleChannelClient
                                     }
                                     else
                                     {
+                                        // Under Mono a write to a server that has gone fails only here (IOException).
+                                        Stream.EndWrite(write);
                                         ConsecutiveUpdateSendFailures = 0;
                                         return true;
                                     }
