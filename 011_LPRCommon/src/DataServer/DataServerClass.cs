@@ -138,9 +138,11 @@ namespace LPRCommon.DataServer
             RemoteMonitorManager = new DataServerRemoteControlClass(this);
             RemoteMonitorManager.Start();
 
+            // The alert processor's popup server keeps the data sync manager it finds here: create that first.
+            DataSyncManager = new DataSyncManagerClass(this);
             StartPart("alert processor", () => { AlertProcessor = new VehicleAlertChecker(this); });
             StartPart("LPR data upload", () => { LPRDataUploadProcessor = new LPRDataUploadProcessorClass(Configuration.LPRDataUpload); });
-            StartPart("data synchronisation", () => { DataSyncManager = new DataSyncManagerClass(this); DataSyncManager.Start(); });
+            StartPart("data synchronisation", () => { DataSyncManager.Start(); });
             StartPart("static image LPR processor", () =>
             {
                 GlobalLPRImageProcessor = new DataServerImageProcessor();
