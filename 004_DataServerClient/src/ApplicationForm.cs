@@ -300,6 +300,7 @@ namespace DataServerClient
             this.remoteVehiclesOfInterestToolStripMenuItem1.Enabled = false;
             localVehiclesOfInterestToolStripMenuItem.Visible = false;
             localVehiclesOfInterestToolStripMenuItem.Enabled = false;
+            ignoreListToolStripMenuItem.Visible = false;
             userManagementToolStripMenuItem.Visible = false;
             userManagementToolStripMenuItem.Enabled = false;
             displayPopupWindowToolStripMenuItem.Enabled = false;

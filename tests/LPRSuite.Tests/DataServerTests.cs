@@ -41,7 +41,7 @@ namespace LPRSuite.Tests
                 DataServerConfig config = new DataServerConfig
                 {
                     ListenInterface = "127.0.0.1", ListenPort = ChannelTests.FreePort(), PopupListenPort = ChannelTests.FreePort(),
-                    RemoteManagerPort = ChannelTests.FreePort(), DatabaseServer = "127.0.0.1", DatabaseDatabase = Database,
+                    RemoteManagerPort = DataServerClientTests.FreeShortPort(), DatabaseServer = "127.0.0.1", DatabaseDatabase = Database,
                     DatabaseUsername = Database, DatabasePassword = "ds_password", ImageStorageDirectory = Images, DataServerName = "Test site"
                 };
                 Licence = new LicenceManagerClass(LicenceServerClass.LicenceEntry.DATASERVER_APPLICATION, "1.5.0", null,
