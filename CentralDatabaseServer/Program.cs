@@ -2,7 +2,8 @@
  * Starts the central database server: reads where the MySQL object store is from the settings
  * (App.config appSettings, each overridable on the command line as Key=Value), creates the schema
  * and the first administrator on first start when an admin account is given, starts
- * CentralDatabaseServerClass (socket server 6285, WebSocket server 7200/7201) and runs until Ctrl+C.
+ * CentralDatabaseServerClass (socket server SocketPort, WebSocket server WebSocketPort and the next port)
+ * and runs until Ctrl+C.
  */
 using System;
 using System.Configuration;
@@ -42,6 +43,9 @@ namespace CentralDatabaseServer
             server.DatabaseName = setting("DatabaseName");
             server.DatabaseUsername = setting("DatabaseUsername");
             server.DatabasePassword = setting("DatabasePassword");
+            int port;
+            if (int.TryParse(setting("SocketPort"), out port)) server.SocketPort = port;
+            if (int.TryParse(setting("WebSocketPort"), out port)) server.WebSocketPort = port;
             string encryption = setting("EncryptionPassword");
             encryption = encryption.Length > 0 ? encryption : null;
 

@@ -88,6 +88,9 @@ namespace LPRCommon.CentralDatabase.CDBServer
         public string DatabaseName { get; set; } = "verifydb";
         public string DatabaseUsername { get; set; } = "admin";
         public string DatabasePassword { get; set; } = "YOUR_DB_PASSWORD";
+        /// <summary>Ports Start listens on: the socket server, and the WebSocket server (https; ws on the next port).</summary>
+        public int SocketPort { get; set; } = 6285;
+        public int WebSocketPort { get; set; } = 7200;
         public CentralDatabaseServerClass()
         {
             this.ActiveWorkerThreads = new List<Thread>();
@@ -134,7 +137,7 @@ namespace LPRCommon.CentralDatabase.CDBServer
             this.ActiveUsersManager = new ActiveUsersManagerClass(this);
             this.ActiveUsersManager.Start();
 
-            this.DSServer = new SocketServerClass(this);
+            this.DSServer = new SocketServerClass(this) { ListenPort = SocketPort };
             this.DSServer.StartServer();
 
             this.ClientServer = new JSONServerClass(this);
@@ -151,7 +154,7 @@ namespace LPRCommon.CentralDatabase.CDBServer
                 this.HousekeepingThread = null;
             }
 
-            this.RESTServer = new WebSocketServerClass(this, "*", 7200);
+            this.RESTServer = new WebSocketServerClass(this, "*", WebSocketPort);
             this.RESTServer.Start();
 
             this.HousekeepingThread = new TrackedThread(new ThreadStart(() => { BackgroundProcessing(); }));

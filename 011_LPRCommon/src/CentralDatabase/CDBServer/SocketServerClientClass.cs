@@ -184,7 +184,7 @@ namespace LPRCommon.CentralDatabase.CDBServer
 
 			CDBCommunicationPacket retval = null;
 
-			if (!CDBServer.HasPermission(AuthenticatedUser, voidb, VOIDatabase.PermissionsEnum.EditListDetails))
+			if (!CDBServer.HasPermission(AuthenticatedUser, this.Database.GetObject<VOIDatabase>(CurrentSession, voidb.DatabaseID) ?? new VOIDatabase(), VOIDatabase.PermissionsEnum.EditListDetails))
 			{
 				StatusMessage msg = new StatusMessage();
 				msg.Status = StatusMessage.STATUS_ERROR;
@@ -228,7 +228,7 @@ namespace LPRCommon.CentralDatabase.CDBServer
 			}
 			else
 			{
-				if (!CDBServer.HasPermission(AuthenticatedUser, voidb, VOIDatabase.PermissionsEnum.EditListDetails))
+				if (!CDBServer.HasPermission(AuthenticatedUser, this.Database.GetObject<VOIDatabase>(CurrentSession, voidb.DatabaseID) ?? new VOIDatabase(), VOIDatabase.PermissionsEnum.EditListDetails))
 				{
 					StatusMessage msg = new StatusMessage();
 					msg.Status = StatusMessage.STATUS_ERROR;
@@ -521,6 +521,7 @@ namespace LPRCommon.CentralDatabase.CDBServer
 				StatusMessage msg = new StatusMessage();
 				msg.Status = StatusMessage.STATUS_OK;
 				retval = CreateResponseStringWithHeader(CDBBaseClass.STATUSMESSAGE, msg, 0);
+				CDBServer.VOIDatamanager.ReloadDatabase(voidb.DatabaseID);
 			}
 			else
 			{
@@ -819,9 +820,9 @@ LPR Vault Team<br/>
                 }
             } else {
                 Boolean bHasPermission = false;
-                if (HasPermission(command))
+                if (!HasPermission(command))
                 {
-                    bHasPermission = true;
+                    return CreateResponseStringWithHeader(CDBBaseClass.STATUSMESSAGE, new StatusMessage { Status = StatusMessage.STATUS_ERROR, Message = "Permission denied." }, 0);
                 }
                 if (CDBServer.HasPermission(AuthenticatedUser, CDBServer.Configuration, ServerConfiguration.PermissionsEnum.EditUsers))
                 {
@@ -951,7 +952,7 @@ LPR Vault Team<br/>
 			returnmsg.Message = "No Error";
 		
 
-			if (!HasPermission(command))
+			if (!HasPermission(command) || !CDBServer.HasPermission(AuthenticatedUser, CDBServer.Configuration, ServerConfiguration.PermissionsEnum.EditUserGroups))
 			{
 				returnmsg.Status = StatusMessage.STATUS_ERROR;
 				returnmsg.Message = "Permission denied.";
@@ -1013,7 +1014,7 @@ LPR Vault Team<br/>
 			Site site = (Site)obj;
 			CDBCommunicationPacket retval = null;
 
-			if (!CDBServer.HasPermission(AuthenticatedUser, site, Site.PermissionsEnum.Edit))
+			if (!CDBServer.HasPermission(AuthenticatedUser, this.Database.GetObject<Site>(CurrentSession, site.DatabaseID) ?? new Site(), Site.PermissionsEnum.Edit))
 			{
 				StatusMessage msg = new StatusMessage();
 				msg.Status = StatusMessage.STATUS_ERROR;
@@ -1065,7 +1066,7 @@ LPR Vault Team<br/>
 			}
 			else
 			{
-				if (!CDBServer.HasPermission(AuthenticatedUser, site, Site.PermissionsEnum.Edit))
+				if (!CDBServer.HasPermission(AuthenticatedUser, this.Database.GetObject<Site>(CurrentSession, site.DatabaseID) ?? new Site(), Site.PermissionsEnum.Edit))
 				{
 					StatusMessage msg = new StatusMessage();
 					msg.Status = StatusMessage.STATUS_ERROR;
@@ -2163,6 +2164,8 @@ LPR Vault Team<br/>
         protected CDBCommunicationPacket GetAuditObjectsCallback(String command, Object obj, int messageid)
         {
             GlobalErrorHandler.LogMessage(LogLevelEnum.Debug, "GetAuditObjectsCallback");
+            if (!HasPermission(command))
+                return CreateResponseStringWithHeader(CDBBaseClass.STATUSMESSAGE, new StatusMessage { Status = StatusMessage.STATUS_ERROR, Message = "Permission denied." }, 0);
 
             AuditObjectRequest auditor = (AuditObjectRequest)obj;
             AuditObjectResults audit_object_results;
