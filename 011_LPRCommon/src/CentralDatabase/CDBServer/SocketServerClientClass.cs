@@ -521,6 +521,7 @@ namespace LPRCommon.CentralDatabase.CDBServer
 				StatusMessage msg = new StatusMessage();
 				msg.Status = StatusMessage.STATUS_OK;
 				retval = CreateResponseStringWithHeader(CDBBaseClass.STATUSMESSAGE, msg, 0);
+				CDBServer.VOIDatamanager.ReloadDatabase(voidb.DatabaseID);
 			}
 			else
 			{
