@@ -623,15 +623,15 @@ namespace LPRCommon.Database
                 query += "DetectionTime <= STR_TO_DATE('" + qp.End.ToString("yyyy-MM-dd HH:mm:ss") +
                     "', '%Y-%m-%d %H:%i:%s') ";
 
-                // "[all]" turns the colour filter off; any other value is a substring match, so
-                // "Red" also matches "Dark Red".
-                if (qp.Color != "[all]")
+                // "[all]" or no value turns the colour filter off; any other value is a substring
+                // match, so "Red" also matches "Dark Red".
+                if (!string.IsNullOrEmpty(qp.Color) && qp.Color != "[all]")
                 {
                     query += "AND Color like @color ";
                     parameters.Add("@color", "%" + qp.Color + "%");
                 }
                 // Same "[all]" rule and substring match for the vehicle make.
-                if (qp.Make != "[all]")
+                if (!string.IsNullOrEmpty(qp.Make) && qp.Make != "[all]")
                 {
                     query += "AND Make like @make ";
                     parameters.Add("@make", "%" + qp.Make + "%");
@@ -765,6 +765,9 @@ namespace LPRCommon.Database
                 }
             }
 
+            // A search by time alone (the daily upload's) still needs a condition after WHERE.
+            if (WhereClauses.Count == 0)
+                WhereClauses.Add("1 = 1");
             bool first = true;
             foreach (var element in WhereClauses)
             {
