@@ -1,53 +1,13 @@
 /*
- * An email message template: a name, a subject and an HTML body holding {FIELD} placeholders. It is
- * XML-serialised in DataServerConfig.EmailTemplates and sent to and from the client, so only its
- * public fields travel. The substitution table inherited from SubstituteTemplateBaseClass is filled
- * per detection and applied by GetProcessedSubject and GetProcessedBody.
+ * An email message template: an HTML body holding {FIELD} placeholders (MessageTemplateClass), kept in
+ * DataServerConfig.EmailTemplates.
  */
 using System;
 
 namespace LPRCommon.Alerts.Email
 {
     [Serializable]
-    public class EmailTemplate : SubstituteTemplateBaseClass
+    public class EmailTemplate : MessageTemplateClass
     {
-        public Guid GUID;
-        public string Name;
-        public string Subject;
-        public string Body;
-
-        public EmailTemplate()
-        {
-            GUID = Guid.NewGuid();
-            Name = "";
-            Subject = "";
-            Body = "";
-        }
-
-        /// <summary>
-        /// Copies the stored values, keeping this object so references already handed out see the change.
-        /// </summary>
-        public void CopyFrom(EmailTemplate template)
-        {
-            GUID = template.GUID;
-            Name = template.Name;
-            Subject = template.Subject;
-            Body = template.Body;
-        }
-
-        public string GetProcessedSubject()
-        {
-            return ReplaceFields(Subject);
-        }
-
-        public string GetProcessedBody()
-        {
-            return ReplaceFields(Body);
-        }
-
-        public override string ToString()
-        {
-            return Name;
-        }
     }
 }

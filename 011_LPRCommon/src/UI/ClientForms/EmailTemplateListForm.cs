@@ -1,15 +1,13 @@
 /*
- * Notifications > Mail Templates: the data server's email templates with Add, Edit and Delete.
- * The list is edited in place and each change is raised as an event; the owner sends the template
- * to the data server (updateemailtemplate).
+ * Notifications > Mail Templates: the data server's email templates with Add, Edit and Delete; each change is
+ * raised as an event and the owner sends the template to the data server (updateemailtemplate).
  */
 using System.Collections.Generic;
-using System.Windows.Forms;
 using LPRCommon.Alerts.Email;
 
 namespace LPRCommon.UI.ClientForms
 {
-    public class EmailTemplateListForm : ItemListForm
+    public class EmailTemplateListForm : TemplateListForm<EmailTemplate>
     {
         public delegate void EmailTemplateChangedEventHandler(EmailTemplate template);
         public delegate void EmailTemplateDeleteEventHandler(EmailTemplate template);
@@ -17,70 +15,18 @@ namespace LPRCommon.UI.ClientForms
         public event EmailTemplateChangedEventHandler EmailTemplateChanged;
         public event EmailTemplateDeleteEventHandler EmailTemplateDeleted;
 
-        protected List<EmailTemplate> Templates;
-
-        public EmailTemplateListForm(List<EmailTemplate> templates)
+        public EmailTemplateListForm(List<EmailTemplate> templates) : base(templates, "Mail Templates", "Mail Template")
         {
-            Templates = templates;
-            Text = "Mail Templates";
-            SetColumns("Name", "Subject");
-            lvItems.Columns[1].Width = 400;
-            FillList();
         }
 
-        private void FillList()
+        protected override void OnTemplateChanged(EmailTemplate template)
         {
-            lvItems.Items.Clear();
-            foreach (EmailTemplate t in Templates)
-            {
-                AddRow(t, t.Name, t.Subject);
-            }
-            UpdateButtons();
+            EmailTemplateChanged?.Invoke(template);
         }
 
-        private bool EditTemplate(EmailTemplate t)
+        protected override void OnTemplateDeleted(EmailTemplate template)
         {
-            TemplateEditForm frm = new TemplateEditForm("Mail Template", t.Name, t.Subject, t.Body);
-            if (frm.ShowDialog() != DialogResult.OK)
-            {
-                return false;
-            }
-            t.Name = frm.TemplateName;
-            t.Subject = frm.Subject;
-            t.Body = frm.Body;
-            return true;
-        }
-
-        protected override void AddItem()
-        {
-            EmailTemplate t = new EmailTemplate();
-            if (EditTemplate(t))
-            {
-                Templates.Add(t);
-                EmailTemplateChanged?.Invoke(t);
-                FillList();
-            }
-        }
-
-        protected override void EditItem()
-        {
-            EmailTemplate t = SelectedTag as EmailTemplate;
-            if (t != null && EditTemplate(t))
-            {
-                EmailTemplateChanged?.Invoke(t);
-                FillList();
-            }
-        }
-
-        protected override void DeleteItem()
-        {
-            EmailTemplate t = SelectedTag as EmailTemplate;
-            if (t != null && MessageBox.Show("Delete the template '" + t.Name + "'?", "Delete Template", MessageBoxButtons.YesNo) == DialogResult.Yes)
-            {
-                Templates.Remove(t);
-                EmailTemplateDeleted?.Invoke(t);
-                FillList();
-            }
+            EmailTemplateDeleted?.Invoke(template);
         }
     }
 }

@@ -1,15 +1,13 @@
 /*
- * Notifications > Forum Templates: the data server's forum (phpBB) post templates with Add, Edit and Delete.
- * The list is edited in place and each change is raised as an event; the owner sends the template
- * to the data server (updateforumtemplate).
+ * Notifications > Forum Templates: the data server's forum (phpBB) post templates with Add, Edit and Delete;
+ * each change is raised as an event and the owner sends the template to the data server (updateforumtemplate).
  */
 using System.Collections.Generic;
-using System.Windows.Forms;
 using LPRCommon.Alerts.PhpBB;
 
 namespace LPRCommon.UI.ClientForms
 {
-    public class PhpBBTemplateListForm : ItemListForm
+    public class PhpBBTemplateListForm : TemplateListForm<PhpBBTemplateClass>
     {
         public delegate void ForumTemplateChangedEventHandler(PhpBBTemplateClass template);
         public delegate void ForumTemplateDeleteEventHandler(PhpBBTemplateClass template);
@@ -17,70 +15,18 @@ namespace LPRCommon.UI.ClientForms
         public event ForumTemplateChangedEventHandler ForumTemplateChanged;
         public event ForumTemplateDeleteEventHandler ForumTemplateDeleted;
 
-        protected List<PhpBBTemplateClass> Templates;
-
-        public PhpBBTemplateListForm(List<PhpBBTemplateClass> templates)
+        public PhpBBTemplateListForm(List<PhpBBTemplateClass> templates) : base(templates, "Forum Templates", "Forum Template")
         {
-            Templates = templates;
-            Text = "Forum Templates";
-            SetColumns("Name", "Subject");
-            lvItems.Columns[1].Width = 400;
-            FillList();
         }
 
-        private void FillList()
+        protected override void OnTemplateChanged(PhpBBTemplateClass template)
         {
-            lvItems.Items.Clear();
-            foreach (PhpBBTemplateClass t in Templates)
-            {
-                AddRow(t, t.Name, t.Subject);
-            }
-            UpdateButtons();
+            ForumTemplateChanged?.Invoke(template);
         }
 
-        private bool EditTemplate(PhpBBTemplateClass t)
+        protected override void OnTemplateDeleted(PhpBBTemplateClass template)
         {
-            TemplateEditForm frm = new TemplateEditForm("Forum Template", t.Name, t.Subject, t.Body);
-            if (frm.ShowDialog() != DialogResult.OK)
-            {
-                return false;
-            }
-            t.Name = frm.TemplateName;
-            t.Subject = frm.Subject;
-            t.Body = frm.Body;
-            return true;
-        }
-
-        protected override void AddItem()
-        {
-            PhpBBTemplateClass t = new PhpBBTemplateClass();
-            if (EditTemplate(t))
-            {
-                Templates.Add(t);
-                ForumTemplateChanged?.Invoke(t);
-                FillList();
-            }
-        }
-
-        protected override void EditItem()
-        {
-            PhpBBTemplateClass t = SelectedTag as PhpBBTemplateClass;
-            if (t != null && EditTemplate(t))
-            {
-                ForumTemplateChanged?.Invoke(t);
-                FillList();
-            }
-        }
-
-        protected override void DeleteItem()
-        {
-            PhpBBTemplateClass t = SelectedTag as PhpBBTemplateClass;
-            if (t != null && MessageBox.Show("Delete the template '" + t.Name + "'?", "Delete Template", MessageBoxButtons.YesNo) == DialogResult.Yes)
-            {
-                Templates.Remove(t);
-                ForumTemplateDeleted?.Invoke(t);
-                FillList();
-            }
+            ForumTemplateDeleted?.Invoke(template);
         }
     }
 }
