@@ -7,7 +7,6 @@
  * the Axis class, the lifecycle overrides do no camera work.
  */
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using Emgu.CV;
 using Emgu.CV.Structure;
@@ -127,58 +126,12 @@ namespace LPRCommon.LPR.CameraLPR.Wisenet
             NewResult(newres);
         }
 
+        /// <summary>
+        /// The event as the Axis event is read (its field names, plate box and time format).
+        /// </summary>
         [JsonObject(MemberSerialization.OptIn)]
-        public class WisenetLocation
+        public class WisenetResponse : Axis.AxisLPRCameraClass.AxisResponse
         {
-            [JsonProperty(PropertyName = "lat", Required = Required.Default)]
-            public double lat { get; set; }
-
-            [JsonProperty(PropertyName = "lon", Required = Required.Default)]
-            public double lon { get; set; }
-        }
-
-        [JsonObject(MemberSerialization.OptIn)]
-        public class WisenetResponse
-        {
-            [JsonProperty(PropertyName = "sensorProviderID", Required = Required.Default)]
-            public string sensorProviderID { get; set; }
-            [JsonProperty(PropertyName = "geotag", Required = Required.Default)]
-            public WisenetLocation geotag { get; set; }
-            [JsonProperty(PropertyName = "plateASCII", Required = Required.Default)]
-            public string plateASCII { get; set; }
-            [JsonProperty(PropertyName = "plateConfidence", Required = Required.Default)]
-            public string plateConfidence { get; set; }
-            [JsonProperty(PropertyName = "plateCoordinates", Required = Required.Default)]
-            public List<int> plateCoordinates { get; set; }
-            [JsonProperty(PropertyName = "carVerticalDirection", Required = Required.Default)]
-            public string carVerticalDirection { get; set; }
-            [JsonProperty(PropertyName = "timeDetection", Required = Required.Default)]
-            public string timeDetection { get; set; }
-
-            /// <summary>
-            /// Four integers x, y, width, height; anything else gives Rectangle.Empty (no box).
-            /// </summary>
-            public Rectangle GetPlateRect()
-            {
-                if (this.plateCoordinates != null && this.plateCoordinates.Count == 4)
-                {
-                    return new Rectangle(this.plateCoordinates[0], this.plateCoordinates[1], this.plateCoordinates[2], this.plateCoordinates[3]);
-                }
-                return Rectangle.Empty;
-            }
-
-            /// <summary>
-            /// "yyyyMMdd HHmmss000" as sent by the Axis-style event; otherwise the time of processing.
-            /// </summary>
-            public DateTime GetDetectionTime()
-            {
-                DateTime t;
-                if (this.timeDetection != null && DateTime.TryParseExact(this.timeDetection, "yyyyMMdd HHmmss000", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out t))
-                {
-                    return t;
-                }
-                return DateTime.Now;
-            }
         }
     }
 }
