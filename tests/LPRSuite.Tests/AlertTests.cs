@@ -58,17 +58,14 @@ namespace LPRSuite.Tests
             Directory.CreateDirectory(images);
             DataServerConfig config = new DataServerConfig
             {
-                DataServerName = "AlertsDS", ListenInterface = "127.0.0.1", ListenPort = ChannelTests.FreePort(),
-                PopupListenPort = ChannelTests.FreePort(), RemoteManagerPort = ChannelTests.FreePort(),
-                DatabaseServer = "127.0.0.1", DatabaseDatabase = database, ImageStorageDirectory = images,
+                DataServerName = "AlertsDS", DatabaseDatabase = database, ImageStorageDirectory = images,
                 Mail_SMTPServerName = "127.0.0.1", Mail_SMTPServerPort = SmtpPort, Mail_SMTPLoginUser = "", Mail_EmailFrom = "alerts@test.local",
                 BulkSMS_URL = Http + "/bulksms", BulkSMS_Username = "bu", BulkSMS_Password = "bp",
                 Clickatell_URL = Http + "/clickatell", Clickatell_Username = "cu", Clickatell_Password = "cp", Clickatell_API_ID = "42",
             };
-            LicenceManagerClass licence = new LicenceManagerClass("AlertTests", "1.0.0", null, LicenceServerClass.LicenceEntry.ValidApplicationEnum.DataServer);
-            licence.CurrentStatus.LicenceStatus = LicenceServerClass.LicenceEntry.LicenceStatusEnum.FullLicence;
-            Server = new DataServerClass(config, licence) { RESTPort = ChannelTests.FreePort(), DatabaseAdministratorUsername = "lpradmin", DatabaseAdministratorPassword = "lpradmin_password" };
-            Assert.True(Server.Start(), "the data server did not start");
+            bool started;
+            Server = DataServerTests.StartServer(config, DataServerTests.Licensed(), out started);
+            Assert.True(started, "the data server did not start");
             Assert.True(Server.Database.AddVehicleOfInterest(new VehicleOfInterest { NumberPlate = Plate, Make = "Toyota", Model = "Corolla", Colour = "Red", Notes = "stolen", Levels = new List<int> { 1 } }));
             Server.AlertProcessor.UpdateVehiclesOfInterest();
             Thread.Sleep(1000);

@@ -137,11 +137,6 @@ namespace LPRSuite.Tests
                     "\",\"UTC\":\"" + DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss:000") + "\",\"PhotoName\":\"p1.jpg\",\"PlateRect\":{\"left\":10,\"top\":50,\"right\":30,\"bottom\":60}}]}";
                 GeoVision.Answer = path => path == "/Picture.cgi" ? Jpeg(640, 480) : Encoding.ASCII.GetBytes(read);
                 Config.DataServerName = "CamsTest";
-                Config.ListenInterface = "127.0.0.1";
-                Config.ListenPort = ChannelTests.FreePort();
-                Config.PopupListenPort = ChannelTests.FreePort();
-                Config.RemoteManagerPort = ChannelTests.FreePort();
-                Config.DatabaseServer = "127.0.0.1";
                 Config.DatabaseDatabase = Database;
                 Config.ImageStorageDirectory = Path.Combine(Folder, "images");
                 Config.LPRDataUpload = new LPRDataUploadConfig { Enabled = true, ServerAddress = "127.0.0.1", UserName = "lpr", Password = "lpr", StoragePath = Path.Combine(Folder, "upload"), LastUploadTime = DateTime.Now };
@@ -153,12 +148,12 @@ namespace LPRSuite.Tests
                 Config.OutgoingDataSyncSettings.Servers.Add(new DataSync_UploadITS { Name = "ITS", Enabled = true, UniqueID = 2, ServerAddress = "http://127.0.0.1:" + Sync.Port, Port = (ushort)Sync.Port, Path = "its/plateread", ApiKey = "its-key" });
                 Config.OutgoingDataSyncSettings.Servers.Add(new DataSync_UploadRedDot { Name = "RedDot", Enabled = true, UniqueID = 3, URL = "http://127.0.0.1:" + Sync.Port + "/", AuthenticationToken = "reddot-token" });
 
-                LicenceManagerClass licence = new LicenceManagerClass("DataServer", "1.0.0", null, LicenceServerClass.LicenceEntry.ValidApplicationEnum.DataServer);
-                licence.CurrentStatus.LicenceStatus = LicenceServerClass.LicenceEntry.LicenceStatusEnum.FullLicence;
+                LicenceManagerClass licence = DataServerTests.Licensed();
                 licence.CurrentStatus.LPRCameras = 3;
                 licence.CurrentStatus.Handhelds = 0;
-                DS = new DataServerClass(Config, licence) { DatabaseAdministratorUsername = "lpradmin", DatabaseAdministratorPassword = "lpradmin_password", RESTPort = ChannelTests.FreePort() };
-                Assert.True(DS.Start(), "the data server did not start");
+                bool started;
+                DS = DataServerTests.StartServer(Config, licence, out started);
+                Assert.True(started, "the data server did not start");
             }
 
             public List<DetectionResult> Stored(string plate)

@@ -109,18 +109,6 @@ namespace LPRSuite.Tests
             return config;
         }
 
-        private static byte[] Jpeg(int width, int height)
-        {
-            using (Bitmap b = new Bitmap(width, height))
-            using (MemoryStream m = new MemoryStream())
-            {
-                using (Graphics g = Graphics.FromImage(b))
-                    g.Clear(Color.SteelBlue);
-                b.Save(m, ImageFormat.Jpeg);
-                return m.ToArray();
-            }
-        }
-
         private static DetectionResult Detection(string plate, string camera, DateTime time, byte[] frame = null)
         {
             return new DetectionResult { NumberPlate = plate, CameraName = camera, LPRServerName = "LPR1", CountryCode = "ZA", DetectionTime = time, DetectionFrameJPG = frame };
@@ -421,7 +409,7 @@ namespace LPRSuite.Tests
         public void ASearchPagesAThousandResultsAtATimeAndShowsTheSelectedDetectionsFrame()
         {
             DateTime now = DateTime.Now;
-            ds.Server.RecordDetection(Detection("PG0000", "Paging lane", now.AddMinutes(-30), Jpeg(320, 240)));
+            ds.Server.RecordDetection(Detection("PG0000", "Paging lane", now.AddMinutes(-30), DataServerTests.Jpeg(320, 240)));
             for (int i = 1; i <= 1000; i++)
                 ds.Server.RecordDetection(Detection("PG" + i.ToString("D4"), "Paging lane", now.AddMinutes(-10)));
 
@@ -580,7 +568,7 @@ namespace LPRSuite.Tests
         [Fact]
         public void TheCameraStatusReportShowsEachCamerasLastDetection()
         {
-            DetectionResult last = Detection("RP0001", "Report lane", DateTime.Now, Jpeg(320, 240));
+            DetectionResult last = Detection("RP0001", "Report lane", DateTime.Now, DataServerTests.Jpeg(320, 240));
             ds.Server.RecordDetection(last);
             using (Client client = new Client(ds, "admin", "admin_password"))
             {

@@ -40,18 +40,10 @@ namespace LPRSuite.Tests
                 Directory.CreateDirectory(Images);
                 DataServerConfig config = new DataServerConfig
                 {
-                    ListenInterface = "127.0.0.1", ListenPort = ChannelTests.FreePort(), PopupListenPort = ChannelTests.FreePort(),
-                    RemoteManagerPort = DataServerClientTests.FreeShortPort(), DatabaseServer = "127.0.0.1", DatabaseDatabase = Database,
-                    DatabaseUsername = Database, DatabasePassword = "ds_password", ImageStorageDirectory = Images, DataServerName = "Test site"
+                    DatabaseDatabase = Database, DatabaseUsername = Database, DatabasePassword = "ds_password", ImageStorageDirectory = Images, DataServerName = "Test site"
                 };
-                Licence = new LicenceManagerClass(LicenceServerClass.LicenceEntry.DATASERVER_APPLICATION, "1.5.0", null,
-                    LicenceServerClass.LicenceEntry.ValidApplicationEnum.DataServer);
-                Licence.CurrentStatus.LicenceStatus = LicenceServerClass.LicenceEntry.LicenceStatusEnum.FullLicence;
-                Server = new DataServerClass(config, Licence)
-                {
-                    DatabaseAdministratorUsername = "lpradmin", DatabaseAdministratorPassword = "lpradmin_password", RESTPort = ChannelTests.FreePort()
-                };
-                Started = Server.Start();
+                Licence = Licensed();
+                Server = StartServer(config, Licence, out Started);
                 WaitForSchemaThreads();
             }
 
@@ -61,6 +53,34 @@ namespace LPRSuite.Tests
                 Sql("DROP DATABASE IF EXISTS `" + Database + "`; DROP USER IF EXISTS `" + Database + "`;");
                 Directory.Delete(Images, true);
             }
+        }
+
+        /// <summary>A licence manager whose licence the test sets: a full licence.</summary>
+        internal static LicenceManagerClass Licensed()
+        {
+            LicenceManagerClass licence = new LicenceManagerClass(LicenceServerClass.LicenceEntry.DATASERVER_APPLICATION, "1.5.0", null,
+                LicenceServerClass.LicenceEntry.ValidApplicationEnum.DataServer);
+            licence.CurrentStatus.LicenceStatus = LicenceServerClass.LicenceEntry.LicenceStatusEnum.FullLicence;
+            return licence;
+        }
+
+        /// <summary>
+        /// Starts a data server as DataServer.exe starts it: on loopback and free ports, its database (named in the
+        /// config) created through the lpradmin account.
+        /// </summary>
+        internal static DataServerClass StartServer(DataServerConfig config, LicenceManagerClass licence, out bool started)
+        {
+            config.ListenInterface = "127.0.0.1";
+            config.ListenPort = ChannelTests.FreePort();
+            config.PopupListenPort = ChannelTests.FreePort();
+            config.RemoteManagerPort = DataServerClientTests.FreeShortPort();
+            config.DatabaseServer = "127.0.0.1";
+            DataServerClass server = new DataServerClass(config, licence)
+            {
+                DatabaseAdministratorUsername = "lpradmin", DatabaseAdministratorPassword = "lpradmin_password", RESTPort = ChannelTests.FreePort()
+            };
+            started = server.Start();
+            return server;
         }
 
         private readonly RunningServer ds;
@@ -115,7 +135,7 @@ namespace LPRSuite.Tests
             return response.Content.ReadAsByteArrayAsync().Result;
         }
 
-        private static byte[] Jpeg(int width, int height)
+        internal static byte[] Jpeg(int width, int height)
         {
             using (Bitmap b = new Bitmap(width, height))
             using (MemoryStream m = new MemoryStream())
