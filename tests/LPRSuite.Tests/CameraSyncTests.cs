@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -315,25 +316,55 @@ namespace LPRSuite.Tests
         }
 
         [Fact]
-        public void TheUploadKeepsReducedFramesByDateFindsTheDaysDetectionsAndKeepsThemWhenTheShareIsUnreachable()
+        public void TheUploadKeepsReducedFramesByDateAndKeepsThemWhenTheShareIsUnreachable()
         {
             DetectionResult dr = Detection("UP001");
             server.DS.RecordDetection(dr);
-            string day = Path.Combine(server.Config.LPRDataUpload.StoragePath, dr.DetectionTime.ToString("yyyy"), dr.DetectionTime.ToString("MM"), dr.DetectionTime.ToString("dd"));
-            string frame = Path.Combine(day, dr.DetectionTime.ToString("HH"), dr.DetectionTime.ToString("mm"), "Img" + dr.DatabaseID + "_Frm.jpg");
+            string frame = Frame(dr);
             Assert.True(File.Exists(frame), frame + " was not written");
             Assert.True(File.Exists(frame.Replace("_Frm", "_Plate")));
             using (Bitmap b = new Bitmap(frame))
                 Assert.True(b.Width < 640 / 2);
 
-            // The search the upload makes for the day's CSV (the day, no other condition, no limit).
-            DBSearchQueryParameters csv = new DBSearchQueryParameters { Start = dr.DetectionTime.Date, End = dr.DetectionTime.Date.AddDays(1).AddSeconds(-1), MaximumResults = -1 };
-            Assert.True(server.DS.Database.GetSearchResults(csv));
-            Assert.Contains(csv.SearchResults.Results, r => r.NumberPlate == "UP001" && r.CameraName == "Gate");
-
             server.DS.LPRDataUploadProcessor.UploadDataToDataShare(server.DS.Database, dr.DetectionTime.Date);
             server.DS.LPRDataUploadProcessor.Shutdown();
             Assert.True(File.Exists(frame));
+        }
+
+        [Fact]
+        public void TheUploadMirrorsTheDaysFramesAndZippedCsvToTheFtpsShare()
+        {
+            DetectionResult dr = Detection("UP002");
+            dr.DetectionTime = dr.DetectionTime.AddTicks(-(dr.DetectionTime.Ticks % TimeSpan.TicksPerSecond));
+            dr.Latitude = -33.5f;
+            dr.Longitude = 18.25f;
+            server.DS.RecordDetection(dr);
+            string frame = Frame(dr), day = Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(frame)));
+            Assert.True(File.Exists(frame), frame + " was not written");
+            using (FtpsShare share = new FtpsShare(server.Folder, "lpr", "lpr"))
+            {
+                string remote = Path.Combine(share.Root, dr.DetectionTime.ToString("yyyy"), dr.DetectionTime.ToString("MM"), dr.DetectionTime.ToString("dd"));
+                server.DS.LPRDataUploadProcessor.UploadDataToDataShare(server.DS.Database, dr.DetectionTime.Date);
+                for (int i = 0; i < 300 && (!File.Exists(Path.Combine(remote, "results.zip")) || Directory.Exists(day + "_Upload")); i++)
+                    Thread.Sleep(100);
+                Assert.False(Directory.Exists(day + "_Upload"), "the uploaded day was not removed");
+                string sub = dr.DetectionTime.ToString("HH") + "\\" + dr.DetectionTime.ToString("mm") + "\\Img" + dr.DatabaseID;
+                Assert.True(File.Exists(Path.Combine(remote, dr.DetectionTime.ToString("HH"), dr.DetectionTime.ToString("mm"), "Img" + dr.DatabaseID + "_Plate.jpg")));
+                using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(remote, "results.zip")))
+                using (StreamReader csv = new StreamReader(zip.GetEntry("results.csv").Open()))
+                {
+                    string[] lines = csv.ReadToEnd().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                    Assert.Equal("Number Plate,Date,Latitude,Longitude,CameraName,Frame Image,Plate Image", lines[0]);
+                    Assert.Contains("UP002," + dr.DetectionTime.ToString("yyyy/MM/dd HH:mm:ss") + ",-33.5,18.25,Gate," + sub + "_Frm.jpg," + sub + "_Plate.jpg", lines);
+                }
+            }
+        }
+
+        /// <summary>Where the upload keeps a detection's reduced frame: StoragePath\yyyy\MM\dd\HH\mm\Img&lt;id&gt;_Frm.jpg.</summary>
+        string Frame(DetectionResult dr)
+        {
+            return Path.Combine(server.Config.LPRDataUpload.StoragePath, dr.DetectionTime.ToString("yyyy"), dr.DetectionTime.ToString("MM"), dr.DetectionTime.ToString("dd"),
+                dr.DetectionTime.ToString("HH"), dr.DetectionTime.ToString("mm"), "Img" + dr.DatabaseID + "_Frm.jpg");
         }
 
         [Fact]
