@@ -35,8 +35,11 @@ namespace LPRSuite.Tests
             certificate = new X509Certificate2(Path.Combine(folder, "share.pfx"), "share");
             string trust = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "new-certs", "Trust");
             Directory.CreateDirectory(trust);
-            trusted = Path.Combine(trust, OpenSsl(folder, "x509 -hash -noout -in share.crt").Trim() + ".0");
-            File.Copy(Path.Combine(folder, "share.crt"), trusted, true);
+            string hash = OpenSsl(folder, "x509 -hash -noout -in share.crt").Trim();
+            int n = 0;
+            while (File.Exists(trusted = Path.Combine(trust, hash + "." + n)))
+                n++;
+            File.Copy(Path.Combine(folder, "share.crt"), trusted);
             listener.Start();
             new Thread(() =>
             {
