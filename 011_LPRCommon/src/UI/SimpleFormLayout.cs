@@ -34,6 +34,16 @@ namespace LPRCommon.UI
             return c;
         }
 
+        /// <summary>Puts each control on its own row, from row 0, with its caption beside it ("" for none).</summary>
+        public static void AddRows(Control parent, Control[] controls, string[] captions)
+        {
+            for (int row = 0; row < controls.Length; row++)
+            {
+                AddLabel(parent, row, captions[row]);
+                AddControl(parent, controls[row], row);
+            }
+        }
+
         public static TextBox AddTextRow(Control parent, int row, string caption, string value, bool password = false, int width = 220)
         {
             AddLabel(parent, row, caption);

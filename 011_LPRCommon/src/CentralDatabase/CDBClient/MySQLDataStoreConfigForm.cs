@@ -4,8 +4,8 @@
  * changed only on OK.
  */
 using System;
-using System.Drawing;
 using System.Windows.Forms;
+using LPRCommon.UI;
 using Newtonsoft.Json;
 
 using LPRCommon.CentralDatabase.Types;
@@ -89,27 +89,10 @@ namespace LPRCommon.CentralDatabase.CDBClient
             tbDatabaseName = new TextBox { Name = "tbDatabaseName" };
             Control[] fields = { tbName, cbDefault, tbServer, nudPort, tbUsername, tbPassword, tbDatabaseName };
             string[] labels = { "Name", "", "Server address", "Port", "Username", "Password", "Database name" };
-            for (int i = 0; i < fields.Length; i++)
-            {
-                Controls.Add(new Label { Text = labels[i], Location = new Point(8, 11 + i * 28), Size = new Size(100, 16) });
-                fields[i].Location = new Point(112, 8 + i * 28);
-                fields[i].Size = new Size(200, 20);
-                Controls.Add(fields[i]);
-            }
-            Button btnOK = new Button { Text = "OK", Name = "btnOK", Location = new Point(156, 208), Size = new Size(75, 23) };
-            Button btnCancel = new Button { Text = "Cancel", Name = "btnCancel", Location = new Point(237, 208), Size = new Size(75, 23), DialogResult = DialogResult.Cancel };
-            btnOK.Click += btnOK_Click;
-            Controls.Add(btnOK);
-            Controls.Add(btnCancel);
-            AcceptButton = btnOK;
-            CancelButton = btnCancel;
-            ClientSize = new Size(320, 240);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterParent;
+            SimpleFormLayout.SetupDialog(this, "MySQL Data Store", 400, 240);
+            SimpleFormLayout.AddRows(this, fields, labels);
+            SimpleFormLayout.AddOkCancel(this, btnOK_Click);
             Name = "MySQLDataStoreConfigForm";
-            Text = "MySQL Data Store";
         }
     }
 }
