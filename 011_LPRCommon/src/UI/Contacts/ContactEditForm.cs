@@ -62,16 +62,7 @@ namespace LPRCommon.UI.Contacts
             c.CellPhone = frm.Fields[3].Text;
             for (int i = 0; i < frm.clbMembership.Items.Count; i++)
             {
-                ContactGroup g = (ContactGroup)((Entry)frm.clbMembership.Items[i]).Value;
-                if (frm.clbMembership.GetItemChecked(i))
-                {
-                    c.AddGroupMembership(g);
-                }
-                else
-                {
-                    c.RemoveGroupMembership(g);
-                    g.RemoveMember(c);
-                }
+                SetMembership(c, (ContactGroup)((Entry)frm.clbMembership.Items[i]).Value, frm.clbMembership.GetItemChecked(i));
             }
             return true;
         }
@@ -90,18 +81,23 @@ namespace LPRCommon.UI.Contacts
             g.Name = frm.Fields[0].Text;
             for (int i = 0; i < frm.clbMembership.Items.Count; i++)
             {
-                Contact c = (Contact)((Entry)frm.clbMembership.Items[i]).Value;
-                if (frm.clbMembership.GetItemChecked(i))
-                {
-                    c.AddGroupMembership(g);
-                }
-                else
-                {
-                    c.RemoveGroupMembership(g);
-                    g.RemoveMember(c);
-                }
+                SetMembership((Contact)((Entry)frm.clbMembership.Items[i]).Value, g, frm.clbMembership.GetItemChecked(i));
             }
             return true;
+        }
+
+        /// <summary>Makes the contact a member of the group, or takes it out on both sides.</summary>
+        static void SetMembership(Contact c, ContactGroup g, bool member)
+        {
+            if (member)
+            {
+                c.AddGroupMembership(g);
+            }
+            else
+            {
+                c.RemoveGroupMembership(g);
+                g.RemoveMember(c);
+            }
         }
 
         /// <summary>
