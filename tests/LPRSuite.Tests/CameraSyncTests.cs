@@ -349,7 +349,7 @@ namespace LPRSuite.Tests
                     Thread.Sleep(100);
                 Assert.False(Directory.Exists(day + "_Upload"), "the uploaded day was not removed");
                 string sub = dr.DetectionTime.ToString("HH") + "\\" + dr.DetectionTime.ToString("mm") + "\\Img" + dr.DatabaseID;
-                Assert.True(File.Exists(Path.Combine(remote, dr.DetectionTime.ToString("HH"), dr.DetectionTime.ToString("mm"), "Img" + dr.DatabaseID + "_Plate.jpg")));
+                Assert.True(File.Exists(Path.Combine(remote, frame.Substring(day.Length + 1).Replace("_Frm", "_Plate"))));
                 using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(remote, "results.zip")))
                 using (StreamReader csv = new StreamReader(zip.GetEntry("results.csv").Open()))
                 {
