@@ -1157,8 +1157,7 @@ namespace CATBROWSERLib {
         /// queue.
         /// </summary>
         public void Dispose() {
-            // Finalize is called directly here, so this cleanup runs at disposal time instead of
-            // at garbage collection.
+            // The sinks are released here, at disposal time instead of at garbage collection.
             this.ReleaseAllSinks();
             // After this, the garbage collector does not call the finalizer again for this
             // instance.

@@ -89,11 +89,6 @@ namespace ObvoBex.WebClient.Types
         }
 
         /// <summary>
-        /// Members are numbered implicitly from Unknown = 0, so Pending is 1 and Dismiss is 10. The
-        /// last two labels are lower case, unlike the others, so text compared against GetTextValue
-        /// results must use the same case.
-        /// </summary>
-        /// <summary>
         /// Special access levels of a VOI record beside the numbered levels L1, L2, ...: the
         /// Unicode plate checkers add 48 and the resident level is 49.
         /// </summary>
@@ -103,6 +98,11 @@ namespace ObvoBex.WebClient.Types
             eRESIDENT = 49
         }
 
+        /// <summary>
+        /// Members are numbered implicitly from Unknown = 0, so Pending is 1 and Dismiss is 10. The
+        /// last two labels are lower case, unlike the others, so text compared against GetTextValue
+        /// results must use the same case.
+        /// </summary>
         public enum VerificationStatusEnum
         {
             [TextValue("Unknown")]

@@ -1,6 +1,6 @@
 // Stand-in for the VALMENO.LPR video plate engine: the engine does not ship with the repo.
 // Compiled into VALMENOLPR (007), whose LicensePlateDetected delegate names it. It is unlicensed
-// and reads nothing itself: a plate is only reported when a caller hands one in for a frame.
+// and reads nothing itself, so it never reports a plate.
 namespace VALMENO.LPR
 {
     public class LPREngineVideo
@@ -11,13 +11,6 @@ namespace VALMENO.LPR
         public bool IsLicensed
         {
             get { return false; }
-        }
-
-        /// <summary>Reports a plate the caller already holds for the given frame.</summary>
-        public void SupplyResult(LicensePlate plate, long frameId)
-        {
-            if (plate != null && OnLicensePlateDetected != null)
-                OnLicensePlateDetected(this, plate, frameId);
         }
     }
 }

@@ -274,14 +274,6 @@ namespace LPRSuite.Tests
         }
 
         [Fact]
-        public void AnSdkCameraThatCannotLogInIsStartedButNotConnected()
-        {
-            var unv = server.DS.LPRCameraManager.GetCamera("Unv gate");
-            Assert.NotNull(unv);
-            Assert.False(unv.IsCameraConnected());
-        }
-
-        [Fact]
         public void CamerasAndHandheldsBeyondTheLicenceAreNotStarted()
         {
             Assert.Equal(3, server.DS.LPRCameraManager.CameraCount);

@@ -97,16 +97,19 @@ namespace LPRSuite.Tests
                 t.Join(30000);
         }
 
-        private static List<string> Sql(string sql, string database = null)
+        private static List<string> Sql(string sql, string database = null, string schema = null)
         {
             List<string> rows = new List<string>();
             using (MySqlConnection c = new MySqlConnection(Admin + (database != null ? "Database=" + database + ";" : "")))
             {
                 c.Open();
                 using (MySqlCommand cmd = new MySqlCommand(sql, c))
-                using (MySqlDataReader r = cmd.ExecuteReader())
-                    while (r.Read())
-                        rows.Add(r.GetValue(0).ToString());
+                {
+                    cmd.Parameters.AddWithValue("@schema", schema);
+                    using (MySqlDataReader r = cmd.ExecuteReader())
+                        while (r.Read())
+                            rows.Add(r.GetValue(0).ToString());
+                }
             }
             return rows;
         }
@@ -317,13 +320,13 @@ namespace LPRSuite.Tests
                 Assert.True(new MySQLDetectionDatabaseUpdate().CheckDatabase(config, true));
                 WaitForSchemaThreads();
 
-                List<string> tables = Sql("SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_SCHEMA = '" + database + "'");
+                List<string> tables = Sql("SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_SCHEMA = @schema", schema: database);
                 foreach (string table in new[] { "lprentry", "lprentry_metadata", "lprframe", "users", "systemconfig", "vehicleofinterest", "vehicleofinterest_archive",
                     "voi_detection", "voi_annotation", "ignore_vehicles", "contact", "contactgroup", "contactgroupmembership", "daily_camera_reads" })
                     Assert.Contains(table, tables);
                 Assert.Equal(new[] { "1.1" }, Sql("SELECT Value FROM systemconfig WHERE Parameter = 'dbversion'", database));
-                Assert.Contains("NumberPlateINDEX", Sql("SELECT INDEX_NAME FROM INFORMATION_SCHEMA.STATISTICS WHERE TABLE_SCHEMA = '" + database + "' AND TABLE_NAME = 'lprentry'"));
-                Assert.Contains("Levels", Sql("SELECT COLUMN_NAME FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA = '" + database + "' AND TABLE_NAME = 'voi_detection'"));
+                Assert.Contains("NumberPlateINDEX", Sql("SELECT INDEX_NAME FROM INFORMATION_SCHEMA.STATISTICS WHERE TABLE_SCHEMA = @schema AND TABLE_NAME = 'lprentry'", schema: database));
+                Assert.Contains("Levels", Sql("SELECT COLUMN_NAME FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA = @schema AND TABLE_NAME = 'voi_detection'", schema: database));
                 Assert.Empty(errors);
             }
             finally

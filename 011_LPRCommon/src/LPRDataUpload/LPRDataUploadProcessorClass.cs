@@ -386,7 +386,7 @@ namespace LPRCommon.LPRDataUpload
 
                     foreach (String FN in Directory.GetFiles(cd))
                     {
-                        // The remote name is the last backslash-separated segment of the local
+                        // The remote name is the last segment (split on \ or /) of the local
                         // path, appended to the remote folder.
                         String[] spl = FN.Split('\\', '/');
 
