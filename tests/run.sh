@@ -17,4 +17,5 @@ mariadb -e "CREATE USER IF NOT EXISTS 'lpradmin'@'localhost' IDENTIFIED BY 'lpra
   CREATE USER IF NOT EXISTS 'lpradmin'@'127.0.0.1' IDENTIFIED BY 'lpradmin_password';
   GRANT ALL PRIVILEGES ON *.* TO 'lpradmin'@'127.0.0.1' WITH GRANT OPTION; FLUSH PRIVILEGES;"
 export MONO_IOMAP=all
-xvfb-run -a dotnet test LPRSuite.sln
+dotnet build LPRSuite.sln
+xvfb-run -a dotnet test LPRSuite.sln --no-build
