@@ -10,8 +10,10 @@ using System.Threading;
 using LPRCommon;
 using LPRCommon.Alerts;
 using LPRCommon.Config;
+using LPRCommon.Database;
 using LPRCommon.DataServer;
 using LPRCommon.Licensing;
+using LPRCommon.Networking;
 using LPRCommon.Networking.HttpMultipartParser;
 using LPRCommon.Utility;
 using LPRCommon.Utility.ErrorHandler;
@@ -351,6 +353,57 @@ namespace LPRSuite.Tests
             for (int i = 0; i < 150 && f.Server.AlertProcessor.GetNotificationClients().Count > 0; i++)
                 Thread.Sleep(100);
             Assert.Empty(f.Server.AlertProcessor.GetNotificationClients());
+        }
+
+        [Fact]
+        public void APopupRuleForReadsOnNoListReachesAUserAllowedToReceiveAlerts()
+        {
+            f.SetRules(new PopupNotificationConfig { NotificationName = "not listed", ConditionNotVehicleOfInterest = true });
+            List<NetworkClientNotification> received = new List<NetworkClientNotification>();
+            PopupNotificationClient client = new PopupNotificationClient();
+            client.NewNotification += (c, n) => { lock (received) { received.Add(n); Monitor.PulseAll(received); } };
+            client.Connect(new DataServerConnectionConfig { Server = "127.0.0.1", Port = f.Server.Configuration.ListenPort, NotificationPort = f.Server.Configuration.PopupListenPort, Username = "admin", Password = "admin_password", ProfileName = "ops" });
+            try
+            {
+                for (int i = 0; i < 100 && f.Server.AlertProcessor.GetNotificationClients().Count == 0; i++)
+                    Thread.Sleep(100);
+                DetectionResult dr = AlertServerFixture.Detection();
+                dr.NumberPlate = "ND000001";
+
+                f.Server.RecordDetection(dr);
+
+                NetworkClientNotification popup = AlertServerFixture.WaitFor(received, n => n.NotificationStatus == NetworkClientNotification.NEW);
+                Assert.True(popup != null, "no popup; errors: " + string.Join(" | ", f.Errors));
+                Assert.Equal("ND000001", popup.Detection.NumberPlate);
+                Assert.Null(popup.VOI);
+            }
+            finally
+            {
+                client.RequestStop();
+            }
+            // The other popup test expects its own client alone: wait until the server drops this one.
+            for (int i = 0; i < 150 && f.Server.AlertProcessor.GetNotificationClients().Count > 0; i++)
+                Thread.Sleep(100);
+        }
+
+        [Fact]
+        public void AVehicleOfInterestAddedAsTheHashOfItsPlateRaisesItsRuleForAReadOfThatPlate()
+        {
+            HttpGetNotificationConfig get = Get("hashed", f.Http + "/hashed?plate={NUMBERPLATE}");
+            get.ConditionVehicleOfInterest = true;
+            get.VOIConditionLevelList.Add(2);
+            f.SetRules(get);
+            VehicleOfInterest voi = new VehicleOfInterest { NumberPlate = VehicleOfInterest.EncryptePlate("HS123456"), Make = "Ford", Model = "Fiesta", Colour = "Blue", Notes = "hashed", Levels = new List<int> { 2 } };
+            Assert.True(DataServerQueryClass.UpdateVOI(new DataServerConnectionConfig { Server = "127.0.0.1", Port = f.Server.Configuration.ListenPort },
+                new UserDetails { Username = "admin", Password = "admin_password" }, voi));
+            // The server reloads its list on a thread of its own.
+            Thread.Sleep(1000);
+            DetectionResult dr = AlertServerFixture.Detection();
+            dr.NumberPlate = "HS123456";
+
+            f.Server.RecordDetection(dr);
+
+            Assert.Equal("GET", f.Received("/hashed?plate=HS123456").Method);
         }
 
         [Fact]

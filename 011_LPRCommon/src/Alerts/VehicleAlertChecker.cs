@@ -1056,7 +1056,7 @@ namespace LPRCommon.Alerts
                 foreach (VehicleOfInterest v in VehiclesOfInterestList)
                 {
                     bool bMatch = false;
-                    if ((v.NumberPlate == dr.NumberPlate) || (v.NumberPlate == encodedPlate))
+                    if ((v.NumberPlate == dr.NumberPlate) || string.Equals(v.NumberPlate, encodedPlate, StringComparison.OrdinalIgnoreCase))
                     {
                         bMatch = true;
                     }

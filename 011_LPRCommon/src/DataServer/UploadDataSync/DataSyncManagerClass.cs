@@ -500,7 +500,7 @@ namespace LPRCommon.DataServer.UploadDataSync
 
             // JSON data, when present, is deserialised in full, and the field-by-field mapping
             // below applies only when it is absent.
-            if(notification.VOI.JSONData != null)
+            if(notification.VOI?.JSONData != null)
             {
                 vdv.VOI = Newtonsoft.Json.JsonConvert.DeserializeObject<VOI>(notification.VOI.JSONData);
             }
