@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using LPRCommon;
+using LPRCommon.Alerts;
 using LPRCommon.Config;
 using LPRCommon.Database;
 using LPRCommon.DataServer;
@@ -122,6 +123,11 @@ namespace LPRSuite.Tests
             MultipartFormDataContent form = new MultipartFormDataContent();
             for (int i = 0; i < fields.Length; i += 2)
                 form.Add(new StringContent(fields[i + 1]), fields[i]);
+            return Post(path, form);
+        }
+
+        private HttpResponseMessage Post(string path, MultipartFormDataContent form)
+        {
             using (HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
             {
                 HttpResponseMessage response = client.PostAsync("http://127.0.0.1:" + ds.Server.Configuration.ListenPort + path, form).Result;
@@ -330,6 +336,75 @@ namespace LPRSuite.Tests
             {
                 GlobalErrorHandler.NewLoggerEvent -= listener;
                 Sql("DROP DATABASE IF EXISTS `" + database + "`;");
+            }
+        }
+
+        [Fact]
+        public void ARemoteSitesLocalListIsDownloadedIntoTheListNamedAfterTheSite()
+        {
+            using (RunningServer remote = new RunningServer())
+            {
+                Assert.True(remote.Started, "the remote site did not start");
+                Assert.True(remote.Server.Database.AddVehicleOfInterest(new VehicleOfInterest { NumberPlate = "RS123", Levels = new List<int> { 1 } }));
+                RemoteVOIListSiteConfig site = new RemoteVOIListSiteConfig
+                {
+                    Name = "Remote site", Server = "127.0.0.1", Port = remote.Server.Configuration.ListenPort, Username = "admin", Password = "admin_password", L1 = true
+                };
+                ds.Server.Configuration.RemoteSites.Add(site);
+                try
+                {
+                    Assert.Equal(HttpStatusCode.OK, Post("/client/downloadremotelist", "Username", "admin", "Password", "admin_password", "Guid", site.GuidID.ToString()).StatusCode);
+                    Assert.Equal("Updated 1 entries", site.LastUpdateStatus);
+                    Assert.Equal("RS123", Assert.Single(ds.Server.Database.GetVehiclesOfInterest("Remote site")).NumberPlate);
+                }
+                finally
+                {
+                    ds.Server.Configuration.RemoteSites.Remove(site);
+                }
+            }
+        }
+
+        [Fact]
+        public void AStaticImageTheEngineCannotReadIsAnsweredWithTheUnknownPlate()
+        {
+            MultipartFormDataContent form = new MultipartFormDataContent
+            {
+                { new StringContent("lprserver"), "Username" }, { new StringContent("lprserver_password"), "Password" },
+                { new StringContent("true"), "Synchronous" }, { new ByteArrayContent(Jpeg(320, 240)), "image", "frame.jpg" }
+            };
+            HttpResponseMessage response = Post("/lpr/staticimage", form);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("<status><UNKNOWN></status>", System.Text.Encoding.UTF8.GetString(Body(response)));
+        }
+
+        [Fact]
+        public void TheVOIDetectionsReportListsAVehicleOfInterestDetected()
+        {
+            DetectionResult dr = Detection("VD777", "VOI lane");
+            ds.Server.RecordDetection(dr);
+            VehicleOfInterest voi = new VehicleOfInterest { NumberPlate = "VD777", Levels = new List<int> { 1 } };
+            Assert.True(ds.Server.Database.AddVehicleOfInterest(voi));
+            Assert.True(ds.Server.Database.RecordVehicleOfInterestDetection(voi, dr, out VehicleVerificationDetails vvd));
+
+            DataServerRemoteControlClientClass admin = new DataServerRemoteControlClientClass();
+            ReportDataResponseClass report = null;
+            ManualResetEvent reportEvent = new ManualResetEvent(false);
+            admin.ReportDataReceived += r => { report = r; reportEvent.Set(); };
+            try
+            {
+                Assert.True(admin.Connect("127.0.0.1", ds.Server.Configuration.RemoteManagerPort, "admin", "admin_password"));
+                admin.RequestReport(new ReportDataRequestClass
+                {
+                    ReportType = ReportDataRequestClass.ReportTypeEnum.VOIDetectionReport, StartTime = DateTime.Now.AddHours(-1), EndTime = DateTime.Now.AddHours(1)
+                });
+                Assert.True(reportEvent.WaitOne(20000), "no report came back");
+                VOIDetection found = Assert.Single(report.GetReportData<VOIDetectionReport_ReportDataClass>().Records);
+                Assert.Equal("VD777", found.NumberPlate);
+                Assert.Equal("VOI lane", found.CameraName);
+            }
+            finally
+            {
+                admin.Disconnect();
             }
         }
     }

@@ -320,7 +320,7 @@ namespace LPRCommon.DataServer
                 conn.Password = remote.Password;
                 UserDetails user = new UserDetails { Username = remote.Username, Password = remote.Password };
 
-                List<VehicleOfInterest> list = DataServerQueryClass.RetrieveVOI(conn, user, "", DetectionDatabase.CreateLevelsString(GetRemoteLevels(remote)));
+                List<VehicleOfInterest> list = DataServerQueryClass.RetrieveVOI(conn, user, "locallist", DetectionDatabase.CreateLevelsString(GetRemoteLevels(remote)));
                 List<int> allowed = GetRemoteLevels(remote);
                 List<VehicleOfInterest> keep = list.FindAll(v => v.IsLevel(allowed));
                 ok = Database.UpdateVehicleOfInterestList(keep, remote.Name, true);

@@ -118,7 +118,7 @@ namespace LPRCommon.Database
             string Stm = "SELECT lprentry.Numberplate, lprentry.CameraName, voi_detection.VerificationTime, ";
             Stm += "voi_detection.VerificationStatus,lprentry.DetectionTime,voi_detection.Levels, users.FullName, users.Email, users.PhoneNumber, ";
             Stm += "voi_detection.DetectionDetails, voi_detection.VerifiedByID ";
-            Stm += "FROM itracklpr.voi_detection ";
+            Stm += "FROM voi_detection ";
             Stm += "left join lprentry on voi_detection.LPREntryID=lprentry.ID ";
             Stm += "left join users on voi_detection.VerifiedByID = users.ID ";
             Stm += "left join vehicleofinterest on voi_detection.VehicleOfInterestGUID = vehicleofinterest.GUID ";

@@ -74,11 +74,6 @@ namespace LPRCommon.LPR.VALMENOEngine
         /// </summary>
         private bool Quit;
 
-        [DllImport("DTKANPR.dll", CharSet = CharSet.Unicode)]
-        private static extern int CreateANPREngine(ref DTKANPRLib.ANPREngine engine);
-        [DllImport("DTKANPR.dll", CharSet = CharSet.Unicode)]
-        private static extern int DestroyANPREngine(DTKANPRLib.ANPREngine engine);
-
         [DllImport("gdi32.dll")]
         private static extern bool DeleteObject(IntPtr hObject);
 
@@ -92,7 +87,7 @@ namespace LPRCommon.LPR.VALMENOEngine
             {
                 // A nonzero return means creation failed, and the constructor then returns before
                 // the queue is created.
-                if (CreateANPREngine(ref StaticLPREngine) != 0)
+                if (VALMENOEngineClass.CreateEngine(ref StaticLPREngine) != 0)
                 {
                     GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Unable to create ANPR Engine.");
                     return;
@@ -114,7 +109,7 @@ namespace LPRCommon.LPR.VALMENOEngine
                         LicenceExpDate = VALMENOEngineClass.GetLicenceExpiryDate(StaticLPREngine.LicenseManager);
                         if (LicenceExpDate < DateTime.Now)
                         {
-                            DestroyANPREngine(StaticLPREngine);
+                            VALMENOEngineClass.DestroyEngine(StaticLPREngine);
                             StaticLPREngine = null;
 
                             GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "LPRWorkerThread: LPR Engine is not licenced, no LPR will be available.");
@@ -166,7 +161,7 @@ namespace LPRCommon.LPR.VALMENOEngine
         {
             if (StaticLPREngine != null)
             {
-                DestroyANPREngine(StaticLPREngine);
+                VALMENOEngineClass.DestroyEngine(StaticLPREngine);
                 StaticLPREngine = null;
             }
             Quit = true;
@@ -217,23 +212,28 @@ namespace LPRCommon.LPR.VALMENOEngine
                 }
                 if (InputFrame != null)
                 {
-                    // GetHbitmap creates a new GDI object owned by the caller, so it is deleted
-                    // right after the engine has been given it.
-                    IntPtr hBitmap = InputFrame.Image.Bitmap.GetHbitmap();
-                    StaticLPREngine.ReadFromBitmap(hBitmap.ToInt32(), 0);
-                    DeleteObject(hBitmap);
-
-                    int TimeOut = 0;
-                    // Polls for plates every 10 ms, giving up after 300 polls, about three
-                    // seconds. An image with no plate therefore always waits the full time before
-                    // its unknown result is raised.
-                    while (StaticLPREngine.Plates.Count == 0 && TimeOut < 300)
+                    // An engine left out for want of a licence reads nothing, so the frame gets the
+                    // unknown-plate result below.
+                    if (StaticLPREngine != null)
                     {
-                        TimeOut++;
-                        Thread.Sleep(10);
+                        // GetHbitmap creates a new GDI object owned by the caller, so it is deleted
+                        // right after the engine has been given it.
+                        IntPtr hBitmap = InputFrame.Image.Bitmap.GetHbitmap();
+                        StaticLPREngine.ReadFromBitmap(hBitmap.ToInt32(), 0);
+                        DeleteObject(hBitmap);
+
+                        int TimeOut = 0;
+                        // Polls for plates every 10 ms, giving up after 300 polls, about three
+                        // seconds. An image with no plate therefore always waits the full time before
+                        // its unknown result is raised.
+                        while (StaticLPREngine.Plates.Count == 0 && TimeOut < 300)
+                        {
+                            TimeOut++;
+                            Thread.Sleep(10);
+                        }
                     }
 
-                    if (StaticLPREngine.Plates.Count > 0)
+                    if (StaticLPREngine != null && StaticLPREngine.Plates.Count > 0)
                     {
                         #region Process LPR result
                         // Each plate found yields its own result, so one image can raise several

@@ -79,13 +79,13 @@ namespace LPRCommon.LPR.VALMENOEngine
 
     // Where DTKANPR.dll is absent (Mono on Linux) the engine's COM class is created instead and
     // needs no destroy call; its licence is checked the same way.
-    private static int CreateEngine(ref DTKANPRLib.ANPREngine engine)
+    internal static int CreateEngine(ref DTKANPRLib.ANPREngine engine)
     {
       try { return CreateANPREngine(ref engine); }
       catch (DllNotFoundException) { engine = new ANPREngineClass(); return 0; }
     }
 
-    private static void DestroyEngine(DTKANPRLib.ANPREngine engine)
+    internal static void DestroyEngine(DTKANPRLib.ANPREngine engine)
     {
       try { DestroyANPREngine(engine); }
       catch (DllNotFoundException) { }
