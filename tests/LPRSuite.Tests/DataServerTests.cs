@@ -368,6 +368,17 @@ namespace LPRSuite.Tests
         }
 
         [Fact]
+        public void AUserAllowedToUpdateOnlyLevel8AddsALevel8VehicleOfInterest()
+        {
+            UserDetails user = new UserDetails { Username = "l8_" + Guid.NewGuid().ToString("N").Substring(0, 6), Password = "l8_password" };
+            user.SetPermission(DetectionDatabase.PermissionEnum.UpdateVOIList_L8, true);
+            Assert.True(ds.Server.Database.UpdateUser(user));
+
+            Assert.True(DataServerQueryClass.UpdateVOI(Connection(), user, new VehicleOfInterest { NumberPlate = "L8777", Levels = new List<int> { 8 } }));
+            Assert.Throws<DataServerQueryClass.DataServerQueryException>(() => DataServerQueryClass.UpdateVOI(Connection(), user, new VehicleOfInterest { NumberPlate = "L9777", Levels = new List<int> { 9 } }));
+        }
+
+        [Fact]
         public void AStaticImageTheEngineCannotReadIsAnsweredWithTheUnknownPlate()
         {
             MultipartFormDataContent form = new MultipartFormDataContent

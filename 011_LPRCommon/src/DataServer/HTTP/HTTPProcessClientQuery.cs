@@ -714,7 +714,7 @@ namespace LPRCommon.DataServer.HTTP
                                 permission |= voi.IsLevel(5) && database.CheckPermissions(userid, DetectionDatabase.PermissionEnum.UpdateVOIList_L5);
                                 permission |= voi.IsLevel(6) && database.CheckPermissions(userid, DetectionDatabase.PermissionEnum.UpdateVOIList_L6);
                                 permission |= voi.IsLevel(7) && database.CheckPermissions(userid, DetectionDatabase.PermissionEnum.UpdateVOIList_L7);
-                                permission |= voi.IsLevel(8) && database.CheckPermissions(userid, DetectionDatabase.PermissionEnum.UpdateVOIList_L9);
+                                permission |= voi.IsLevel(8) && database.CheckPermissions(userid, DetectionDatabase.PermissionEnum.UpdateVOIList_L8);
                                 permission |= voi.IsLevel(9) && database.CheckPermissions(userid, DetectionDatabase.PermissionEnum.UpdateVOIList_L9);
                                 permission |= voi.IsLevel(10) && database.CheckPermissions(userid, DetectionDatabase.PermissionEnum.UpdateVOIList_L10);
                                 permission |= voi.IsLevel(49) && database.CheckPermissions(userid, DetectionDatabase.PermissionEnum.UpdateVOIList_Resident);
