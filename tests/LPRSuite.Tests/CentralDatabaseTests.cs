@@ -5,11 +5,13 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
+using System.Windows.Forms;
 using LPRCommon;
 using LPRCommon.CentralDatabase.CDBClient;
 using LPRCommon.CentralDatabase.CDBServer;
 using LPRCommon.CentralDatabase.Database;
 using LPRCommon.CentralDatabase.Types;
+using LPRCommon.CentralDatabase.VOIManagement;
 using LPRCommon.Config;
 using LPRCommon.Security;
 using LPRCommon.Utility.ErrorHandler;
@@ -225,6 +227,50 @@ namespace LPRSuite.Tests
             finally
             {
                 siteclient?.Shutdown();
+                admin.Shutdown();
+            }
+        }
+
+        /// <summary>Answers the next VOIDatabaseDetailsForm shown on this thread as the user would: its fields by name, then OK.</summary>
+        private static void OnDetailsForm(string field, string text)
+        {
+            System.Windows.Forms.Timer user = new System.Windows.Forms.Timer { Interval = 50 };
+            user.Tick += (s, e) =>
+            {
+                Form form = Application.OpenForms.OfType<VOIDatabaseDetailsForm>().FirstOrDefault(f => f.Visible);
+                if (form != null)
+                {
+                    user.Dispose();
+                    form.Controls.Find(field, true)[0].Text = text;
+                    ((Button)form.Controls.Find("btnOK", true)[0]).PerformClick();
+                }
+            };
+            user.Start();
+        }
+
+        [Fact]
+        public void VOIListMadeInTheAdminStartsDetailsFormIsStoredWithAVehicle()
+        {
+            CentralDatabaseAdminClientClass admin = Connect("administrator", "p4ssw0rd");
+            object connectionlock = new object();
+            try
+            {
+                // Form=VOIList without VOIListName: a new list, named in the form and stored on OK.
+                OnDetailsForm("tbName", "Watched");
+                Assert.True(CentralDatabaseAdmin.Program.EditVOIList(admin, null, connectionlock, ""));
+                VOIDatabase db = Assert.Single(admin.GetVOIDatabaseList(new VOIDatabaseFilter()).DatabaseList, d => d.Name == "Watched");
+
+                // With VOIListName: the stored list, changed and stored again.
+                OnDetailsForm("tbDescription", "Seen at the gate");
+                Assert.True(CentralDatabaseAdmin.Program.EditVOIList(admin, null, connectionlock, "Watched"));
+                Assert.Equal("Seen at the gate", FindVOIDatabase(admin, db.GUID).Description);
+
+                // A vehicle added as the list form adds it, listed again from the server.
+                VOIListForm.StoreVOI(admin, null, connectionlock, db, new VOI { NumberPlate = "WAT123", Make = "Ford" });
+                Assert.Equal("WAT123", Assert.Single(admin.GetVOIList(db.DatabaseID.ToString()).VehicleList).NumberPlate);
+            }
+            finally
+            {
                 admin.Shutdown();
             }
         }
