@@ -58,18 +58,7 @@ namespace CentralDatabaseAdmin
                     MessageBox.Show("Unable to log in to " + connection.URL + (session != null ? ": " + session.StatusMessage : "."), "Central Database");
                     return 1;
                 }
-                if (form == "serverconfiguration")
-                {
-                    Application.Run(new ServerConfigurationForm(connection, connectionlock));
-                }
-                else if (form == "voilist")
-                {
-                    EditVOIList(null, connection, connectionlock, setting("VOIListName"));
-                }
-                else
-                {
-                    Application.Run(new SiteListForm(connection, connectionlock));
-                }
+                OpenForm(form, null, connection, connectionlock, setting("VOIListName"));
                 connection.Logout();
                 connection.Disconnect();
             }
@@ -95,21 +84,27 @@ namespace CentralDatabaseAdmin
                     MessageBox.Show("Unable to log in to " + config.ServerAddress + ":" + config.Port + " as '" + username + "'.", "Central Database");
                     return 1;
                 }
-                if (form == "serverconfiguration")
-                {
-                    Application.Run(new ServerConfigurationForm(connection, connectionlock));
-                }
-                else if (form == "voilist")
-                {
-                    EditVOIList(connection, null, connectionlock, setting("VOIListName"));
-                }
-                else
-                {
-                    Application.Run(new SiteListForm(connection, connectionlock));
-                }
+                OpenForm(form, connection, null, connectionlock, setting("VOIListName"));
                 connection.Shutdown();
             }
             return 0;
+        }
+
+        /// <summary>Runs the form the Form setting names on whichever connection is given.</summary>
+        private static void OpenForm(string form, CentralDatabaseAdminClientClass cdb, ObvoBexWebSocketConnectionClass vault, object connectionlock, string voilistname)
+        {
+            if (form == "serverconfiguration")
+            {
+                Application.Run(cdb != null ? new ServerConfigurationForm(cdb, connectionlock) : new ServerConfigurationForm(vault, connectionlock));
+            }
+            else if (form == "voilist")
+            {
+                EditVOIList(cdb, vault, connectionlock, voilistname);
+            }
+            else
+            {
+                Application.Run(cdb != null ? new SiteListForm(cdb, connectionlock) : new SiteListForm(vault, connectionlock));
+            }
         }
 
         /// <summary>
