@@ -321,6 +321,11 @@ namespace LPRSuite.Tests
                 Assert.Equal("Harbour", listed.Name);
                 Assert.Equal(WSStatusMessage.STATUS_OK, ws.DeleteSite(listed).Status);
                 Assert.DoesNotContain(ws.GetSiteList().Sites, s => s.GUID == site.GUID);
+
+                // a VOI list created over the WebSocket takes vehicles at once
+                WSVOIDatabase list = new WSVOIDatabase { Name = "WS list" };
+                Assert.Equal(WSStatusMessage.STATUS_OK, ws.UpdateAddVOIDatabase(list).Status);
+                Assert.Equal(WSStatusMessage.STATUS_OK, ws.UpdateAddVOI(new WSVOI { NumberPlate = "WS123" }, list.GUID).Status);
             }
             finally
             {
