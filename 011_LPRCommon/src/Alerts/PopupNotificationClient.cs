@@ -51,10 +51,10 @@ namespace LPRCommon.Alerts
 		public bool Connect(Config.DataServerConnectionConfig config)
 		{
 			Config = config;
+			ClientConnection = null;
 			DataThread = new TrackedThread(new ThreadStart(ProcessData));
 			DataThread.Name = "PopupNotification Data thread";
 			DataThread.Start();
-			ClientConnection = null;
 			return true;
 		}
 
