@@ -70,7 +70,7 @@ namespace LPRSuite.Tests
             Assert.True(started, "the data server did not start");
             Assert.True(Server.Database.AddVehicleOfInterest(new VehicleOfInterest { NumberPlate = Plate, Make = "Toyota", Model = "Corolla", Colour = "Red", Notes = "stolen", Levels = new List<int> { 1 } }));
             Server.AlertProcessor.UpdateVehiclesOfInterest();
-            Thread.Sleep(1000);
+            DataServerTests.WaitForThreads("Update vehicle of interest");
         }
 
         void ServeHttp()
@@ -397,7 +397,7 @@ namespace LPRSuite.Tests
             Assert.True(DataServerQueryClass.UpdateVOI(new DataServerConnectionConfig { Server = "127.0.0.1", Port = f.Server.Configuration.ListenPort },
                 new UserDetails { Username = "admin", Password = "admin_password" }, voi));
             // The server reloads its list on a thread of its own.
-            Thread.Sleep(1000);
+            DataServerTests.WaitForThreads("Update vehicle of interest");
             DetectionResult dr = AlertServerFixture.Detection();
             dr.NumberPlate = "HS123456";
 

@@ -45,7 +45,7 @@ namespace LPRSuite.Tests
                 };
                 Licence = Licensed();
                 Server = StartServer(config, Licence, out Started);
-                WaitForSchemaThreads();
+                WaitForThreads("MySQL Check database");
             }
 
             public void Dispose()
@@ -92,9 +92,10 @@ namespace LPRSuite.Tests
             Assert.True(ds.Started, "the data server did not start");
         }
 
-        private static void WaitForSchemaThreads()
+        /// <summary>Waits for the server's threads of that name to end.</summary>
+        internal static void WaitForThreads(string name)
         {
-            foreach (TrackedThread t in TrackedThread.ThreadListClone.Where(t => t.Name == "MySQL Check database"))
+            foreach (TrackedThread t in TrackedThread.ThreadListClone.Where(t => t.Name == name))
                 t.Join(30000);
         }
 
@@ -324,7 +325,7 @@ namespace LPRSuite.Tests
                     DatabaseServer = "127.0.0.1", DatabaseDatabase = database, DatabaseUsername = "lpradmin", DatabasePassword = "lpradmin_password"
                 };
                 Assert.True(new MySQLDetectionDatabaseUpdate().CheckDatabase(config, true));
-                WaitForSchemaThreads();
+                WaitForThreads("MySQL Check database");
 
                 List<string> tables = Sql("SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_SCHEMA = @schema", schema: database);
                 foreach (string table in new[] { "lprentry", "lprentry_metadata", "lprframe", "users", "systemconfig", "vehicleofinterest", "vehicleofinterest_archive",
