@@ -164,6 +164,22 @@ namespace LPRSuite.Tests
             return request;
         }
 
+        /// <summary>A popup client logged in as admin (who may receive alerts), adding what it receives to received.</summary>
+        public PopupNotificationClient ConnectPopupClient(List<NetworkClientNotification> received)
+        {
+            PopupNotificationClient client = new PopupNotificationClient();
+            client.NewNotification += (c, n) => { lock (received) { received.Add(n); Monitor.PulseAll(received); } };
+            client.Connect(new DataServerConnectionConfig { Server = "127.0.0.1", Port = Server.Configuration.ListenPort, NotificationPort = Server.Configuration.PopupListenPort, Username = "admin", Password = "admin_password", ProfileName = "ops" });
+            return client;
+        }
+
+        /// <summary>Waits until the server lists a popup client (wanted) or none.</summary>
+        public void WaitForPopupClients(bool wanted)
+        {
+            for (int i = 0; i < 150 && Server.AlertProcessor.GetNotificationClients().Count > 0 != wanted; i++)
+                Thread.Sleep(100);
+        }
+
         /// <summary>Sets the rules and clears what earlier tests recorded.</summary>
         public void SetRules(params NotificationConfig[] rules)
         {
@@ -316,16 +332,13 @@ namespace LPRSuite.Tests
             confirmed.Automatic = false;
             f.SetRules(new PopupNotificationConfig { NotificationName = "popup", ConditionVehicleOfInterest = true, VerificationRequired = true, VerificationNotification = "confirmed" }, confirmed);
             List<NetworkClientNotification> received = new List<NetworkClientNotification>(), strangerReceived = new List<NetworkClientNotification>();
-            PopupNotificationClient operatorClient = new PopupNotificationClient(), stranger = new PopupNotificationClient();
-            operatorClient.NewNotification += (c, n) => { lock (received) { received.Add(n); Monitor.PulseAll(received); } };
+            PopupNotificationClient stranger = new PopupNotificationClient();
             stranger.NewNotification += (c, n) => { lock (strangerReceived) strangerReceived.Add(n); };
-            DataServerConnectionConfig connection = new DataServerConnectionConfig { Server = "127.0.0.1", Port = f.Server.Configuration.ListenPort, NotificationPort = f.Server.Configuration.PopupListenPort, Username = "admin", Password = "admin_password", ProfileName = "ops" };
-            operatorClient.Connect(connection);
-            stranger.Connect(new DataServerConnectionConfig { Server = "127.0.0.1", NotificationPort = connection.NotificationPort, Username = "admin", Password = "wrong", ProfileName = "x" });
+            PopupNotificationClient operatorClient = f.ConnectPopupClient(received);
+            stranger.Connect(new DataServerConnectionConfig { Server = "127.0.0.1", NotificationPort = f.Server.Configuration.PopupListenPort, Username = "admin", Password = "wrong", ProfileName = "x" });
             try
             {
-                for (int i = 0; i < 100 && f.Server.AlertProcessor.GetNotificationClients().Count == 0; i++)
-                    Thread.Sleep(100);
+                f.WaitForPopupClients(true);
                 Thread.Sleep(500);
                 Assert.Single(f.Server.AlertProcessor.GetNotificationClients());
 
@@ -350,8 +363,7 @@ namespace LPRSuite.Tests
                 stranger.RequestStop();
             }
             // The server drops a client that has gone at its next keep-alive.
-            for (int i = 0; i < 150 && f.Server.AlertProcessor.GetNotificationClients().Count > 0; i++)
-                Thread.Sleep(100);
+            f.WaitForPopupClients(false);
             Assert.Empty(f.Server.AlertProcessor.GetNotificationClients());
         }
 
@@ -360,13 +372,10 @@ namespace LPRSuite.Tests
         {
             f.SetRules(new PopupNotificationConfig { NotificationName = "not listed", ConditionNotVehicleOfInterest = true });
             List<NetworkClientNotification> received = new List<NetworkClientNotification>();
-            PopupNotificationClient client = new PopupNotificationClient();
-            client.NewNotification += (c, n) => { lock (received) { received.Add(n); Monitor.PulseAll(received); } };
-            client.Connect(new DataServerConnectionConfig { Server = "127.0.0.1", Port = f.Server.Configuration.ListenPort, NotificationPort = f.Server.Configuration.PopupListenPort, Username = "admin", Password = "admin_password", ProfileName = "ops" });
+            PopupNotificationClient client = f.ConnectPopupClient(received);
             try
             {
-                for (int i = 0; i < 100 && f.Server.AlertProcessor.GetNotificationClients().Count == 0; i++)
-                    Thread.Sleep(100);
+                f.WaitForPopupClients(true);
                 DetectionResult dr = AlertServerFixture.Detection();
                 dr.NumberPlate = "ND000001";
 
@@ -382,8 +391,7 @@ namespace LPRSuite.Tests
                 client.RequestStop();
             }
             // The other popup test expects its own client alone: wait until the server drops this one.
-            for (int i = 0; i < 150 && f.Server.AlertProcessor.GetNotificationClients().Count > 0; i++)
-                Thread.Sleep(100);
+            f.WaitForPopupClients(false);
         }
 
         [Fact]
