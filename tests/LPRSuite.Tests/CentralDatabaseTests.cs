@@ -326,6 +326,9 @@ namespace LPRSuite.Tests
                 WSVOIDatabase list = new WSVOIDatabase { Name = "WS list" };
                 Assert.Equal(WSStatusMessage.STATUS_OK, ws.UpdateAddVOIDatabase(list).Status);
                 Assert.Equal(WSStatusMessage.STATUS_OK, ws.UpdateAddVOI(new WSVOI { NumberPlate = "WS123" }, list.GUID).Status);
+                // and the list form, asking for every status, lists it (it is stored Verified)
+                using (VOIListForm form = new VOIListForm(ws, null, new VOIDatabase { Name = list.Name, GUID = list.GUID }))
+                    Assert.Equal("WS123", Assert.Single(((ListView)form.Controls.Find("lvVOI", true)[0]).Items.Cast<ListViewItem>()).Text);
             }
             finally
             {

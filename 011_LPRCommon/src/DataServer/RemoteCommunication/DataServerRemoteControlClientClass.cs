@@ -81,8 +81,8 @@ namespace LPRCommon.DataServer.RemoteCommunication
         protected bool EndThread;
         /// <summary>
         /// Outgoing messages in first-in, first-out order. The list object is also the Monitor
-        /// lock: SendDataServerMessage holds it while appending, and ProcessData holds it while
-        /// removing the head.
+        /// lock: SendDataServerMessage holds it while appending, and ProcessData holds it while reading
+        /// and while removing the head.
         /// </summary>
         protected List<DataServerControlMessage> DataServerMessages;
         protected object DataServerMessagesLock;
@@ -479,9 +479,14 @@ namespace LPRCommon.DataServer.RemoteCommunication
                     {
                         DataServerResponseMessage dsResponseMessage;
                         // Check if any messages need to be send to server
-                        if (DataServerMessages.Count() > 0)
+                        DataServerControlMessage message = null;
+                        if (DataServerMessages.Count() > 0 && System.Threading.Monitor.TryEnter(DataServerMessages, 250))
                         {
-                            DataServerControlMessage message = DataServerMessages[0];
+                            message = DataServerMessages[0];
+                            System.Threading.Monitor.Exit(DataServerMessages);
+                        }
+                        if (message != null)
+                        {
                             try
                             {
                                 // If the stream reports that it cannot write, the message stays at
