@@ -341,6 +341,14 @@ namespace LPRServer
 			config = Program.Config;
 
 
+			List<LPRControl> oldControls = tblCameras.Controls.Cast<LPRControl>().ToList();
+			foreach (LPRControl oldControl in oldControls)
+			{
+				oldControl.Enter -= new System.EventHandler(this.cntrl_Enter);
+				oldControl.NewNumberPlateEvent -= new LPRControl.NewNumberPlateEventHandler(cntrl_NewNumberPlateEvent);
+				oldControl.ApplySettingsEvent -= new LPRControl.ApplySettingsEventHandler(cntrl_ApplySettingsEvent);
+				oldControl.Shutdown();
+			}
 			tblCameras.Controls.Clear();
 			foreach (CameraConfig ccfg in config.Cameras)
 			{
@@ -353,6 +361,10 @@ namespace LPRServer
 			}
 
 			UpdateCameraLayout();
+			foreach (LPRControl oldControl in oldControls)
+			{
+				oldControl.Dispose();
+			}
 
 			foreach (object control in tblCameras.Controls)
 			{
