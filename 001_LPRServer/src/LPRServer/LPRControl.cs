@@ -227,6 +227,14 @@ namespace LPRServer
                 videoDisplayControl.RenderDisabled = true;
             }
             StopVideoCapture();
+            LPRNetworkClientConnection c = Program.Server.GetClientConnection(OutOfProcessChannelID);
+            if (c != null)
+            {
+                c.NewFrameEvent -= client_NewFrameEvent;
+                c.NewNumberPlateEvent -= NewLPRDetection;
+                c.ErrorMessageEvent -= client_ErrorMessageEvent;
+                c.NewLPRStatusEvent -= client_NewLPRStatusEvent;
+            }
             // Stopping the timer ends the periodic Invalidate calls made by updateTimer_Tick.
             updateTimer.Stop();
             updateTimer.Enabled = false;
