@@ -177,8 +177,8 @@ namespace LPRServer
             config.CameraP2 = tbParam2.Text;
             config.UseGPS = cbUseGPS.Checked;
 
-            // An index of -1 means no device is chosen, so an empty string is stored.
-            config.LocalSource = cmbVideoSource.SelectedIndex >= 0 ? cmbVideoSource.SelectedItem.ToString() : "";
+            // An index of -1 means no device is chosen, so the stored value is kept.
+            config.LocalSource = cmbVideoSource.SelectedIndex >= 0 ? cmbVideoSource.SelectedItem.ToString() : config.LocalSource;
             config.IPCameraURL = txtIPCameraURL.Text;
             config.IPCameraUsername = txtIPCameraUserName.Text;
             config.IPCameraPassword = txtIPCameraPassword.Text;
@@ -220,7 +220,7 @@ namespace LPRServer
             DahuaConnectorControl.UpdateConfig(config.DahuaConfig);
 
 
-            config.RecordVideoCodec = cmbVideoCodec.SelectedIndex >= 0 ? cmbVideoCodec.SelectedItem.ToString() : "";
+            config.RecordVideoCodec = cmbVideoCodec.SelectedIndex >= 0 ? cmbVideoCodec.SelectedItem.ToString() : config.RecordVideoCodec;
             config.RecordFile = tbRecordFileName.Text;
             config.RecordEnabled = checkBoxSaveToFile.Checked;
 
