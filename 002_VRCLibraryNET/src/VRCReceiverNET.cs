@@ -544,7 +544,7 @@ namespace VRCLibrary.NET
             {
                 // Runs after any exception, including a receive timeout or a handler throwing, and
                 // closes the client.
-                socketClient.Shutdown(SocketShutdown.Both);
+                try { socketClient.Shutdown(SocketShutdown.Both); } catch { }
                 socketClient.Close();
             }
         }
