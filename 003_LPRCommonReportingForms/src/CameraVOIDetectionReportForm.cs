@@ -230,12 +230,12 @@ namespace LPRCommon.Reporting.Forms
                     break;
                 case "last week":
                     // DayOfWeek counts from Sunday as 0. Run on Wednesday the 15th, days is 3, so
-                    // start is the 5th at 00:00 and end is the 12th at 23:59:59; both of those
-                    // days are Sundays.
+                    // start is the 5th at 00:00, a Sunday, and end is the 11th at 23:59:59, the
+                    // Saturday after it.
                     int days = (int)System.DateTime.Now.DayOfWeek;
                     now = System.DateTime.Now.AddDays(0 - 7 - days);
                     startdate = new System.DateTime(now.Year, now.Month, now.Day, 0, 0, 0);
-                    now = System.DateTime.Now.AddDays(0 - days);
+                    now = System.DateTime.Now.AddDays(0 - 1 - days);
                     enddate = new System.DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
                     break;
                 case "last month":
