@@ -69,6 +69,12 @@ namespace LPRCommon.Reporting.Forms
 
         private void DataServerControlConnection_PermissionDenied(PermissionDeniedResponseClass report_data)
         {
+            if (this.InvokeRequired)
+            {
+                this.BeginInvoke(new System.Action(() => DataServerControlConnection_PermissionDenied(report_data)));
+                return;
+            }
+
             // Only refusals of report requests are handled here; re-enabling the button lets the
             // user retry after the message.
             if (report_data.Command == DataServerControlMessage.CommandEnum.reportrequest)

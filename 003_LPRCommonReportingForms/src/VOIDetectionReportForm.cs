@@ -49,6 +49,15 @@ namespace LPRCommon.Reporting.Forms
 
       private void DataServerControlConnection_PermissionDenied(PermissionDeniedResponseClass report_data)
       {
+         if (this.InvokeRequired)
+         {
+            this.BeginInvoke(new Action(() =>
+            {
+               DataServerControlConnection_PermissionDenied(report_data);
+            }));
+            return;
+         }
+
          // Denials for other commands are ignored; for a report request this re-enables the button
          // that btnQuery_Click disabled.
          if (report_data.Command == DataServerControlMessage.CommandEnum.reportrequest)
