@@ -394,6 +394,10 @@ namespace DataServerClient
                     return;
                 }
                 CheckVersions();
+                if (!this.IsConnected)
+                {
+                    return;
+                }
                 if (!this.PopulateAutocompleteSuggestions())
                 {
                     return;
@@ -669,7 +673,7 @@ namespace DataServerClient
                     dataserverversion = dver[0] + "." + dver[1] + "." + dver[2];
                 }
                 versionok = (clientversion == dataserverversion);
-                int dataserver = int.Parse(cver[0]) * 1000 * 1000 + int.Parse(cver[1]) * 1000 + int.Parse(cver[2]);
+                int dataserver = int.Parse(dver[0]) * 1000 * 1000 + int.Parse(dver[1]) * 1000 + int.Parse(dver[2]);
                 int minversion = 1005000;
                 if (dataserver < minversion)
                 {
