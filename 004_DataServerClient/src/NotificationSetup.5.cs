@@ -3085,7 +3085,7 @@ namespace DataServerClient
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(567, 528);
+            this.ClientSize = new System.Drawing.Size(567, 555);
             this.Controls.Add(this.label49);
             this.Controls.Add(this.tbDetectionTimeout);
             this.Controls.Add(this.label48);
