@@ -322,7 +322,10 @@ namespace HikVisionSupport
                     String errmsg = "NET_DVR_StopRealPlay Error: " + new String(Module1.NET_DVR_GetErrorMsg(null));
                     if (ErrorEvent != null)
                         ErrorEvent(ErrorLevel.HIK_CRITICAL, errmsg, "");
+                    GC.KeepAlive(this);
+                    return false;
                 }
+                m_lPlayHandle = -1;
                 GC.KeepAlive(this);
                 return true;
         }
