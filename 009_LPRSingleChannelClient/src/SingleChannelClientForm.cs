@@ -79,12 +79,12 @@ namespace LPRSingleChannelClient
                 null, null);
 
             // When automatic connection is on and ConnectToServer reports failure, the form asks
-            // to close itself.
+            // to close itself once it has loaded.
             if (Program.AutomaticConnect)
             {
                 if (!Program.RemoteClient.ConnectToServer())
                 {
-                    Close();
+                    Load += (sender, e) => Close();
                 }
             }
 
