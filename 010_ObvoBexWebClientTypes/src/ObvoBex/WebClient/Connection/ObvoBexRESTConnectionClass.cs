@@ -183,6 +183,7 @@ namespace ObvoBex.WebClient.Connection
                     if (response.Content.Length > 0)
                     {
                         SessionDetails = JsonConvert.DeserializeObject<ObvoBex.WebClient.Types.WSSessionDetails>(response.Content);
+                        IsConnected = true;
                         return true; 
                     }
                 }
@@ -206,6 +207,7 @@ namespace ObvoBex.WebClient.Connection
             // Sends the current SessionGUID header so the server can end that session; the
             // response is ignored, but a transport failure still throws from PostObject.
             PostObject("/v1/session/logout", null);
+            IsConnected = false;
 
             return true;
         }
