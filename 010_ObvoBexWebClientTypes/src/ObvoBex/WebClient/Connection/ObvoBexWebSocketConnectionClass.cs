@@ -259,9 +259,9 @@ namespace ObvoBex.WebClient.Connection
 					// without raising OnException, so a synchronous caller sees a failed send only
 					// as a null reply once its wait ends.
 					string p = jsonpacket.ToString();
-					// Encoding with ASCII replaces characters outside the ASCII range with
-					// question marks; Mainloop decodes incoming text the same way.
-					byte[] buffer = System.Text.Encoding.ASCII.GetBytes(p);
+					// Text is encoded as UTF-8, as WebSocket text frames require; Mainloop
+					// decodes incoming text the same way.
+					byte[] buffer = System.Text.Encoding.UTF8.GetBytes(p);
 
 					// Send the packet
 					lock(VaultWS)
@@ -334,8 +334,8 @@ namespace ObvoBex.WebClient.Connection
 		/// <returns></returns>
 		public WSSessionDetails Logout()
 			{
-			// Unlike Login, this method never changes SessionDetails; it only returns what the
-			// server sends back, or null.
+			// Returns what the server sends back, or null; SessionDetails is cleared once the
+			// request has been sent.
 			WSSessionDetails sd = null;
 
 			if(VaultWS != null)
@@ -347,13 +347,17 @@ namespace ObvoBex.WebClient.Connection
 					packet.Action = "logout";
 
 					WSPacket packetresult = this.SendAndWaitForSynchronisedPacket(packet);
+					// The server ends the session and closes the connection right after its reply,
+					// so the wait often ends on the close before the reply is filed.
+					SessionDetails = null;
 					// A timeout gives a null reply and the method returns null. Only a reply whose
-					// action reads 'login status' is decoded; any other action also leaves the
+					// action reads 'logout status' is decoded; any other action also leaves the
 					// result null.
 					if(packetresult != null)
-						if(packetresult.Action == "login status")
+						if(packetresult.Action == "logout status")
 							{
-							sd = JsonConvert.DeserializeObject<WSSessionDetails>(packetresult.JSONData);
+							if(packetresult.JSONData != null)
+								sd = JsonConvert.DeserializeObject<WSSessionDetails>(packetresult.JSONData);
 							}
 					}
 				catch(Exception excp)
@@ -965,8 +969,8 @@ namespace ObvoBex.WebClient.Connection
 		protected WSPacket SendAndWaitForSynchronisedPacket(WSPacket packet, int timeout = 30)
 			{
 			// Add synchronisation id
-			String id = Environment.TickCount.ToString();
-			// The id is the current tick count as text. The server returns it in its reply, and
+			String id = Guid.NewGuid().ToString();
+			// The id is a new unique identifier as text. The server returns it in its reply, and
 			// ProcessMessage files that reply in SynchronisedPackets under it. Parameters.Add
 			// throws if the packet already carries an id, so the same packet can go through this
 			// method only once.
@@ -1103,6 +1107,7 @@ namespace ObvoBex.WebClient.Connection
 			// read.
 			Byte[] buf = new byte[65000];
 			ArraySegment<Byte> b = new ArraySegment<Byte>(buf, 0, buf.Length);
+			Decoder decoder = Encoding.UTF8.GetDecoder();
 			while(EndThread == false && VaultWS.State == WebSocketState.Open)
 				{
 				try
@@ -1130,8 +1135,10 @@ namespace ObvoBex.WebClient.Connection
 						try
 							{
 							// Only the first result.Count bytes belong to this read; they are
-							// decoded as ASCII to match how Send encodes.
-							String serverMessage = Encoding.ASCII.GetString(buf, 0, result.Count);
+							// decoded as UTF-8 to match how Send encodes.
+							char[] chars = new char[Encoding.UTF8.GetMaxCharCount(result.Count)];
+							int charcount = decoder.GetChars(buf, 0, result.Count, chars, 0);
+							String serverMessage = new String(chars, 0, charcount);
 							if(serverMessage != null)
 								{
 								stringresult += serverMessage;
@@ -2226,9 +2233,9 @@ namespace ObvoBex.WebClient.Connection
 			{
 			// Create a default error packet
 			WSPacket packet = new WSPacket(null);
-			// The fallback packet starts out marked ok and is changed to error only on timeout or
-			// exception.
-			packet.SetParameter("status", "ok");
+			// The fallback packet starts out marked error and is returned unless the server
+			// answers with a register new user reply.
+			packet.SetParameter("status", "error");
 			try
 				{
 				String jsonpacket;
@@ -2243,7 +2250,7 @@ namespace ObvoBex.WebClient.Connection
 				if(packetresult != null)
 					{
 					// A reply with any other action is ignored, leaving the fallback packet, still
-					// marked ok, as the result.
+					// marked error, as the result.
 					if(packetresult.Action == "register new user")
 						{
 						packet = packetresult;
