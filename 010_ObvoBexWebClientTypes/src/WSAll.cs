@@ -142,9 +142,8 @@ namespace ObvoBex.WebClient.Types
         }
 
         /// <summary>
-        /// Also parses with the current culture, so "1.5" reads as 1.5 only where the decimal
-        /// separator is a dot; under a comma-decimal culture the same text may parse to another
-        /// number or fail. Failure returns defaultvalue.
+        /// Parses with the invariant culture, so "1.5" reads as 1.5 whatever the current culture's
+        /// decimal separator is. Failure returns defaultvalue.
         /// </summary>
         public float GetParameter(string parametername, float defaultvalue)
         {
@@ -153,7 +152,7 @@ namespace ObvoBex.WebClient.Types
             {
                 float newvalue = 0;
 
-                if (float.TryParse(parametervalue, out newvalue))
+                if (float.TryParse(parametervalue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out newvalue))
                     return newvalue;
             }
             return defaultvalue;
