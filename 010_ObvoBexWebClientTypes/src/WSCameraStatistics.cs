@@ -146,7 +146,7 @@ namespace ObvoBex.WebClient.Types
                 foreach(WSCameraStatistics camera in this.CameraStats)
                     Total += camera.Total;
 
-                return Total.ToString("#,###");
+                return Total.ToString("#,##0");
             }
         }
         public int Total
