@@ -47,7 +47,7 @@ namespace ObvoBex.WebClient.Types
             [Description("The camera has a problem.")]
             error = 2,
 
-            [TextValue("warning")]
+            [TextValue("critical")]
             [Description("The camera has a serious problem.")]
             critical = 3,
 
