@@ -188,7 +188,7 @@ namespace LPRCommon.Alerts
 
                 if (Config.IncludeNextFrame)
                 {
-                    byte[] imagedata = Result.PreviousFrameJPG;
+                    byte[] imagedata = Result.NextFrameJPG;
                     if (imagedata != null)
                     {
                         ByteArrayContent frame = new ByteArrayContent(imagedata);
