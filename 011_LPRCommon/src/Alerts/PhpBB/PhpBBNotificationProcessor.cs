@@ -188,7 +188,7 @@ namespace LPRCommon.Alerts.PhpBB
                 }
             }
 
-            mat = Result.PreviousFrame;
+            mat = Result.NextFrame;
             if (mat != null)
             {
                 InsertImageIntoMessage(mat.Bitmap, "FRAMENEXT", template, attachments);
