@@ -244,6 +244,7 @@ namespace LPRCommon.Alerts
                                     GlobalErrorHandler.LogMessage(LogLevelEnum.Info, "Started sending notification to " + cl.ClientName);
 
                                     MemoryStream memstream = new MemoryStream();
+                                    new BinaryFormatter().Serialize(memstream, cl.Notifications[0]);
 
                                     try
                                     {
