@@ -96,7 +96,8 @@ public     class SMSEngineBulkSMS : SMSEngineClass
 
 			 // evaluate the API status code to see if it is worth
 			 // retrying or not.
-             int api_status = Convert.ToInt32(result["api_status_code"]);
+             int api_status;
+             int.TryParse((string)result["api_status_code"], out api_status);
              // Only statuses 40, 26 and 28 are retried, which the switch below describes as
              // temporary unavailability and upstream credit or quota limits. Any other status,
              // including the 500 that Post makes up, ends the loop at once.
@@ -239,7 +240,7 @@ public     class SMSEngineBulkSMS : SMSEngineClass
 	// $status_string is of the format status-code status-string api-batch-id
 	// pull those apart into handy varibles.
         string status_code = split[0];
-         string status_string = split[1];
+         string status_string = split.Length > 1 ? split[1] : "";
 
 
 	// add these items to the result hashtable so we can do something with it.
