@@ -235,7 +235,7 @@ namespace LPRCommon.Alerts
 			{
 				// This runs only when missingfieldcontent is not null. If the caller passes null,
 				// the body is returned with only the known substitutes applied.
-				Result = System.Text.RegularExpressions.Regex.Replace(Result, "/\\{.*\\}/", missingfieldcontent);
+				Result = System.Text.RegularExpressions.Regex.Replace(Result, "\\{[^{}]*\\}", missingfieldcontent);
 			}
 			return Result;
 		}
