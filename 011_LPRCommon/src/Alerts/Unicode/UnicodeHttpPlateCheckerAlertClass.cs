@@ -79,15 +79,14 @@ namespace LPRCommon.Alerts.Unicode
                 {
                     // With 30 checks running, the test is false and the check proceeds, making 31.
                     // At 31 the plate is logged and dropped, not queued for later.
-                    if (ActiveServerConnections > 30)
+                    if (System.Threading.Interlocked.Increment(ref ActiveServerConnections) > 31)
                     {
+                        System.Threading.Interlocked.Decrement(ref ActiveServerConnections);
                         Utility.ErrorHandler.GlobalErrorHandler.LogMessage(
                             Utility.ErrorHandler.LogLevelEnum.Error,
                             "Too many pending connections to Seldelor server, discarding check of plate " + this.Result.NumberPlate + ".");
                         return;
                     }
-
-                    ActiveServerConnections++;
 
                     // Catching here keeps an exception from skipping the decrement below. Without
                     // it, the count would drift upward until every later check was discarded.
@@ -102,7 +101,7 @@ namespace LPRCommon.Alerts.Unicode
                             "Exception in UnicodeHttpPlateChecker.", ex);
                     }
 
-                    ActiveServerConnections--;
+                    System.Threading.Interlocked.Decrement(ref ActiveServerConnections);
                 }
                 );
             // Naming the thread after the plate makes each check identifiable among the tracked
@@ -135,6 +134,10 @@ namespace LPRCommon.Alerts.Unicode
             // Passing "None" as the verifier name makes SendImage take its verified "Y" branch,
             // the only branch that builds a VehicleOfInterest.
             VOI = SendImage(uid, "None", "No contact", false);
+            if (VOI == null)
+            {
+                return;
+            }
 
             // The vehicle is inserted before the detection is recorded against it.
             Database.AddVehicleOfInterest(VOI);
