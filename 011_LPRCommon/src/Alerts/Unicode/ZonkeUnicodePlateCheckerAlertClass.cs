@@ -136,13 +136,13 @@ namespace LPRCommon.Alerts.Unicode
             {
                 // A check that arrives while more than 30 are running is logged and dropped, not
                 // queued, so that plate is never looked up.
-                if (ActiveServerConnections > 30)
+                if (Interlocked.Increment(ref ActiveServerConnections) > 31)
                 {
+                    Interlocked.Decrement(ref ActiveServerConnections);
                     GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Too many pending connections to Seldelor server, discarding check of plate " + Result.NumberPlate + ".");
                     return;
                 }
 
-                ActiveServerConnections++;
                 // The catch keeps an exception from skipping the decrement below, so a failing
                 // check still releases its place under the cap.
                 try
@@ -153,7 +153,7 @@ namespace LPRCommon.Alerts.Unicode
                 {
                     GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Exception in ZonkeUnicodePlateChecker.", ex);
                 }
-                ActiveServerConnections--;
+                Interlocked.Decrement(ref ActiveServerConnections);
             });
             // The plate in the thread name ties each tracked thread to its detection.
             t.Name = "Unicode Alert: " + Result.NumberPlate;
