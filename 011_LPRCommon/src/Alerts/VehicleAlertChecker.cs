@@ -978,8 +978,9 @@ namespace LPRCommon.Alerts
             if (vvd != null)
             {
                 DetectionResult dr = Database.GetDetectionResult(vvd.DetectionID, vvd.VerificationTime, true, true);
-                dr.DataServerName = DataServer.Configuration.DataServerName;
-                if (voiDetection != null)
+                if (dr != null)
+                    dr.DataServerName = DataServer.Configuration.DataServerName;
+                if ((dr != null) && (voiDetection != null))
                 {
 
                     dr.ObvoBexID = voiDetection.ObvoBexID;
