@@ -66,7 +66,11 @@ namespace LPRCommon.Alerts
         {
             String salt = plate + plate;
             salt += plate;
-            byte[] data = MD5Hash.ComputeHash(System.Text.Encoding.UTF8.GetBytes(salt));
+            byte[] data;
+            lock (MD5Hash)
+            {
+                data = MD5Hash.ComputeHash(System.Text.Encoding.UTF8.GetBytes(salt));
+            }
             StringBuilder sBuilder = new StringBuilder();
             for (int i = 0; i < data.Length; i++)
             {
