@@ -232,6 +232,8 @@ namespace LPRCommon.CentralDatabase.CDBClient
             if (VaultConnection != null)
             {
                 InSaveMode = true;
+                SaveStatus = null;
+                SaveStatusMessage = null;
                 ReqestSubmissionTime = DateTime.Now;
                 WaitForConfigurationTimer.Enabled = true;
 
