@@ -151,8 +151,8 @@ namespace LPRCommon.CentralDatabase.CDBServer
         public static string VOIDETECTIONVERIFICATIONRESPONSE = "voidetectionverificationresponse";
 
 
-        public static string SQLQUERY = "SQLQUERY";
-        public static string SQLQUERYRESPONSE = "SQLQUERYRESPONSE";
+        public static string SQLQUERY = "sqlquery";
+        public static string SQLQUERYRESPONSE = "sqlqueryresponse";
 
         /// <summary>
         /// One row of the command-to-type table: a command string and the type its JSON payload is
