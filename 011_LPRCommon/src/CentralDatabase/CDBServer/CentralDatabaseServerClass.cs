@@ -157,6 +157,7 @@ namespace LPRCommon.CentralDatabase.CDBServer
             this.RESTServer = new WebSocketServerClass(this, "*", WebSocketPort);
             this.RESTServer.Start();
 
+            this.EndHousekeepingThread = false;
             this.HousekeepingThread = new TrackedThread(new ThreadStart(() => { BackgroundProcessing(); }));
             this.HousekeepingThread.Name = "Housekeeping Thread";
             this.HousekeepingThread.Start();
@@ -399,6 +400,7 @@ namespace LPRCommon.CentralDatabase.CDBServer
             }
 
             //Check if already reserved
+            lock (this.UsernameReservations)
             foreach (UsernameReservationClass ur in this.UsernameReservations)
             {
                 if(ur.ReservationTime.AddMinutes(10)>DateTime.Now)
@@ -421,6 +423,7 @@ namespace LPRCommon.CentralDatabase.CDBServer
             urc.ClientGUID = GUID;
             urc.Username = username.ToLower();
 
+            lock (this.UsernameReservations)
             this.UsernameReservations.Add(urc);
 
             return true;
@@ -465,9 +468,10 @@ namespace LPRCommon.CentralDatabase.CDBServer
                 ActiveSitesManager.BackgroundProcessing();
 
                 //Username reservation cleanup system
+                lock (this.UsernameReservations)
                 foreach (UsernameReservationClass ur in this.UsernameReservations)
                 {
-                    if (ur.ReservationTime.AddSeconds(10) < DateTime.Now)
+                    if (ur.ReservationTime.AddMinutes(10) < DateTime.Now)
                     {
                         GlobalErrorHandler.LogMessage(LogLevelEnum.Debug,"Removing expired username reservation:"+ur.Username);
                         UsernameReservations.Remove(ur);
