@@ -366,6 +366,14 @@ namespace LPRCommon.CentralDatabase.CDBServer
                     return CreateResponseStringWithHeader(CDBBaseClass.STATUSMESSAGE, msg, 0);
                 }
 
+                if (!CDBServer.HasPermission(AuthenticatedUser, voidb, VOIDatabase.PermissionsEnum.EditVOI))
+                {
+                    StatusMessage msg = new StatusMessage();
+                    msg.Status = StatusMessage.STATUS_ERROR;
+                    msg.Message = "Permission denied.";
+                    return CreateResponseStringWithHeader(CDBBaseClass.STATUSMESSAGE, msg, 0);
+                }
+
                 if (!this.Database.DeleteFromObjectTable(CurrentSession, voi.DatabaseID, voi.GetType().ToString()))
                 {
                     StatusMessage msg = new StatusMessage();
@@ -822,15 +830,14 @@ LPR Vault Team<br/>
                 Boolean bHasPermission = false;
                 if (HasPermission(command))
                 {
-                    bHasPermission = true;
-                }
-                if (CDBServer.HasPermission(AuthenticatedUser, CDBServer.Configuration, ServerConfiguration.PermissionsEnum.EditUsers))
-                {
-                    bHasPermission = true;
-                }
-                if (AuthenticatedUser.DatabaseID == usr.DatabaseID)
-                {
-                    bHasPermission = true;
+                    if (CDBServer.HasPermission(AuthenticatedUser, CDBServer.Configuration, ServerConfiguration.PermissionsEnum.EditUsers))
+                    {
+                        bHasPermission = true;
+                    }
+                    if (AuthenticatedUser.DatabaseID == usr.DatabaseID)
+                    {
+                        bHasPermission = true;
+                    }
                 }
 
                 if (!bHasPermission)
@@ -880,7 +887,7 @@ LPR Vault Team<br/>
 
 				userList.Users = new List<User>();
 
-                if (uf.GroupIDs.Count > 0) { 
+                if (uf.GroupIDs.Count > 0 || uf.UserName != null || uf.FirstName != null || uf.Surname != null || uf.Email != null || uf.Organisation != null) { 
 				    List<UserGroup> usergroups = this.Database.GetAllObjects<UserGroup>(CurrentSession);
 				
 				    foreach (UserGroup ug in usergroups)
@@ -934,12 +941,12 @@ LPR Vault Team<br/>
                             }
 				    }
                 } else {
-                    userList.Users = Users;
+                    userList.Users = Users.Where(u => u.Covert == false || AuthenticatedUser.IsSuperAdministrator == true).ToList();
                 }
 			}
 			else
 			{
-				userList.Users = this.Database.GetAllObjects<User>(CurrentSession);
+				userList.Users = this.Database.GetAllObjects<User>(CurrentSession).Where(u => u.Covert == false || AuthenticatedUser.IsSuperAdministrator == true).ToList();
 			}
 
 			return CreateResponseStringWithHeader(CDBBaseClass.USERLIST, userList);
@@ -953,6 +960,13 @@ LPR Vault Team<br/>
 		
 
 			if (!HasPermission(command))
+			{
+				returnmsg.Status = StatusMessage.STATUS_ERROR;
+				returnmsg.Message = "Permission denied.";
+				return CreateResponseStringWithHeader(CDBBaseClass.STATUSMESSAGE, returnmsg, 0);
+			}
+
+			if (!CDBServer.HasPermission(AuthenticatedUser, CDBServer.Configuration, ServerConfiguration.PermissionsEnum.EditUserGroups))
 			{
 				returnmsg.Status = StatusMessage.STATUS_ERROR;
 				returnmsg.Message = "Permission denied.";
@@ -2164,6 +2178,14 @@ LPR Vault Team<br/>
         protected CDBCommunicationPacket GetAuditObjectsCallback(String command, Object obj, int messageid)
         {
             GlobalErrorHandler.LogMessage(LogLevelEnum.Debug, "GetAuditObjectsCallback");
+
+            if (!HasPermission(command))
+            {
+                StatusMessage msg = new StatusMessage();
+                msg.Status = StatusMessage.STATUS_ERROR;
+                msg.Message = "Permission denied.";
+                return CreateResponseStringWithHeader(CDBBaseClass.STATUSMESSAGE, msg, 0);
+            }
 
             AuditObjectRequest auditor = (AuditObjectRequest)obj;
             AuditObjectResults audit_object_results;
