@@ -48,7 +48,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                     {
                         filtered = filter.GroupIDs.Count > 0;
                     }
-                    filtered = filtered || filter.FirstName != null || filter.Organisation != null || filter.Surname != null || filter.UserName != null;
+                    filtered = filtered || filter.FirstName != null || filter.Organisation != null || filter.Surname != null || filter.UserName != null || filter.Email != null;
 
                     if (filtered)
                     {
@@ -113,12 +113,12 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                     }
                     else
                     {
-                        filteredUsers = users;
+                        filteredUsers = users.Where(u => !u.Covert || AuthenticatedUser.IsSuperAdministrator).ToList();
                     }
                 }
                 else
                 {
-                    filteredUsers = users;
+                    filteredUsers = users.Where(u => !u.Covert || AuthenticatedUser.IsSuperAdministrator).ToList();
                 }
 
                 
