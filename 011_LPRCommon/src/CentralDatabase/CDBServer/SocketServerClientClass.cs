@@ -374,7 +374,7 @@ namespace LPRCommon.CentralDatabase.CDBServer
                     return CreateResponseStringWithHeader(CDBBaseClass.STATUSMESSAGE, msg, 0);
                 }
 
-                if (!this.Database.DeleteFromObjectTable(CurrentSession, voi.DatabaseID, voi.GetType().ToString()))
+                if (!this.Database.DeleteFromObjectTable(CurrentSession, voi.DatabaseID, voi.GetType().ToString(), voidb.DatabaseID.ToString()))
                 {
                     StatusMessage msg = new StatusMessage();
                     msg.Status = StatusMessage.STATUS_ERROR;

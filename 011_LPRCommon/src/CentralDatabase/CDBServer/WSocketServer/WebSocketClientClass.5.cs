@@ -119,7 +119,8 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                     {
                                         foreach (long DatabaseID in VOIRequest.VOIDeleteDatabaseIDs)
                                         {
-                                            if (VaultServer.Database.DeleteFromObjectTable(WebConnection.CurrentSession, DatabaseID, typeof(LPRCommon.CentralDatabase.Types.VOI).ToString()) == false)
+                                            LPRCommon.CentralDatabase.Types.VOI ExistingVOI = VaultServer.Database.RetrieveObject<LPRCommon.CentralDatabase.Types.VOI>(WebConnection.CurrentSession, DatabaseID, VOIDatabase.DatabaseID.ToString());
+                                            if (ExistingVOI == null || VaultServer.Database.DeleteFromObjectTable(WebConnection.CurrentSession, DatabaseID, typeof(LPRCommon.CentralDatabase.Types.VOI).ToString()) == false)
                                                 response = CreateStatusPacket(WSStatusMessage.STATUS_ERROR, "Failure to delete VOI.", "Unable to delete VOI with DatabaseID " + DatabaseID.ToString() + ".", packet);
                                         }
                                         if (response == null)
@@ -127,6 +128,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                     }
                                     else if (packet.Action.ToLower() == "add voi" || packet.Action.ToLower() == "update voi")
                                     {
+                                        bool StoreFailed = false;
                                         foreach (WSVOI WSVOIInstance in VOIRequest.VOIList)
                                         {
                                             LPRCommon.CentralDatabase.Types.VOI VOIInstance = ClassConversionTool.Convert<LPRCommon.CentralDatabase.Types.VOI>(WSVOIInstance);
@@ -161,12 +163,16 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
 
                                             if (VaultServer.Database.StoreObject(WebConnection.CurrentSession, VOIInstance) != null)
                                             {
-                                                response = CreateStatusPacket(WSStatusMessage.STATUS_OK, "The VOI has been added to the database.", "VOI with number plate '" + VOIInstance.NumberPlate + "' has been added.", packet);
-                                                response.Parameters.Add("VOIDatabaseID", VOIInstance.DatabaseID.ToString());
+                                                if (StoreFailed == false)
+                                                {
+                                                    response = CreateStatusPacket(WSStatusMessage.STATUS_OK, "The VOI has been added to the database.", "VOI with number plate '" + VOIInstance.NumberPlate + "' has been added.", packet);
+                                                    response.Parameters.Add("VOIDatabaseID", VOIInstance.DatabaseID.ToString());
+                                                }
                                                 VOIDatabase.SendChangeNotificationEmails(VOIInstance);
                                             }
                                             else
                                             {
+                                                StoreFailed = true;
                                                 response = CreateStatusPacket(WSStatusMessage.STATUS_ERROR, "Unable to add the VOI to the database.", "VOI with number plate '" + VOIInstance.NumberPlate + "' has not been added.", packet);
                                             }
                                         }
@@ -374,7 +380,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                         {
                             string VOISubType = null;
                             VOISubType = VOIDatabase.DatabaseID.ToString();
-                            if (VOIFilter != null && VOIFilter.SubType.Length > 0)
+                            if (VOIFilter != null && VOIFilter.SubType.Length > 0 && VOIFilter.SubType == VOIDatabase.DatabaseID.ToString())
                                 VOISubType = VOIFilter.SubType;
                             List<LPRCommon.CentralDatabase.Types.VOI> VOIList = VaultServer.Database.GetAllObjects<LPRCommon.CentralDatabase.Types.VOI>(WebConnection.CurrentSession, VOISubType);
                             WSVOIList wsvoilist = new WSVOIList();
