@@ -200,6 +200,12 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                     {
                                         if (VaultServer.HasPermission(AuthenticatedUser, originalSite, CentralDatabase.Types.Site.PermissionsEnum.Edit))
                                         {
+                                            if (!IsOwner(AuthenticatedUser, originalSite))
+                                            {
+                                                clSite.OwnerID = originalSite.OwnerID;
+                                                if (!VaultServer.HasPermission(AuthenticatedUser, originalSite, CentralDatabase.Types.Site.PermissionsEnum.EditPermissions))
+                                                    clSite.Permissions = originalSite.Permissions;
+                                            }
                                             if (VaultServer.Database.StoreObject(WebConnection.CurrentSession, clSite) != null)
                                             {
                                                 sendPkt = CreateStatusPacket(WSStatusMessage.STATUS_OK, "The site has been update.", "The site '" + clSite.Name + "' has been stored on the server.", packet);

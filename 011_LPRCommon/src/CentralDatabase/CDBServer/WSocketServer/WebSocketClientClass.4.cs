@@ -405,6 +405,12 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                     if (VaultServer.HasPermission(AuthenticatedUser, currentUserGroup, UserGroup.PermissionsEnum.Edit))
                                     {
                                         //The user does have permission to editing the usergroup
+                                        if (!IsOwner(AuthenticatedUser, currentUserGroup))
+                                        {
+                                            userGroup.OwnerID = currentUserGroup.OwnerID;
+                                            if (!VaultServer.HasPermission(AuthenticatedUser, currentUserGroup, UserGroup.PermissionsEnum.EditPermissions))
+                                                userGroup.Permissions = currentUserGroup.Permissions;
+                                        }
                                         if (VaultServer.Database.StoreObject<UserGroup>(WebConnection.CurrentSession, userGroup) != null)
                                         {
                                             sp = CreateStatusPacket(WSStatusMessage.STATUS_OK, "The user group has been update.", "The user group '" + userGroup.GroupName + "' has been stored on the server.", packet);

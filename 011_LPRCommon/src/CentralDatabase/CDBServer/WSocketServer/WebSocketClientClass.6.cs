@@ -74,6 +74,12 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                         {//Update existing Database
                                             if (VaultServer.HasPermission(AuthenticatedUser, currentDB, VOIDatabase.PermissionsEnum.EditListDetails))
                                             {
+                                                if (!IsOwner(AuthenticatedUser, currentDB))
+                                                {//A non-owner keeps the stored owner, and the stored permissions unless allowed to edit them
+                                                    voiDatabase.OwnerID = currentDB.OwnerID;
+                                                    if (!VaultServer.HasPermission(AuthenticatedUser, currentDB, VOIDatabase.PermissionsEnum.EditPermissions))
+                                                        voiDatabase.Permissions = currentDB.Permissions;
+                                                }
                                                 var objectList = VaultServer.Database.StoreObject(WebConnection.CurrentSession, voiDatabase);
                                                 if (objectList != null)
                                                 {
