@@ -182,6 +182,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
         {
             var buffer = new byte[65000];
             string str_msg = "";
+            Decoder decoder = Encoding.UTF8.GetDecoder();
             while (!this.EndThread)
             {
                 try
@@ -199,7 +200,9 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                         {
                             try
                             {
-                                string str = Encoding.ASCII.GetString(buffer, 0, result.Count);
+                                char[] chars = new char[decoder.GetCharCount(buffer, 0, result.Count)];
+                                decoder.GetChars(buffer, 0, result.Count, chars, 0);
+                                string str = new string(chars);
                                 if (str != null)
                                 {
                                     str_msg += str;
@@ -215,6 +218,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                         Name = "Websocket Client - Processing message"
                                     }.Start();
                                     str_msg = "";
+                                    decoder.Reset();
                                 }
                             }
                             catch (Exception ex)

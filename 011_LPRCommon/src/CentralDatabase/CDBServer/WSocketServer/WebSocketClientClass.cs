@@ -296,9 +296,8 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                 {
                     string json = JsonConvert.SerializeObject(packet).ToString();
 
-                    // ASCII encoding turns any character outside 0–127 into '?', so non-ASCII text
-                    // in a packet does not reach the client unchanged.
-                    byte[] dataresponsebuffer = Encoding.ASCII.GetBytes(json);
+                    // Text frames carry UTF-8, as ProcessRequests decodes them.
+                    byte[] dataresponsebuffer = Encoding.UTF8.GetBytes(json);
 
                     // A WebSocket allows only one send in progress at a time. Worker threads such
                     // as the one in CommandNotImplemented call Send at the same time as other
