@@ -167,7 +167,7 @@ namespace LPRCommon.CentralDatabase.DataAnalysis
             Int64 ReadCounter = 0;
             try
             {
-                MySqlConnection conn = Connect();
+                using (MySqlConnection conn = Connect())
                 if (conn != null)
                 {
                     try
