@@ -792,7 +792,7 @@ namespace LPRCommon.CentralDatabase.Database
                 {
                     List<String> param = new List<String>();
                     string numberPlateParameter = null;
-                    string sqlQuery = "SELECT HIGH_PRIORITY ID, DetectionTime, DetectionID, NumberPlate, CameraID, Latitude, Longitude FROM detection WHERE ";
+                    string sqlQuery = "SELECT HIGH_PRIORITY ID, DetectionTime, DetectionID, NumberPlate, CameraID, Latitude, Longitude FROM detection ";
                     // Time bounds apply only when both StartTime and EndTime are set; either one
                     // at DateTime.MinValue drops both. Both ends are inclusive.
                     if (vsp.StartTime != DateTime.MinValue && vsp.EndTime != DateTime.MinValue)
@@ -892,7 +892,7 @@ namespace LPRCommon.CentralDatabase.Database
                         if(first)
                         {
                             first = false;
-                            sqlQuery += s;
+                            sqlQuery += " WHERE " + s;
                         }
                         else
                         {
@@ -1281,11 +1281,11 @@ namespace LPRCommon.CentralDatabase.Database
                                 }
                                 else if (csr.GroupBy.ToLower() == "day")
                                 {
-                                    // In day mode Slot keeps its default value and the Total
-                                    // column is used as stored.
+                                    // In day mode the Total column is used as stored.
                                     Types.CameraStatDataPoint csdp = new Types.CameraStatDataPoint();
                                     int ordinal = reader.GetOrdinal("Total");
                                     csdp.Value = reader.GetInt32(ordinal);
+                                    csdp.Slot = new LPRCommon.Types.TimeSlot(readdate).ToInt();
                                     result.Add(csdp);
                                 }
                                 else if (csr.GroupBy.ToLower() == "total")

@@ -722,8 +722,7 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                             if ((mySQLInnerException != null) && (mySQLInnerException.Number == 1049)) //Unknown database
                             {
                                 GlobalErrorHandler.LogMessage(LogLevelEnum.Info, "Creating the database.", mex);
-                                this.CreateDatabase(MySQL_Config.Username, MySQL_Config.Password);
-                                WillRetry = true;
+                                WillRetry = this.CreateDatabase(MySQL_Config.Username, MySQL_Config.Password);
                             }
 
                             GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Cannot connect to the MySQL Server, please check the server/database/useranme/password combination.", mex,details);
@@ -854,7 +853,7 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                     List<string> wheres = new List<string>();
                     // HIGH_PRIORITY asks MySQL to run this read ahead of waiting writes on the
                     // table. The conditions collected in wheres are appended after WHERE below.
-                    string Sql = "SELECT HIGH_PRIORITY ID, DetectionTime, DetectionID, NumberPlate, CameraID, Latitude, Longitude FROM " + tablename + " WHERE ";
+                    string Sql = "SELECT HIGH_PRIORITY ID, DetectionTime, DetectionID, NumberPlate, CameraID, Latitude, Longitude FROM " + tablename + " ";
                     //check time
                     if ((vsp.StartTime != DateTime.MinValue) && (vsp.EndTime != DateTime.MinValue))
                     {
@@ -958,7 +957,7 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                         if (first)
                         {
                             first = false;
-                            Sql = Sql + wherestring;
+                            Sql = Sql + " WHERE " + wherestring;
                         }
                         else
                         {
@@ -1123,6 +1122,7 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                                     CameraStatDataPoint csdp = new CameraStatDataPoint();
                                     int CameraID_Column_Index = reader.GetOrdinal("Total");
                                     csdp.Value = reader.GetInt32(CameraID_Column_Index);
+                                    csdp.Slot = new TimeSlot(rd).ToInt();
                                     csdps.Add(csdp);
                                 }
                                 else if (csr.GroupBy.ToLower() == "total")
@@ -1661,10 +1661,10 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                     stat = GetTotalCameraReads(DateTime.Now, nowhour - 1, nowhour, sitedetails);
                     break;
                 case CameraStatisticPeriod.day:
-                    stat = GetTotalCameraReads(DateTime.Now.AddDays(-1), DateTime.Now.AddDays(-1), sitedetails);
+                    stat = GetTotalCameraReads(DateTime.Now.AddDays(-1), DateTime.Now, sitedetails);
                     break;
                 case CameraStatisticPeriod.week:
-                    stat = GetTotalCameraReads(DateTime.Now.AddDays(-7), DateTime.Now.AddDays(-1), sitedetails);
+                    stat = GetTotalCameraReads(DateTime.Now.AddDays(-7), DateTime.Now, sitedetails);
                     break;
                 case CameraStatisticPeriod.month:
                     stat = GetTotalCameraReads(DateTime.Now.AddDays(-30), DateTime.Now.AddDays(-1), sitedetails);
