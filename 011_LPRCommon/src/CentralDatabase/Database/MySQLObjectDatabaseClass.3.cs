@@ -770,6 +770,10 @@ namespace LPRCommon.CentralDatabase.Database
                 if (obj.DatabaseID == 0)
                 {
                     Int64 id = InsertIntoObjectTable(session, type, str_json, subtype, localconnection);
+                    if (id == 0)
+                    {
+                        return default(ObjectType);
+                    }
                     obj.DatabaseID = id;
                     str_json = JsonConvert.SerializeObject(obj).ToString();
                     if (UpdateObjectTable(session, obj.DatabaseID, type, str_json, subtype, localconnection))
