@@ -79,7 +79,7 @@ namespace LPRCommon.CentralDatabase.Database
             if (Action == AuditActionEnum.VehicleSearch)
             {
                 VehicleSearchParameters vsp = (VehicleSearchParameters)GetEmbeddedObject();
-                str += vsp.NumberPlate != null ? $"Number Plate:{vsp.NumberPlate}|" : "";
+                str += vsp != null && vsp.NumberPlate != null ? $"Number Plate:{vsp.NumberPlate}|" : "";
             }
             return str;
         }
