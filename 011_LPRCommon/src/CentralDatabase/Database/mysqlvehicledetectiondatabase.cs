@@ -485,8 +485,8 @@ namespace LPRCommon.CentralDatabase.Database
         /// Brings the schema up to the Tables, AdditionalFields and Indexes arrays, in that order,
         /// since the columns and indexes belong to those tables. Existence checks mean repeated
         /// calls add nothing already present, and existing tables are not compared with CreateSQL.
-        /// Returns false only when Connect gives null. Once connected it returns true even if a
-        /// step threw, because the exception is logged and swallowed. GetCameraDetailStatistics and
+        /// Returns false when Connect gives null or when a step threw; the exception is logged and
+        /// swallowed. GetCameraDetailStatistics and
         /// DeleteCameraStatistics repeat their work whenever it returns true.
         /// </summary>
         protected bool CheckDatabaseStructure()
@@ -548,6 +548,7 @@ namespace LPRCommon.CentralDatabase.Database
             catch (Exception e)
             {
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Critical, "Error updating database", e);
+                return false;
             }
 
             return true;
@@ -1839,13 +1840,13 @@ namespace LPRCommon.CentralDatabase.Database
                     cameracounts = GetTotalCameraReads(DateTime.Now, currentHour - 4, currentHour);
                     break;
                 case CameraStatisticPeriod.day:
-                    cameracounts = GetTotalCameraReads(DateTime.Now.AddDays(-1), DateTime.Now.AddDays(-1));
+                    cameracounts = GetTotalCameraReads(DateTime.Now.AddDays(-1), DateTime.Now);
                     break;
                 case CameraStatisticPeriod.week:
-                    cameracounts = GetTotalCameraReads(DateTime.Now.AddDays(-7), DateTime.Now.AddDays(-1));
+                    cameracounts = GetTotalCameraReads(DateTime.Now.AddDays(-7), DateTime.Now);
                     break;
                 case CameraStatisticPeriod.month:
-                    cameracounts = GetTotalCameraReads(DateTime.Now.AddDays(-30), DateTime.Now.AddDays(-1));
+                    cameracounts = GetTotalCameraReads(DateTime.Now.AddDays(-30), DateTime.Now);
                     break;
                 // DateTime.MinValue together with DateTime.MaxValue removes the date filter, so
                 // Total is summed over every stored day.

@@ -1667,7 +1667,7 @@ namespace LPRCommon.CentralDatabase.Database.DataStore
                     stat = GetTotalCameraReads(DateTime.Now.AddDays(-7), DateTime.Now, sitedetails);
                     break;
                 case CameraStatisticPeriod.month:
-                    stat = GetTotalCameraReads(DateTime.Now.AddDays(-30), DateTime.Now.AddDays(-1), sitedetails);
+                    stat = GetTotalCameraReads(DateTime.Now.AddDays(-30), DateTime.Now, sitedetails);
                     break;
                 case CameraStatisticPeriod.all:
                 default:
