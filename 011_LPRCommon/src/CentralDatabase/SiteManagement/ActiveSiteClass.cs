@@ -1101,10 +1101,10 @@ namespace LPRCommon.CentralDatabase.SiteManagement
 
             if (HistoricalStatsCalculationThreadComplete)
             {
-                HistoricalStatsCalculationThreadComplete = false;
                 // A thread is started only while the walk-back date is within 180 days of now.
                 if (DateTime.Now.Subtract(HistoricalStatsCalculationCurrentDate).TotalDays < 180)
                 {
+                    HistoricalStatsCalculationThreadComplete = false;
 
                     HistoricalStatsCalculationThread = new TrackedThread(() =>
                     {
@@ -1134,10 +1134,9 @@ namespace LPRCommon.CentralDatabase.SiteManagement
                     });
                     HistoricalStatsCalculationThread.Name = "Historical Stats - " + SiteDetails.Name + " (" + HistoricalStatsCalculationCurrentDate.ToString() + " - " + HistoricalStatsCalculationCurrentTimeSlot.ToString() + ")";
                     HistoricalStatsCalculationThread.Start();
+                    // Stamped when a thread starts, not when it finishes.
+                    HistoricalStatsCalculationCompletionTime = DateTime.Now;
                 }
-                // Stamped whenever this block runs, which is when a thread starts, not when it
-                // finishes.
-                HistoricalStatsCalculationCompletionTime = DateTime.Now;
             }
 
             // Once the stamp is more than a day old, the walk-back date returns to today.
@@ -1215,7 +1214,7 @@ namespace LPRCommon.CentralDatabase.SiteManagement
         public List<CameraStatistics> GetCameraStats(CameraStatisticsRequest csr)
         {
             List<CameraStatistics> CamerasStats = new List<CameraStatistics>();
-            if (SiteDetails.Cameras != null)
+            if (SiteDetails.Cameras != null && DetectionStorage != null)
             {
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Debug, "GetCameraStats: Site - " + SiteDetails.Name);
 
