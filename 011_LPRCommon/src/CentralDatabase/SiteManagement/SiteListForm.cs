@@ -496,14 +496,17 @@ namespace LPRCommon.CentralDatabase.SiteManagement
                     item.SiteObject.VOIDatabaseGuids.Add(id);
                 }
 
-                if (CDBConnection != null)
+                lock (CDBConnectionLock)
                 {
-                    CDBConnection.UpdateAddSite(item.SiteObject);
-                }
-                if (VaultConnection != null)
-                {
-                    WSSite currentSite = CDBServer.WSocketServer.ClassConversionTool.Convert<WSSite>(item.SiteObject);
-                    VaultConnection.UpdateAddSite(currentSite, null);
+                    if (CDBConnection != null)
+                    {
+                        CDBConnection.UpdateAddSite(item.SiteObject);
+                    }
+                    if (VaultConnection != null)
+                    {
+                        WSSite currentSite = CDBServer.WSocketServer.ClassConversionTool.Convert<WSSite>(item.SiteObject);
+                        VaultConnection.UpdateAddSite(currentSite, null);
+                    }
                 }
 
                 PopulateSiteList();
