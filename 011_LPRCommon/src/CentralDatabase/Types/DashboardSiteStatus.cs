@@ -137,7 +137,7 @@ namespace LPRCommon.CentralDatabase.Types
             foreach (DashboardCameraStatus camStatus in this.CameraStatus)
             {
                 TimeSpan ts = DateTime.Now.Subtract(camStatus.LastReadTime);
-                int seconds = (int)ts.TotalSeconds;
+                int seconds = (int)Math.Min(ts.TotalSeconds, int.MaxValue);
                 max = (max > seconds) ? max: seconds;
             }
             return max;
