@@ -300,6 +300,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement
                 // permission result above.
                 btnEditVOI.Visible = false;
                 tbSeldelorTimeout.Text = Database.SeldelorSettings.TimeOut.ToString();
+                cbSeldelorUseSSL.Checked = Database.SeldelorSettings.UseSSL;
             }
             else
             {
