@@ -319,7 +319,14 @@ namespace LPRCommon.CentralDatabase.VOIManagement
                 if (LastMakeModeulUpdateTime.AddHours(24) < DateTime.Now)
                 {
                     LastMakeModeulUpdateTime = DateTime.Now;
-                    UpdateVehicleMakeModels();
+                    try
+                    {
+                        UpdateVehicleMakeModels();
+                    }
+                    catch (Exception e)
+                    {
+                        GlobalErrorHandler.LogMessage(LogLevelEnum.Critical, "Error updating vehicle makes and models: " + e.Message, e);
+                    }
                 }
                 else
                 {
