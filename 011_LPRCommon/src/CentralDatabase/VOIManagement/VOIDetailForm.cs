@@ -293,8 +293,8 @@ namespace LPRCommon.CentralDatabase.VOIManagement
             CurrentVOI.ResidentDetails.FirstName = tbResidentFirstName.Text;
             CurrentVOI.ResidentDetails.Surname = tbResidentSurname.Text;
             CurrentVOI.ResidentDetails.Telephone = tbResidentTelephone.Text;
-            CurrentVOI.PrimaryEmail = "";
-            CurrentVOI.SecondaryEmail = "";
+            CurrentVOI.PrimaryEmail = tbPrimaryEmail.Text;
+            CurrentVOI.SecondaryEmail = tbSecondaryEmail.Text;
             // Parses the format written by the constructor and the picker. "L2,L5" yields 2 and 5,
             // and "Resident" yields 49. Empty text splits to a single "" that matches neither
             // branch, which leaves Levels empty.
@@ -361,7 +361,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement
                 var results = form.SelectedOptions;
                 // Contains tests for a substring of the joined result string. Comparing the result
                 // with "Resident" then shows whether any other level was chosen with it.
-                if (results.Contains("Resident"))
+                if (results.Contains("Resident") || results == form.AllSelectedResult)
                 {
                     if (results != "Resident")
                     {
