@@ -188,7 +188,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement {
                         // The value is lowercased before the switch, so "Cloned" and "CLONED" both
                         // match. Both "not registered" and "unregistered" map to the unregistered
                         // status, and any other text, including an empty cell, becomes unknown.
-                        string plateStatus = csvData.GetField<string>("Plate Status").ToLower();
+                        string plateStatus = (csvData.GetField<string>("Plate Status") ?? string.Empty).ToLower();
                         switch (plateStatus) {
                             case "original":
                                 vehicle.PlateStatus = VOI.PS_ORIGINAL;
@@ -215,7 +215,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement {
                         // levels 1, 3 and 49. Matching is case-sensitive and nothing is trimmed,
                         // so " L2" with a leading space or "l2" is skipped silently. "Lx" is
                         // reported on the console and skipped.
-                        string[] levelsStr = csvData.GetField<string>("Levels").Split(',');
+                        string[] levelsStr = (csvData.GetField<string>("Levels") ?? string.Empty).Split(',');
                         // Cleared so that only the file's levels remain, not any the VOI
                         // constructor may have added.
                         vehicle.Levels.Clear();
@@ -235,7 +235,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement {
 
                         // Parsed with the current culture's rules. An empty or unparsable value
                         // leaves ExpiryDate unassigned.
-                        string expDate = csvData.GetField<string>("Expiry Date");
+                        string expDate = csvData.GetField<string>("Expiry Date") ?? string.Empty;
                         if (expDate.Length > 0) {
                             DateTime dDate;
                             if (DateTime.TryParse(expDate, out dDate)) {
@@ -250,7 +250,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement {
                         // case. The value is parsed strictly as day-month-four-digit-year, so
                         // "05-03-2021" is the 5th of March. A month-first value such as
                         // "03-25-2021" fails and DateOfOffence is not assigned.
-                        string dt = csvData.GetField<string>("Date of Offense (dd-mm-yyyy)");
+                        string dt = csvData.GetField<string>("Date of Offense (dd-mm-yyyy)") ?? string.Empty;
                         if (dt.Length > 0) {
                             string dateFormat = "dd-MM-yyyy";
 
@@ -283,7 +283,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement {
 
                         // The GUID is assigned only when the cell is non-empty, so a blank cell
                         // keeps whatever VehicleGUID the VOI constructor gave the vehicle.
-                        if (csvData.GetField<string>("GUID").Length > 0) {
+                        if ((csvData.GetField<string>("GUID") ?? string.Empty).Length > 0) {
                             vehicle.VehicleGUID = csvData.GetField<string>("GUID");
                         }
                         this.ImportedVehicles.Add(vehicle);
@@ -335,16 +335,25 @@ namespace LPRCommon.CentralDatabase.VOIManagement {
                 // the connection and then sets bImportFinished, which the timer then reacts to.
                 this.ImportThread = new TrackedThread(
                     (ThreadStart)(() => {
-                        if (this.CDBConnection != null) {
-                            this.CDBConnection.UpdateBulkVOI(this.ImportedVehicles);
+                        try {
+                            if (this.CDBConnection != null) {
+                                lock (this.CDBConnectionLock) {
+                                    this.CDBConnection.UpdateBulkVOI(this.ImportedVehicles);
+                                }
+                            }
+                            if (this.VaultConnection != null) {
+                                // The VOI list is converted to the vault's WSVOI type before it is
+                                // sent under this database's GUID.
+                                List<WSVOI> wsvois = LPRCommon.CentralDatabase.CDBServer.WSocketServer.ClassConversionTool.Convert<List<WSVOI>>(this.ImportedVehicles);
+                                lock (this.CDBConnectionLock) {
+                                    this.VaultConnection.AddVOI(this.VOIdb.GUID, wsvois);
+                                }
+                            }
+                        } catch (Exception ex) {
+                            GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Error importing VOI list.", ex);
+                        } finally {
+                            this.bImportFinished = true;
                         }
-                        if (this.VaultConnection != null) {
-                            // The VOI list is converted to the vault's WSVOI type before it is
-                            // sent under this database's GUID.
-                            List<WSVOI> wsvois = LPRCommon.CentralDatabase.CDBServer.WSocketServer.ClassConversionTool.Convert<List<WSVOI>>(this.ImportedVehicles);
-                            this.VaultConnection.AddVOI(this.VOIdb.GUID, wsvois);
-                        }
-                        this.bImportFinished = true;
                     })
                 );
                 this.ImportThread.Name = "VOI Import";
