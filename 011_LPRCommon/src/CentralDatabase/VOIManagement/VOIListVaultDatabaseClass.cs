@@ -305,8 +305,12 @@ namespace LPRCommon.CentralDatabase.VOIManagement
                 {
                     // Builds an anchored pattern from the stored plate: '*' becomes ".*" and '?'
                     // becomes ".". For example, "AB*1?" becomes "^AB.*1.$", which matches "ABX12"
-                    // and, because of IgnoreCase, "abx12". Unlike the exact loop, this loop
-                    // applies no expiry check.
+                    // and, because of IgnoreCase, "abx12". As in the exact loop, expired entries
+                    // are skipped unless the query asks for them.
+                    if (!query.IncludeExpired && voi.ExpiryDate <= query.DetectionTime)
+                    {
+                        continue;
+                    }
                     string temp3 = "^" + voi.NumberPlate + "$";
                     temp3 = temp3.Replace("*", ".*");
                     temp3 = temp3.Replace('?', '.');
@@ -484,7 +488,11 @@ namespace LPRCommon.CentralDatabase.VOIManagement
                 foreach (VOI voi in temp2)
                 {
                     // Same wildcard conversion as in GetVOI: the stored plate is the pattern and
-                    // the detected plate is the input. There is no expiry check on this list.
+                    // the detected plate is the input. Expired entries are skipped as above.
+                    if (!query.IncludeExpired && voi.ExpiryDate <= query.DetectionTime)
+                    {
+                        continue;
+                    }
                     string temp3 = "^" + voi.NumberPlate + "$";
                     temp3 = temp3.Replace("*", ".*");
                     temp3 = temp3.Replace('?', '.');
