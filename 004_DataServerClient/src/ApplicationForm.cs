@@ -1063,7 +1063,7 @@ namespace DataServerClient
                 {
                     MemoryStream tempvmem = new MemoryStream();
                     inputstream.CopyTo(tempvmem);
-                    XmlReader xmlreader = new XmlTextReader(new MemoryStream(this.Decompress(tempvmem.GetBuffer())));
+                    XmlReader xmlreader = new XmlTextReader(new MemoryStream(this.Decompress(tempvmem.ToArray())));
                     XmlSerializer xmlser = new XmlSerializer(typeof(T));
                     target = (T)xmlser.Deserialize(xmlreader);
                     xmlreader.Close();
@@ -1077,7 +1077,7 @@ namespace DataServerClient
                 {
                     MemoryStream tempdmem = new MemoryStream();
                     inputstream.CopyTo(tempdmem);
-                    MemoryStream dms = new MemoryStream(this.Decompress(tempdmem.GetBuffer()));
+                    MemoryStream dms = new MemoryStream(this.Decompress(tempdmem.ToArray()));
                     BinaryFormatter bf = new BinaryFormatter();
                     target = (T)bf.Deserialize(dms);
                 }

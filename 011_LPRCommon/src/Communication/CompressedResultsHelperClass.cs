@@ -50,7 +50,7 @@ namespace LPRCommon.Communication
                     MemoryStream memstream = new MemoryStream();
                     inputstream.CopyTo(memstream);
 
-                    MemoryStream xmlmemstream = new MemoryStream(Decompress(memstream.GetBuffer()));
+                    MemoryStream xmlmemstream = new MemoryStream(Decompress(memstream.ToArray()));
 
                     XmlReader xreader = new XmlTextReader(xmlmemstream);
                     XmlSerializer SearchSerializer = new XmlSerializer(typeof(T));
@@ -69,7 +69,7 @@ namespace LPRCommon.Communication
                     MemoryStream inputmemstream = new MemoryStream();
                     inputstream.CopyTo(inputmemstream);
 
-                    MemoryStream binmemstream = new MemoryStream(Decompress(inputmemstream.GetBuffer()));
+                    MemoryStream binmemstream = new MemoryStream(Decompress(inputmemstream.ToArray()));
 
                     BinaryFormatter binformatter = new BinaryFormatter();
                     ResultList = (T)binformatter.Deserialize(binmemstream);                    
