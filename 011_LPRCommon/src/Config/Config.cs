@@ -364,7 +364,7 @@ namespace LPRCommon.Config
             Mail_SMTPServerName = "mail.lpr-alerts.example";
             Mail_SMTPServerPort = 587;
             Mail_SMTPLoginUser = "lpr@lpr-alerts.example";
-            Mail_SMTPPassword = "rentetra_password";
+            Mail_SMTPPassword = "";
             Mail_EmailFrom = "alerts@lpr-alerts.example";
 
             BulkSMS_Username = "";
