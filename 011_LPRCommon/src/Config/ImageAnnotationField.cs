@@ -7,6 +7,7 @@ using System;
 using System.Drawing;
 using System.Xml.Serialization;
 using System.Xml;
+using System.Globalization;
 
 namespace LPRCommon.Config
 {
@@ -63,7 +64,7 @@ namespace LPRCommon.Config
             if (sa1.Length == 2)
             {
                 float f1;
-                if (!float.TryParse(sa1[1], out f1))
+                if (!float.TryParse(sa1[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out f1))
                     f1 = 26;
                 return new System.Drawing.Font(sa1[0], f1);
             }
@@ -76,7 +77,7 @@ namespace LPRCommon.Config
 
         public void SetFont(Font f)
         {
-            this.Font = f.FontFamily.Name + "," + f.Size.ToString();
+            this.Font = f.FontFamily.Name + "," + f.Size.ToString(CultureInfo.InvariantCulture);
         }
     }
 
