@@ -162,6 +162,7 @@ namespace LPRCommon.Config
     [System.Xml.Serialization.XmlInclude(typeof(DataSync_UploadITS))]
     [System.Xml.Serialization.XmlInclude(typeof(DataSync_UploadObvoBex))]
     [System.Xml.Serialization.XmlInclude(typeof(DataSync_UploadIndigoVision))]
+    [System.Xml.Serialization.XmlInclude(typeof(DataSync_VehicleRecognition))]
     public class DataSync_DestinationServersSettings
     {
         public bool Enabled;
