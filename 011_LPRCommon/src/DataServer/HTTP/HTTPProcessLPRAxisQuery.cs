@@ -63,7 +63,10 @@ namespace LPRCommon.DataServer.HTTP
                 {
                     case "image":
                         // Convert the image into a format we can use.
-                        img = new Image<Bgr, byte>((System.Drawing.Bitmap)System.Drawing.Image.FromStream(file.Data));
+                        using (System.Drawing.Bitmap bmp = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(file.Data))
+                        {
+                            img = new Image<Bgr, byte>(bmp);
+                        }
                         break;
 
                     case "event":
