@@ -153,8 +153,8 @@ namespace LPRCommon
             multiPartContent.Add(new StringContent(dr.ObvoBexID), "ObvoBexID");
             multiPartContent.Add(new StringContent(dr.CameraP1), "CameraP1");
             multiPartContent.Add(new StringContent(dr.CameraP2), "CameraP2");
-            multiPartContent.Add(new StringContent(dr.Latitude.ToString("0.0000000")), "Latitude");
-            multiPartContent.Add(new StringContent(dr.Longitude.ToString("0.0000000")), "Longitude");
+            multiPartContent.Add(new StringContent(dr.Latitude.ToString("0.0000000", System.Globalization.CultureInfo.InvariantCulture)), "Latitude");
+            multiPartContent.Add(new StringContent(dr.Longitude.ToString("0.0000000", System.Globalization.CultureInfo.InvariantCulture)), "Longitude");
             multiPartContent.Add(new StringContent(dr.ConfidenceLevel.ToString()), "ConfidenceLevel");
             multiPartContent.Add(new StringContent(dr.DetectionTime.ToString("yyyy.MM.dd HH.mm.ss")), "DetectionTime");
             multiPartContent.Add(new StringContent(NumberPlatePolygon), "NumberPlatePolygon");

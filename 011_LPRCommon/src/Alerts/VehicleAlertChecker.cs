@@ -179,8 +179,8 @@ namespace LPRCommon.Alerts
             form.Add(new StringContent(dr.CameraP1), "CameraP1");
             form.Add(new StringContent(dr.CameraP2), "CameraP2");
 
-            form.Add(new StringContent(dr.Latitude.ToString()), "Latitude");
-            form.Add(new StringContent(dr.Longitude.ToString()), "Longitude");
+            form.Add(new StringContent(dr.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture)), "Latitude");
+            form.Add(new StringContent(dr.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture)), "Longitude");
             form.Add(new StringContent(dr.ConfidenceLevel.ToString()), "ConfidenceLevel");
             form.Add(new StringContent(dr.DetectionTime.ToString("yyyy.MM.dd HH.mm.ss")), "DetectionTime");
 

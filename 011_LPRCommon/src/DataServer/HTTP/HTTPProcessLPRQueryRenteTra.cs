@@ -84,7 +84,7 @@ namespace LPRCommon.DataServer.HTTP
                     case "latitude":
                         try
                         {
-                            detectionResult.Latitude = float.Parse(param.Value.Data);
+                            detectionResult.Latitude = float.Parse(param.Value.Data, CultureInfo.InvariantCulture);
                         }
                         catch (FormatException fex)
                         {
@@ -94,7 +94,7 @@ namespace LPRCommon.DataServer.HTTP
                     case "longitude":
                         try
                         {
-                            detectionResult.Longitude = float.Parse(param.Value.Data);
+                            detectionResult.Longitude = float.Parse(param.Value.Data, CultureInfo.InvariantCulture);
                         }
                         catch (FormatException fex)
                         {
@@ -146,8 +146,8 @@ namespace LPRCommon.DataServer.HTTP
                                 foreach (string point in pointSplit)
                                 {
                                     string[] valueSplit = point.Split(',');
-                                    float x = float.Parse(valueSplit[0]);
-                                    float y = float.Parse(valueSplit[1]);
+                                    float x = float.Parse(valueSplit[0], CultureInfo.InvariantCulture);
+                                    float y = float.Parse(valueSplit[1], CultureInfo.InvariantCulture);
 
                                     detectionResult.NumberPlatePolygon.Add(new PointF(x, y));
                                 }
