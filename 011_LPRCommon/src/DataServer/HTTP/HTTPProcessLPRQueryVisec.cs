@@ -87,7 +87,7 @@ namespace LPRCommon.DataServer.HTTP
                         case "fld_latitude":
                             try
                             {
-                                detectionResult.Latitude = (float)Convert.ToDouble(param.Value.Data.ToString());
+                                detectionResult.Latitude = (float)Convert.ToDouble(param.Value.Data.ToString(), CultureInfo.InvariantCulture.NumberFormat);
                             }
                             catch (FormatException fex)
                             {
@@ -97,7 +97,7 @@ namespace LPRCommon.DataServer.HTTP
                         case "fld_longitude":
                             try
                             {
-                                detectionResult.Longitude = (float)Convert.ToDouble(param.Value.Data.ToString());
+                                detectionResult.Longitude = (float)Convert.ToDouble(param.Value.Data.ToString(), CultureInfo.InvariantCulture.NumberFormat);
                             }
                             catch (FormatException fex)
                             {
