@@ -158,6 +158,14 @@ namespace LPRCommon.DataServer.HTTP
                 {
                     GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Error sending back satus code:" + ex2.Message, ex2);
                 }
+                try
+                {
+                    ListenerContext.Response.Close();
+                }
+                catch (System.Exception ex3)
+                {
+                    GlobalErrorHandler.LogMessage(LogLevelEnum.Error, ex3.Message, ex3);
+                }
             }
         }
     }
