@@ -114,6 +114,7 @@ namespace LPRCommon.DataServer.REST
 
         if (context.Request.RawUrl.ToLower().StartsWith("/access"))
         {
+          NotImplemented(context);
         }
 
         else if (context.Request.RawUrl.ToLower().StartsWith("/login"))
@@ -241,7 +242,7 @@ namespace LPRCommon.DataServer.REST
     protected void ProcessLogout(HttpListenerContext context)
     {
       GlobalErrorHandler.LogMessage(LogLevelEnum.Debug, "Logout Request Received");
-
+      context.Response.Close();
     }
 
 
