@@ -136,14 +136,23 @@ namespace LPRCommon.DataServer.RemoteCommunication
             // get the rest from the network buffer
             buff = new Byte[packetSize];
             read = connection.Client.Receive(buff, packetSize, SocketFlags.None);
+            while (read < packetSize)
+            {
+              int nextRead = connection.Client.Receive(buff, read, packetSize - read, SocketFlags.None);
+              if (nextRead <= 0)
+              {
+                return msg;
+              }
+              read += nextRead;
+            }
 
             // Convert the bytes to a string
             hdr = System.Text.Encoding.ASCII.GetString(buff);
 
-            // First 29 characters are    { size:"0000000155", and
+            // First 30 characters are    { size:"0000000155", payload=" and
             // the last 2 charassrters are "} - remove these 
             // to JSONify this string request
-            msg = hdr.Substring(29, hdr.Length - 31);
+            msg = hdr.Substring(30, hdr.Length - 32);
           }
         }
       }
