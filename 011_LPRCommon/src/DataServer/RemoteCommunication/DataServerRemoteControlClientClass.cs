@@ -210,6 +210,7 @@ namespace LPRCommon.DataServer.RemoteCommunication
                     return false;
                 }
                 // Start the data server tread 
+                this.EndThread = false;
                 DataThread = new TrackedThread(new ThreadStart(ProcessData));
                 DataThread.Name = "Data Server control thread";
                 DataThread.Start();
@@ -275,6 +276,7 @@ namespace LPRCommon.DataServer.RemoteCommunication
                     GlobalErrorHandler.LogMessage(LogLevelEnum.Error, ex.Message, ex);
                     return false;
                 }
+                this.EndThread = false;
                 // Unlike the PIN overload, connected is raised here before the data thread starts.
                 ConnectionStatus = ConnectionStatusEnum.connected;
                 ConnectionStatusEvent?.Invoke(ConnectionStatus);
@@ -303,6 +305,7 @@ namespace LPRCommon.DataServer.RemoteCommunication
                 if (!DataThread.Join(5000))
                     DataThread.Abort();
             }
+            TcpClientConnection?.Close();
             // disconnected is raised in every case, including when the thread had already ended on
             // its own and reported connectionlost.
             ConnectionStatus = ConnectionStatusEnum.disconnected;
