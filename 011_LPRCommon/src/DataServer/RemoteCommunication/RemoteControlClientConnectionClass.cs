@@ -110,7 +110,9 @@ namespace LPRCommon.DataServer.RemoteCommunication
 				}
 				if ((long)DateTime.Now.Subtract(LastPingResponseTime).TotalSeconds > 60)
 				{
-					Shutdown();
+					ClientTcpConnection.Close();
+					EndThread = true;
+					break;
 				}
 				if (Notifications.Count() > 0)
 				{
@@ -230,7 +232,10 @@ namespace LPRCommon.DataServer.RemoteCommunication
 
 		protected void ProcessShutdown(DataServerControlMessage msg)
 		{
-			DataServer.InitiateShutdown();
+			if (User.GetPermission(DetectionDatabase.PermissionEnum.DataServerConfigure))
+			{
+				DataServer.InitiateShutdown();
+			}
 		}
 
 		protected void ProcessStartRealtimeMonitoring(DataServerControlMessage msg)
