@@ -116,10 +116,10 @@ namespace LPRCommon.DataServer.UI
                 Width = 440;
                 tbIVSAlarmServerAddress.Text = ivsCfg.AlarmServerAddress;
                 tbIVSExtSysIPAddress.Text = ivsCfg.ExtSystemAddress;
-                // If the stored value is not one of the three items, nothing is selected. The
+                // If the stored value is not one of the three items, it is shown as typed text. The
                 // combo is editable, and the OK handler reads its Text, so typed values are still
                 // saved.
-                cbIVSSourceIDField.SelectedItem = ivsCfg.SourceFieldParameter;
+                cbIVSSourceIDField.Text = ivsCfg.SourceFieldParameter;
             }
             else if (Config.GetType() == typeof(DataSync_UploadRedDot))
             {
