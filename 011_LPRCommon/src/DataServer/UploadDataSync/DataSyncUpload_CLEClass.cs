@@ -213,7 +213,7 @@ namespace LPRCommon.DataServer.UploadDataSync
                     i.BinaryImage = numberPlateImage.ToJpegData();
                     vsr.ImageArray.Add(i);
                 }
-                else
+                else if (btp != null)
                 {
                     // The bounding box values are multiplied by the frame size, so they are
                     // treated as fractions of it. Adding 0.5 before truncation rounds to the
@@ -232,6 +232,8 @@ namespace LPRCommon.DataServer.UploadDataSync
                     else
                     if (ow < 100)
                         ow += 30;
+                    ow = Math.Min(ow, btp.Width - l);
+                    h = Math.Min(h, btp.Height - t);
                     var RoiRect = new Rectangle(l, t, ow, h);
                     Emgu.CV.Image<Emgu.CV.Structure.Bgr, byte> img = new Emgu.CV.Image<Emgu.CV.Structure.Bgr, byte>(ow, h);
                     // Setting the ROI limits CopyTo to the plate rectangle, which fills the ow by
@@ -259,8 +261,8 @@ namespace LPRCommon.DataServer.UploadDataSync
                 qm.Properties["Provider-ID"] = "GMT";
                 qm.Properties.Add("NServiceBus.Transport.Encoding", "application/octect-stream");
                 _queueClient.Send(qm);
-                GlobalErrorHandler.LogMessage(LogLevelEnum.Verbose, "CLE: Sent :" + vsr.ImageArray[0].VRN +" #Images:" + vsr.ImageArray.Count() + 
-                    " timestamp:"+vsr.ImageArray[0].TimeStamp.Value.ToString()+" latlng:" + vsr.PlateReadArray[0].XCoord+","+ vsr.PlateReadArray[0].YCoord);
+                GlobalErrorHandler.LogMessage(LogLevelEnum.Verbose, "CLE: Sent :" + dr.NumberPlate +" #Images:" + vsr.ImageArray.Count() + 
+                    " timestamp:"+DetectionTime.ToString()+" latlng:" + vsr.PlateReadArray[0].XCoord+","+ vsr.PlateReadArray[0].YCoord);
                 return (true);
             }
             catch (Exception ex)
