@@ -131,7 +131,7 @@ namespace LPRCommon.DataServer.UploadDataSync
 				LPRCommon.Utility.ErrorHandler.GlobalErrorHandler.LogMessage(LPRCommon.Utility.ErrorHandler.LogLevelEnum.Error, "Error in sending plate read to RedDot: "+ex.Message, ex);
 			}
 			
-			return true;
+			return false;
 		}
 
 		public override bool Shutdown()
