@@ -216,7 +216,11 @@ namespace LPRCommon.DataServer.UploadDataSync
 			while (res.Status != "4/4" && retries < MAX_RETRIES)
 			{
 				Thread.Sleep(2000);
-				res = Execute(restRequest).Content.FromJson<List<VehicleRecognitionResult>>(JSONNamingConvention.KebabCase).OrderByDescending(r => r.Confidence).FirstOrDefault();
+				var polled = Execute(restRequest).Content.FromJson<List<VehicleRecognitionResult>>(JSONNamingConvention.KebabCase).OrderByDescending(r => r.Confidence).FirstOrDefault();
+				if (polled != null)
+				{
+					res = polled;
+				}
 
 				retries++;
 
