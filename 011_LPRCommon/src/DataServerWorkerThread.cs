@@ -133,7 +133,7 @@ namespace LPRCommon
                 if (i > 0) { NumberPlatePolygon += "|"; }
                 float x = dr.NumberPlatePolygon[i].X;
                 float y = dr.NumberPlatePolygon[i].Y;
-                NumberPlatePolygon += x.ToString("0.0000000") + "," + y.ToString("0.0000000");
+                NumberPlatePolygon += x.ToString("0.0000000", System.Globalization.CultureInfo.InvariantCulture) + "," + y.ToString("0.0000000", System.Globalization.CultureInfo.InvariantCulture);
             }
             float left = dr.NumberPlateBoundingBox.Left;
             float right = dr.NumberPlateBoundingBox.Right;
@@ -182,8 +182,12 @@ namespace LPRCommon
                 {
                     LPRCommon.Utility.ErrorHandler.GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Unable to post to the dataserver.", null, response.StatusCode.ToString());
                 }
+                response.Dispose();
 		    } catch (Exception ex) {
                 LPRCommon.Utility.ErrorHandler.GlobalErrorHandler.LogMessage(LogLevelEnum.Error, ex.ToString(), ex);
+		    } finally {
+                client.Dispose();
+                multiPartContent.Dispose();
 		    }
         }
     }
