@@ -364,6 +364,8 @@ namespace LPRCommon.Database
                         trans = myconn.BeginTransaction();
                     }
 
+                    int updated = 0;
+
                     // The archive copy runs before the UPDATE so that it captures the old values.
                     if (MaintainArchive)
                     {
@@ -430,14 +432,14 @@ namespace LPRCommon.Database
                         // the numeric column by value.
                         cmd.Parameters.AddWithValue("CurrentVersion", vehicle.Version.ToString());
 
-                        cmd.ExecuteNonQuery();
+                        updated = cmd.ExecuteNonQuery();
                     }
 
                     // The annotation is upserted by GUID: a lookup decides between UPDATE and
                     // INSERT. The lookup's reader is closed before the second command runs,
                     // because a MySQL connection cannot run another command while a reader is
                     // open.
-                    if (vehicle.Annotation != null)
+                    if (updated > 0 && vehicle.Annotation != null)
                     {
                         string annotationsql;
                         string insertsql = "INSERT INTO voi_annotation (GUID, Comments, ReplacementLevels, ExcludeFromNotifications) VALUES (?guid, ?comments, ?levels, ?exclude);";
@@ -487,7 +489,7 @@ namespace LPRCommon.Database
                         trans.Commit();
                     }
 
-                    result = true;
+                    result = updated > 0;
                 }
             }
             catch (MySqlException ex)
