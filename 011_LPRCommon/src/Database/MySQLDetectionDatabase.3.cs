@@ -683,8 +683,13 @@ namespace LPRCommon.Database
             catch (MySqlException ex)
             {
                 // Handling matches the ID overload: the error is logged, a transaction this method
-                // began is rolled back, and false is returned.
+                // began is rolled back, and false is returned. With a supplied connection the error
+                // is passed on, so the caller's transaction is rolled back.
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Error updating vehicle of interest:" + ex.Message, ex, null, "Internal_UpdateVehicleOfInterest", "D:\\Projects\\SourceCode\\VTrackLPR\\VTrackLPRCommon\\Database\\MySQLDetectionDatabase.cs", 2752);
+                if (conn != null)
+                {
+                    throw;
+                }
                 if (trans != null)
                 {
                     try

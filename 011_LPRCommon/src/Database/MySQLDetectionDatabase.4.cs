@@ -233,6 +233,10 @@ namespace LPRCommon.Database
          catch (MySqlException e)
          {
             GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Error adding vehicle of interest:" + e.Message, e);
+            if (conn != null)
+            {
+               throw;
+            }
          }
 
          if (mysqlconn != null && conn == null)
@@ -395,7 +399,7 @@ namespace LPRCommon.Database
                      sQuery += "DetectionDetails = ?detailsJSON, ";
                   }
                   sQuery += "VerificationTime = NOW() ";
-                  sQuery += "WHERE ID = ?ID and VerificationStatus = 'unconfirmed'; ";
+                  sQuery += "WHERE ID = ?ID and VerificationStatus IN ('unconfirmed', 'pending'); ";
 
                   conn = Connect();
 
