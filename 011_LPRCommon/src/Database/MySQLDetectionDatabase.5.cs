@@ -119,7 +119,7 @@ namespace LPRCommon.Database
             string encryptedpassword = StringEncryptor.Encrypt(password);
             
             string sql = "SELECT ID, Username, Password, Fullname, Deleted, Active, Email, Permissions, PhoneNumber, SeldelorRegistered, Pin\r\n" + 
-                  "                  FROM users WHERE Deleted = 0 AND Active = 1 AND username=?Username AND ( password=?Password or password=?EncryptedPassword)";
+                  "                  FROM users WHERE Deleted = 0 AND Active = 1 AND username=?Username AND ( (password=?Password AND password NOT LIKE 'EN:%') or password=?EncryptedPassword)";
 
             UserDetails userDetails = null;
 
