@@ -743,7 +743,8 @@ namespace LPRCommon.Database
             // contact.GroupMembership therefore removes the link in the database.
             try
             {
-                curConnection = Connect();
+                curConnection = bSuccess ? Connect() : null;
+                bSuccess = false;
                 if (curConnection != null)
                 {
                     String SqlCommand = "DELETE FROM contactgroupmembership WHERE ContactID=?ID";
@@ -888,7 +889,8 @@ namespace LPRCommon.Database
 
             try
             {
-                curConnection = Connect();
+                curConnection = bSuccess ? Connect() : null;
+                bSuccess = false;
                 if (curConnection != null)
                 {
                     // This clears every link for the group, so a contact left out of Members loses
