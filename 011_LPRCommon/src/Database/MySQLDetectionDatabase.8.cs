@@ -333,6 +333,11 @@ namespace LPRCommon.Database
                 // are returned.
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Error, e.Message, e, Stm);
             }
+            if (Connection != null)
+            {
+                Connection.Close();
+                Connection = null;
+            }
             return ret;
         }
         
@@ -410,6 +415,11 @@ namespace LPRCommon.Database
             {
                 // On failure the statement is logged and the arrays filled so far are returned.
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Error, e.Message, e, Stm);
+            }
+            if (Connection != null)
+            {
+                Connection.Close();
+                Connection = null;
             }
             return ret;
         }
@@ -537,6 +547,11 @@ namespace LPRCommon.Database
             {
                 // The statement is logged, and the records built before the failure are returned.
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Error, e.Message, e, Stm);
+            }
+            if (Connection != null)
+            {
+                Connection.Close();
+                Connection = null;
             }
             return retVal;
         }
@@ -690,14 +705,15 @@ namespace LPRCommon.Database
                 });
                 // The thread name identifies this worker in diagnostics.
                 UpdateCachedCameraListThread.Name = "Update Cached Camera List";
-                UpdateCachedCameraListThread.Start();
+                TrackedThread threadToJoin = UpdateCachedCameraListThread;
+                threadToJoin.Start();
                 // With wait set, the caller blocks for up to 60000 ms. After that it carries on
                 // with the current cache while the thread keeps running.
                 if (wait == true)
                 {
                     // Only wait for a minute. If it takes longer, let go,
                     // and use whatever is in the cache by then
-                    UpdateCachedCameraListThread.Join(60000);
+                    threadToJoin.Join(60000);
                 }
             }
         }
