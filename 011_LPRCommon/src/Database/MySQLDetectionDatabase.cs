@@ -167,14 +167,11 @@ namespace LPRCommon.Database
             //Check permissions...
             if (dr.CheckUserNamePassword)
             {
-                if (!((dr.Username == "LPRCamera") && (dr.Password == "LPRCamera")))
-                {
-                    UserDetails ud = GetUser(dr.Username, dr.Password);
-                    if (ud == null)
-                        return false;
-                    if (!ud.GetPermission(LPRCommon.Database.DetectionDatabase.PermissionEnum.RecordDetections))
-                        return false;
-                }
+                UserDetails ud = GetUser(dr.Username, dr.Password);
+                if (ud == null)
+                    return false;
+                if (!ud.GetPermission(LPRCommon.Database.DetectionDatabase.PermissionEnum.RecordDetections))
+                    return false;
             }
 
             bool udpsuccess = false;
