@@ -1337,8 +1337,9 @@ namespace LPRCommon.Database
 
         /// <summary>
         /// Removes ONLY_FULL_GROUP_BY from the server's global sql_mode. SET GLOBAL affects only
-        /// sessions opened afterwards, which is why the given connection is closed and a new one
-        /// opened. A MySqlException, such as a lack of privilege, is logged and false is returned.
+        /// sessions opened afterwards, which is why the same change is also applied to the session
+        /// of the given connection, which stays open for the caller. A MySqlException, such as a
+        /// lack of privilege, is logged and false is returned.
         /// </summary>
         protected bool UpdateMySqlSettings(MySqlConnection connection)
         {
@@ -1350,8 +1351,10 @@ namespace LPRCommon.Database
                 {
                     cmd.ExecuteNonQuery();
                 }
-                connection.Close();
-                connection = this.Connect();
+                using (MySqlCommand cmd = new MySqlCommand("SET SESSION sql_mode=(SELECT REPLACE(@@SESSION.sql_mode,'ONLY_FULL_GROUP_BY',''));", connection))
+                {
+                    cmd.ExecuteNonQuery();
+                }
                 return true;
             }
             catch (MySqlException ex)
