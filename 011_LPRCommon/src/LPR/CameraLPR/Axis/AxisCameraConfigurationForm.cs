@@ -130,7 +130,12 @@ namespace LPRCommon.LPR.CameraLPR.Axis
 		{
 			// Opens the map picker at the coordinates currently in the text boxes. The chosen
 			// point is copied back only when the picker returns OK.
-			Mapping.MappingGeoCoding gc = new Mapping.MappingGeoCoding(double.Parse(this.tbLatitude.Text), double.Parse(this.tbLongitude.Text));
+			double lat, lng;
+			if (!double.TryParse(this.tbLatitude.Text, out lat) || !double.TryParse(this.tbLongitude.Text, out lng))
+			{
+				return;
+			}
+			Mapping.MappingGeoCoding gc = new Mapping.MappingGeoCoding(lat, lng);
 			if (gc.ShowDialog() == DialogResult.OK)
 			{
 				this.tbLatitude.Text = gc.Latitude.ToString();
