@@ -112,7 +112,7 @@ namespace LPRCommon.LPR.CameraLPR.Axis
 			// Location source order matches the configuration dialog. Only the GPS device path
 			// fills Height, Speed and Heading; the other two paths set only latitude and
 			// longitude.
-			if (Config.UseCameraGPS)
+			if (Config.UseCameraGPS && resp.geotag != null)
 			{
 				newres.Longitude = (float)resp.geotag.lon;
 				newres.Latitude = (float)resp.geotag.lat;
