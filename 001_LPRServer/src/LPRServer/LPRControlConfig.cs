@@ -329,8 +329,13 @@ namespace LPRServer
 
         private void btnUseMap_Click(object sender, EventArgs e)
         {
-            // double.Parse throws if either coordinate box holds non-numeric text.
-            LPRCommon.Mapping.MappingGeoCoding mapForm = new LPRCommon.Mapping.MappingGeoCoding(double.Parse(tbLatitude.Text), Double.Parse(tbLongitude.Text));
+            double lat, lng;
+            if (!double.TryParse(tbLatitude.Text, out lat) || !double.TryParse(tbLongitude.Text, out lng))
+            {
+                MessageBox.Show("Please enter a valid latitude and longitude.");
+                return;
+            }
+            LPRCommon.Mapping.MappingGeoCoding mapForm = new LPRCommon.Mapping.MappingGeoCoding(lat, lng);
             if (mapForm.ShowDialog() == DialogResult.OK)
             {
                 tbLatitude.Text = mapForm.Latitude.ToString();

@@ -375,12 +375,18 @@ namespace LPRCommon.DataServer.UI
 
         /// <summary>
         /// Opens the map picker centred on the typed coordinates and copies the chosen position
-        /// back only on OK. Both text boxes must hold numbers that Double.Parse accepts under the
-        /// current culture, otherwise the parse throws before the map opens.
+        /// back only on OK. Both text boxes must hold numbers that Double.TryParse accepts under the
+        /// current culture, otherwise a message is shown and the map does not open.
         /// </summary>
         private void btnMapLocation_Click(object sender, EventArgs e)
         {
-            MappingGeoCoding mappingForm = new MappingGeoCoding(Double.Parse(tbDSLatitude.Text), Double.Parse(tbDSLongitude.Text));
+            double lat, lng;
+            if (!Double.TryParse(tbDSLatitude.Text, out lat) || !Double.TryParse(tbDSLongitude.Text, out lng))
+            {
+                MessageBox.Show("Please enter a valid latitude and longitude.");
+                return;
+            }
+            MappingGeoCoding mappingForm = new MappingGeoCoding(lat, lng);
             if (mappingForm.ShowDialog() == DialogResult.OK)
             {
                 tbDSLatitude.Text = mappingForm.Latitude.ToString();

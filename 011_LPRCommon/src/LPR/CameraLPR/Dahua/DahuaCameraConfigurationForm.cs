@@ -118,15 +118,33 @@ namespace LPRCommon.LPR.CameraLPR.Dahua
         /// </summary>
         private void btnOK_Click(object sender, EventArgs e)
         {
+            // float.TryParse uses the current culture, the same culture ToString used to fill these
+            // boxes.
+            float latitude, longitude;
+            if (!float.TryParse(tbLatitude.Text, out latitude) || !float.TryParse(tbLongitude.Text, out longitude))
+            {
+                MessageBox.Show("Please enter a valid latitude and longitude.");
+                return;
+            }
+
+            // After a successful refresh, items are added but none is selected, so the index is
+            // -1. The user must pick a channel or answer this prompt. Choosing Yes saves without
+            // changing the stored channel.
+            if (cbCameras.SelectedIndex < 0)
+            {
+                if (MessageBox.Show("No channel is selected for the camera, without this it will not work. Continue?", "Error", MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.No)
+                {
+                    return;
+                }
+            }
+
             Config.CameraName = tbCameraName.Text;
             Config.CameraID = tbCameraID.Text;
             Config.CentralDBID = tbCentralDBID.Text;
             Config.Param1 = tbParam1.Text;
             Config.Param2 = tbParam2.Text;
-            // float.Parse uses the current culture, the same culture ToString used to fill these
-            // boxes.
-            Config.Latitude = float.Parse(tbLatitude.Text);
-            Config.Longitude = float.Parse(tbLongitude.Text);
+            Config.Latitude = latitude;
+            Config.Longitude = longitude;
             Config.Address = tbAddress.Text;
             ushort port;
             if (UInt16.TryParse(tbPort.Text, out port))
@@ -153,9 +171,6 @@ namespace LPRCommon.LPR.CameraLPR.Dahua
 
             Config.ImageAnnotation.Enabled = cbImageAnnotation.Checked;
 
-            // After a successful refresh, items are added but none is selected, so the index is
-            // -1. The user must pick a channel or answer this prompt. Choosing Yes saves without
-            // changing the stored channel.
             if (cbCameras.SelectedIndex >= 0)
             {
                 var cam = cbCameras.SelectedItem as DahuaLPRCameraClass.ChannelDetails;
@@ -163,12 +178,6 @@ namespace LPRCommon.LPR.CameraLPR.Dahua
                 {
                     Config.ChannelNumber = cam.CameraNumber;
                     Config.ChannelName = cam.Name;
-                }
-            } else
-            {
-                if (MessageBox.Show("No channel is selected for the camera, without this it will not work. Continue?", "Error", MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.No)
-                {
-                    return;
                 }
             }
 
@@ -180,7 +189,13 @@ namespace LPRCommon.LPR.CameraLPR.Dahua
         {
             // Opens the map at the current box values. The chosen coordinates are copied back only
             // if that dialog returns OK.
-            var map = new MappingGeoCoding(System.Double.Parse(tbLatitude.Text), System.Double.Parse(tbLongitude.Text));
+            double mapLatitude, mapLongitude;
+            if (!System.Double.TryParse(tbLatitude.Text, out mapLatitude) || !System.Double.TryParse(tbLongitude.Text, out mapLongitude))
+            {
+                MessageBox.Show("Please enter a valid latitude and longitude.");
+                return;
+            }
+            var map = new MappingGeoCoding(mapLatitude, mapLongitude);
             if (map.ShowDialog() == DialogResult.OK)
             {
                 tbLatitude.Text = map.Latitude.ToString();
