@@ -48,6 +48,7 @@ namespace LPRCommon.LPR.CameraLPR.Dahua
         /// only the DisconnectCB of the instance that initialised the SDK is registered.
         /// </summary>
         private static bool bSDKInit = false;
+        private static readonly List<DahuaLPRCameraClass> Instances = new List<DahuaLPRCameraClass>();
 
         /// <summary>
         /// Delegates are held in fields so the garbage collector cannot collect them while native
@@ -252,8 +253,9 @@ namespace LPRCommon.LPR.CameraLPR.Dahua
                         // drops the whole result.
                         byte[] fileData = new byte[dwBufSize];
                         Marshal.Copy(pBuffer, fileData, 0, (Int32)dwBufSize);
-                        MemoryStream s = new MemoryStream(fileData);
-                        Bitmap bmp = (Bitmap)Bitmap.FromStream(s);
+                        using (MemoryStream s = new MemoryStream(fileData))
+                        using (Bitmap bmp = (Bitmap)Bitmap.FromStream(s))
+                        {
                         height = bmp.Height;
                         width = bmp.Width;
                         
@@ -269,6 +271,7 @@ namespace LPRCommon.LPR.CameraLPR.Dahua
                             Int32 rh = EvtInfo.stuObject.stuOriginalBoundingBox.nBottom - y;
                             Int32 rw = EvtInfo.stuObject.stuOriginalBoundingBox.nRight - x;
                             newResult.NumberPlateBoundingBox = new RectangleF(x / width, y / height, rw / width, rh / height);
+                        }
                         }
                     }
                     // Reached only when decoding succeeded, so every result passed on carries a
@@ -389,10 +392,15 @@ namespace LPRCommon.LPR.CameraLPR.Dahua
                     LastErrorMessage = "No Error";
                     this.bConnected = true;
                     this.LastPlateDetectTime = DateTime.Now;
+                    lock (Instances)
+                    {
+                        if (!Instances.Contains(this))
+                            Instances.Add(this);
+                    }
                     return true;
                 }
 
-                this.bConnected = true;
+                this.bConnected = false;
 
             }
             catch (NETClientExcetion e)
@@ -430,15 +438,33 @@ namespace LPRCommon.LPR.CameraLPR.Dahua
                 }
             }
             LoginID = IntPtr.Zero;
+            lock (Instances)
+            {
+                Instances.Remove(this);
+            }
         }
 
         /// <summary>
         /// Registered through NETClient.Init and called by the SDK when a connection drops. It
-        /// repeats the cleanup done by Disconnect, working on this instance's LoginID rather than
-        /// the lLoginID argument.
+        /// hands the call to the instance whose LoginID matches the lLoginID argument, which
+        /// repeats the cleanup done by Disconnect.
         /// </summary>
         private void DisconnectCB(IntPtr lLoginID, IntPtr pchDVRIP, Int32 nDVRPort, IntPtr dwUser)
         {
+            DahuaLPRCameraClass target;
+            lock (Instances)
+            {
+                target = Instances.Find(c => c.LoginID == lLoginID);
+                if (target == this)
+                    Instances.Remove(this);
+            }
+            if (target == null)
+                return;
+            if (target != this)
+            {
+                target.DisconnectCB(lLoginID, pchDVRIP, nDVRPort, dwUser);
+                return;
+            }
             this.bConnected = false;
 
             if (LoginID != IntPtr.Zero)
