@@ -213,7 +213,8 @@ namespace LPRCommon.LPR.CameraLPR.GeoVision
             {
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Debug, "URL:" + (URL ?? string.Empty).Split('?')[0]);
                 string request = "GET " + URL + " HTTP/1.1\r\n"
-                            + "Host: " + Config.Address + "\r\n\r\n";
+                            + "Host: " + Config.Address + "\r\n"
+                            + "Connection: close\r\n\r\n";
 
 
                 TcpClient client = new TcpClient();
