@@ -130,9 +130,15 @@ namespace LPRCommon.LPR.CameraLPR.HikVision
 
         private void btnUseMap_Click(object sender, EventArgs e)
         {
-            // double.Parse throws on text that is not a number in the current culture, so both
+            // double.TryParse rejects text that is not a number in the current culture, so both
             // boxes must hold valid numbers before the map opens.
-            LPRCommon.Mapping.MappingGeoCoding mapform = new LPRCommon.Mapping.MappingGeoCoding(double.Parse(tbLatitude.Text), double.Parse(tbLongitude.Text));
+            double lat, lng;
+            if (!double.TryParse(tbLatitude.Text, out lat) || !double.TryParse(tbLongitude.Text, out lng))
+            {
+                MessageBox.Show("Please enter a valid latitude and longitude.");
+                return;
+            }
+            LPRCommon.Mapping.MappingGeoCoding mapform = new LPRCommon.Mapping.MappingGeoCoding(lat, lng);
             if (mapform.ShowDialog() == DialogResult.OK)
             {
                 tbLatitude.Text = mapform.Latitude.ToString();
@@ -156,6 +162,15 @@ namespace LPRCommon.LPR.CameraLPR.HikVision
         }
         private void btnOK_Click(object sender, EventArgs e)
         {
+            if (cbCameras.SelectedIndex < 0)
+            {
+                // Answering No returns before DialogResult is set, so the dialog stays open.
+                if (MessageBox.Show("No channel is selected for the camera, without this it will not work. Continue?", "Error", MessageBoxButtons.YesNo) == DialogResult.No)
+                {
+                    return;
+                }
+            }
+
             Config.CameraName = tbCameraName.Text;
             Config.CameraID = tbCameraID.Text;
 
@@ -199,14 +214,6 @@ namespace LPRCommon.LPR.CameraLPR.HikVision
                 {
                     Config.Channel = curChannel.ChannelNumber;
                     Config.ChannelName = curChannel.ChannelName; 
-                }
-            }
-            else
-            {
-                // Answering No returns before DialogResult is set, so the dialog stays open.
-                if (MessageBox.Show("No channel is selected for the camera, without this it will not work. Continue?", "Error", MessageBoxButtons.YesNo) == DialogResult.No)
-                {
-                    return;
                 }
             }
 
