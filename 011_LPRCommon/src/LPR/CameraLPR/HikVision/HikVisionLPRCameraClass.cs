@@ -349,7 +349,7 @@ namespace LPRCommon.LPR.CameraLPR.HikVision
 
                 if (LPRResult.FrameImage != null)
                 {
-                    NewDetectionResult.DetectionFrameJPG = LPRResult.FrameImageJPG;
+                    NewDetectionResult.DetectionFrame = LPRResult.FrameImage;
 
                     if (this.LastPlateDetectionImageUpdateTime.AddMinutes(10) < DateTime.Now)
                     {
