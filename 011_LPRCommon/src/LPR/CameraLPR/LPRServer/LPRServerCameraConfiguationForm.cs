@@ -148,12 +148,14 @@ namespace LPRCommon.LPR.CameraLPR.LPRServer
         {
             // Checked first; on a bad GUID the handler returns before the other fields are copied
             // and the dialog stays open.
-            if (Guid.TryParse(tbGUID.Text, out Config.DeviceGuid) == false)
+            Guid deviceGuid;
+            if (Guid.TryParse(tbGUID.Text, out deviceGuid) == false)
             {
                 MessageBox.Show("GUID is in the wrong format, please correct", "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
+            Config.DeviceGuid = deviceGuid;
             Config.CameraName = tbCameraName.Text;
             Config.CameraID = tbCameraID.Text;
             Config.CentralDBID = tbCentralDBID.Text;
