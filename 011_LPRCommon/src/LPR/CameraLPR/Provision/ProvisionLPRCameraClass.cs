@@ -130,7 +130,7 @@ namespace LPRCommon.LPR.CameraLPR.Provision
         }
 
         /// <summary>
-        /// Does nothing unless Connect has succeeded at least once. The worker gets up to three
+        /// Does nothing unless a connection from Connect is still held. The worker gets up to three
         /// seconds to see bQuit and leave its loop before it is aborted. Always returns false.
         /// </summary>
         public override bool Shutdown()
@@ -144,6 +144,8 @@ namespace LPRCommon.LPR.CameraLPR.Provision
                 }
                 WorkerThread = null;
                 ServerAddress = null;
+                ConnectionClient.Close();
+                ConnectionClient = null;
             }
 
             return false;
@@ -285,7 +287,8 @@ namespace LPRCommon.LPR.CameraLPR.Provision
         /// </summary>
         protected void Process()
         {
-            NetworkStream Stream = ConnectionClient.GetStream();
+            TcpClient client = ConnectionClient;
+            NetworkStream Stream = client.GetStream();
             // 64000-byte read buffer. tempMessage carries text over to the next pass when a
             // message's XML arrived incomplete.
             byte[] buffer = new byte[64000];
@@ -302,7 +305,7 @@ namespace LPRCommon.LPR.CameraLPR.Provision
                         int size = 0;
 
                         //As long as we have something to read, or we have a packet that is the same size as the buffer try to read it all
-                        while (Stream.DataAvailable || size == 64000)
+                        while (Stream.DataAvailable)
                         {
                             size = Stream.Read(buffer, 0, 64000);
 
@@ -375,10 +378,10 @@ namespace LPRCommon.LPR.CameraLPR.Provision
 
 
                     }
-                    else if (!ConnectionClient.Connected)
+                    else if (!ConnectionClient.Connected || (ConnectionClient.Client.Poll(0, SelectMode.SelectRead) && ConnectionClient.Client.Available == 0))
                     {
                         bQuit = true;
-                        ServerAddress = "";
+                        ServerAddress = null;
                         GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Connection to camera has been lost:" + this.Config.CameraName + ".");
                     }
                     else
@@ -390,10 +393,11 @@ namespace LPRCommon.LPR.CameraLPR.Provision
                 catch (Exception ex)
                 {
                     bQuit = true;
-                    ServerAddress = "";
+                    ServerAddress = null;
                     GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Error in Processing Messages:" + this.Config.CameraName + ":" + ex.ToString(), ex);
                 }
             }
+            client.Close();
         }
 
         /// <summary>
