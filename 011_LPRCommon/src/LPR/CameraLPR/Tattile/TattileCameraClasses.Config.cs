@@ -72,9 +72,12 @@ namespace LPRCommon.LPR.CameraLPR.Tattile
 
         private void btnUseMap_Click(object sender, EventArgs e)
         {
-            // The map dialog opens at the typed coordinates. double.Parse throws if the text is
-            // not a number, and the result is copied back only when the dialog returns OK.
-            LPRCommon.Mapping.MappingGeoCoding mapping = new LPRCommon.Mapping.MappingGeoCoding(double.Parse(tbLatitude.Text), double.Parse(tbLongitude.Text));
+            // The map dialog opens at the typed coordinates; nothing happens if the text is not
+            // a number, and the result is copied back only when the dialog returns OK.
+            double latitude, longitude;
+            if (!double.TryParse(tbLatitude.Text, out latitude) || !double.TryParse(tbLongitude.Text, out longitude))
+                return;
+            LPRCommon.Mapping.MappingGeoCoding mapping = new LPRCommon.Mapping.MappingGeoCoding(latitude, longitude);
             if (mapping.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 tbLatitude.Text = mapping.Latitude.ToString();
@@ -84,24 +87,30 @@ namespace LPRCommon.LPR.CameraLPR.Tattile
 
         private void btnOK_Click(object sender, EventArgs e)
         {
+            float latitude, longitude;
+            UInt16 localPort;
+            if (!float.TryParse(tbLatitude.Text, out latitude) || !float.TryParse(tbLongitude.Text, out longitude) || !UInt16.TryParse(tbLocalPort.Text, out localPort))
+            {
+                MessageBox.Show("Invalid number.");
+                return;
+            }
             Config.CameraName = tbCameraName.Text;
             Config.CameraID = tbCameraID.Text;
             Config.CentralDBID = tbCentralDBID.Text;
             Config.Param1 = tbParam1.Text;
             Config.Param2 = tbParam2.Text;
-            // float.Parse throws on non-numeric text; any fields assigned above are already
-            // written into Config when that happens.
-            Config.Latitude = float.Parse(tbLatitude.Text);
-            Config.Longitude = float.Parse(tbLongitude.Text);
+            // The numeric fields were parsed before anything was written into Config.
+            Config.Latitude = latitude;
+            Config.Longitude = longitude;
             Config.ImageAnnotation.Enabled = cbImageAnnotation.Checked;
             Config.Address = tbAddress.Text;
             // The camera port is replaced only when the text parses as 0–65535; otherwise the
-            // previous port stays. The local port below uses Parse and throws instead.
+            // previous port stays. The local port below was validated at the start.
             UInt16 port = 0;
             if (UInt16.TryParse(tbPort.Text, out port))
                 Config.Port = port;
             Config.LocalAddress = tbLocalAddress.Text;
-            Config.LocalPort = UInt16.Parse(tbLocalPort.Text);
+            Config.LocalPort = localPort;
             Config.UseCameraGPS = rbUseCameraGPS.Checked;
             Config.Disabled = cbDisabled.Checked;
             // Cleared first, so a GUID is stored only in device mode with a device selected;
