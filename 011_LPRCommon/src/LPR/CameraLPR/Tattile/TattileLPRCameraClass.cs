@@ -173,7 +173,7 @@ namespace LPRCommon.LPR.CameraLPR.Tattile
                 // A PlateMinX of -1 means there is no box. Pixels are divided by the
                 // DetectionFrame size, so MinX 320 and MaxX 480 on a 1280-wide frame give left
                 // 0.25 and width 0.125.
-                if (e.StandardResult.PlateMinX != -1)
+                if (e.StandardResult.PlateMinX != -1 && dr.DetectionFrame != null)
                 {
                     float left = (float)e.StandardResult.PlateMinX / (float)dr.DetectionFrame.Width;
                     float right = (float)e.StandardResult.PlateMaxX / (float)dr.DetectionFrame.Width;
