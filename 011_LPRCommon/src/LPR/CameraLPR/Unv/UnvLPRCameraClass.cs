@@ -4,8 +4,8 @@
  * logs out. After that the SDK calls back on its own: TmsPicDataCallback turns each picture upload
  * into a DetectionResult with images, pass time, normalised plate box, camera fields and position,
  * and hands it to NewResult. ParkStatusReportCallback watches connection reports and calls
- * Shutdown when the device or a stream drops. The device and stream handles live in static fields
- * of NETDEVSDK, so every instance of this class shares them.
+ * Shutdown when the device or a stream drops. Each instance keeps its own device handle; the
+ * stream handle lives in a static field of NETDEVSDK, so every instance of this class shares it.
  */
 using System;
 using System.Text;
@@ -32,6 +32,8 @@ namespace LPRCommon.LPR.CameraLPR.Unv
         protected GPS.GPSDeviceClass GPSDevice;
 
         protected bool bConnected;
+
+        private IntPtr lpDevHandle = IntPtr.Zero;
 
         /// <summary>
         /// The delegates are held in fields because they are passed to native code; a field keeps
@@ -96,12 +98,12 @@ namespace LPRCommon.LPR.CameraLPR.Unv
         {
             // If no login handle exists there is nothing to log out, so this counts as a
             // successful shutdown.
-            if (NETDEVSDK.m_lpDevHandle == IntPtr.Zero)
+            if (lpDevHandle == IntPtr.Zero)
             {
                 bConnected = false;
                 return true;
             }
-            int nRet = NETDEVSDK.NETDEV_Logout(NETDEVSDK.m_lpDevHandle);
+            int nRet = NETDEVSDK.NETDEV_Logout(lpDevHandle);
             // The SDK reports success as 1. On failure bConnected stays as it was and false is
             // returned.
             if (1 != nRet)
@@ -140,10 +142,11 @@ namespace LPRCommon.LPR.CameraLPR.Unv
             string passwd = Config.Password;
             NETSDKHelper.NETDEV_DEVICE_INFO_S stDevice = new NETSDKHelper.NETDEV_DEVICE_INFO_S();
 
-            // The handle is stored in a static field of NETDEVSDK, so it is shared by every
-            // instance. The callbacks compare incoming handles against it.
-            NETDEVSDK.m_lpDevHandle = NETDEVSDK.NETDEV_Login(strDevIP, (short)nPort, userName, passwd, ref stDevice);
-            if (NETDEVSDK.m_lpDevHandle == IntPtr.Zero)
+            // The handle is kept per instance and also copied to the static field of NETDEVSDK.
+            // The callbacks compare incoming handles against this instance's handle.
+            lpDevHandle = NETDEVSDK.NETDEV_Login(strDevIP, (short)nPort, userName, passwd, ref stDevice);
+            NETDEVSDK.m_lpDevHandle = lpDevHandle;
+            if (lpDevHandle == IntPtr.Zero)
             {
                 int iErrCode = NETDEVSDK.NETDEV_GetLastError();
 
@@ -158,14 +161,14 @@ namespace LPRCommon.LPR.CameraLPR.Unv
 
             // The status callback is registered before the picture stream opens, so connection
             // reports for this device reach ParkStatusReportCallback.
-            NETDEVSDK.NETDEV_SetParkStatusCallBack(NETDEVSDK.m_lpDevHandle, ItsParkStatusReportCB, IntPtr.Zero);
+            NETDEVSDK.NETDEV_SetParkStatusCallBack(lpDevHandle, ItsParkStatusReportCB, IntPtr.Zero);
             //Register tms pic
-            NETDEVSDK.m_lpTmsPicHandle = (IntPtr)NETDEVSDK.NETDEV_StartPicStream(NETDEVSDK.m_lpDevHandle, IntPtr.Zero, false, null, ItsTmsPicCB, IntPtr.Zero);
+            NETDEVSDK.m_lpTmsPicHandle = (IntPtr)NETDEVSDK.NETDEV_StartPicStream(lpDevHandle, IntPtr.Zero, false, null, ItsTmsPicCB, IntPtr.Zero);
             // A zero stream handle means no pictures will arrive. Start still reports success and
             // marks the camera connected; only the log shows the failure.
             if (IntPtr.Zero != NETDEVSDK.m_lpTmsPicHandle)
             {
-                NETDEVSDK.NETDEV_SetParkingStatusCB(NETDEVSDK.m_lpDevHandle, ItsTmsParkingStatusCB, IntPtr.Zero);
+                NETDEVSDK.NETDEV_SetParkingStatusCB(lpDevHandle, ItsTmsParkingStatusCB, IntPtr.Zero);
 
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Debug, this.Config.CameraName + ": Start PicStream succeeded");
             }
@@ -186,7 +189,7 @@ namespace LPRCommon.LPR.CameraLPR.Unv
             switch (ulReportType)
             {
                 case 0:
-                    if (lpUserID == NETDEVSDK.m_lpDevHandle)
+                    if (lpUserID == lpDevHandle)
                     {
                         GlobalErrorHandler.LogMessage(LogLevelEnum.Debug, Config.CameraName + ": Offline");
                         Shutdown();
@@ -195,7 +198,7 @@ namespace LPRCommon.LPR.CameraLPR.Unv
 
                     break;
                 case 1:
-                    if (lpUserID == NETDEVSDK.m_lpDevHandle)
+                    if (lpUserID == lpDevHandle)
                     {
                         GlobalErrorHandler.LogMessage(LogLevelEnum.Debug, Config.CameraName + ": Online");
                         return;
