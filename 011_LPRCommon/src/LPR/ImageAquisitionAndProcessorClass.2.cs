@@ -27,7 +27,7 @@ namespace LPRCommon.LPR
                     {
                         VALMENOVideoCapture.StopCapture();
                         VALMENOVideoCapture = null;
-                        ImageQueue.Clear();
+                        lock (ImageQueue) ImageQueue.Clear();
                     }
 
                     VALMENOVideoCaptureCamera = new IPCameraClass();

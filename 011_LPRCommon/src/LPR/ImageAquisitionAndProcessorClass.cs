@@ -323,10 +323,15 @@ namespace LPRCommon.LPR
                 {
                     while (!EndImageQueueProcessorThread)
                     {
-                        if (ImageQueue.Count > 0)
+                        ImageBufferClass frame = null;
+                        lock (ImageQueue)
+                        {
+                            if (ImageQueue.Count > 0)
+                                frame = ImageQueue.Dequeue();
+                        }
+                        if (frame != null)
                         {
                             // pop first frame and process it
-                            ImageBufferClass frame = ImageQueue.Dequeue();
                             ProcessImageFrame(frame);
                         }
                         else
@@ -511,7 +516,7 @@ namespace LPRCommon.LPR
                             VALMENOVideoCapture = null;
                             // Raw frames left from the old VALMENOVideoCapture session are dropped so
                             // they do not reach the next session.
-                            ImageQueue.Clear();
+                            lock (ImageQueue) ImageQueue.Clear();
                         }
                     }
                     catch (Exception ex)
@@ -810,6 +815,7 @@ namespace LPRCommon.LPR
 
             FPSTimer.Restart();
 
+            lock (ImageQueue)
             if (ImageQueue.Count < 20)
             {
                 ImageBufferClass b = new ImageBufferClass();
@@ -1402,6 +1408,7 @@ namespace LPRCommon.LPR
             ReconnectCameraTimer = new System.Threading.Timer(new System.Threading.TimerCallback(CameraReconnectTimerCB),
                                                               null, CameraReconnectTimerInterval, -1);
             bInReconnectionState = true;
+            bCapturingVideo = false;
             GlobalErrorHandler.LogMessage(LogLevelEnum.Info, "Connection to camera lost - " + LPRProcessor.Config.CameraName);
         }
 
@@ -1414,7 +1421,10 @@ namespace LPRCommon.LPR
         {
             ReconnectCameraTimer = null;
             CameraReconnectTimerInterval *= 2;
-            GlobalErrorHandler.LogMessage(LogLevelEnum.Info, "Attempting reconnection of camera - " + LPRProcessor.Config.CameraName);
+            LPRProcessorClass processor = LPRProcessor;
+            if (processor == null)
+                return;
+            GlobalErrorHandler.LogMessage(LogLevelEnum.Info, "Attempting reconnection of camera - " + processor.Config.CameraName);
 
             if (!bCapturingVideo && bInReconnectionState)
             {
