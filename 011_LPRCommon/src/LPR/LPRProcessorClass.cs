@@ -246,7 +246,11 @@ namespace LPRCommon.LPR
 
 		void MotionDetector_NewFrame(VideoFrameClass frame)
 		{
-			VideoDetector.AddFrame(frame);
+			LPRDTKVideoDetector detector = this.VideoDetector;
+			if (detector != null)
+			{
+				detector.AddFrame(frame);
+			}
 		}
 
 		/// <summary>
