@@ -157,10 +157,13 @@ namespace LPRCommon.LPR
             {
                 UpdateDetectionRegion(frame);
             }
-            Emgu.CV.Image<Gray, Byte> motionframe = frame.Bitmap.Convert<Gray, Byte>().Resize(reducedwidth, reducedheight, Emgu.CV.CvEnum.INTER.CV_INTER_AREA, true);
+            Emgu.CV.Image<Gray, Byte> greyframe = frame.Bitmap.Convert<Gray, Byte>();
+            Emgu.CV.Image<Gray, Byte> motionframe = greyframe.Resize(reducedwidth, reducedheight, Emgu.CV.CvEnum.INTER.CV_INTER_AREA, false);
+            greyframe.Dispose();
             motionframe._And(MotionDetectionMaskReduced);
             Gray gray = motionframe.GetAverage();
             frame.MotionLevel = BackgroundDetectorGray.ProcessFrame(motionframe.Bitmap);
+            motionframe.Dispose();
             // An average below 1 means the masked quarter-size frame is almost entirely black. The
             // level is then taken from the 16x16 motion grid as the share of cells above 0.1,
             // doubled: 32 such cells give 32 / 256 * 2 = 0.25.
