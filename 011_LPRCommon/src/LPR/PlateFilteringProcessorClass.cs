@@ -63,6 +63,7 @@ namespace LPRCommon.LPR
         protected LPRCommon.Config.PlateFilteringConfig Configuration = null;
         protected List<RuleProcessorClass> RuleList = null;
         protected SortedList<string, DateTime> RepeatPlateQueue = null;
+        private readonly object RepeatPlateQueueLock = new object();
 
         protected DateTime LastRepeatPlateQueueCleanUpTime = DateTime.Now;
 
@@ -117,7 +118,7 @@ namespace LPRCommon.LPR
             if (Configuration.RepeatPlateRejectionPeriodInSeconds > 0)
             {
                 DateTime DateTimeLastSeen;
-                lock (RepeatPlateQueue)
+                lock (RepeatPlateQueueLock)
                 {
                     if (!RepeatPlateQueue.TryGetValue(plate, out DateTimeLastSeen))
                         DateTimeLastSeen = DateTime.MinValue;
@@ -129,9 +130,10 @@ namespace LPRCommon.LPR
                 }
                 else
                 {
-                    lock (RepeatPlateQueue)
+                    lock (RepeatPlateQueueLock)
                     {
-                        RepeatPlateQueue.Add(plate, DateTime.Now);
+                        if (!RepeatPlateQueue.ContainsKey(plate))
+                            RepeatPlateQueue.Add(plate, DateTime.Now);
                     }
                 }
                 // Cleanup builds a new list holding only entries still inside the period and swaps
@@ -140,7 +142,7 @@ namespace LPRCommon.LPR
                 {
                     //time to clean dictionary.
                     SortedList<string, DateTime> newlist = new SortedList<string, DateTime>();
-                    lock (RepeatPlateQueue)
+                    lock (RepeatPlateQueueLock)
                     {
                         foreach (KeyValuePair<string, DateTime> plateTime in RepeatPlateQueue)
                             if (plateTime.Value.AddSeconds(Configuration.RepeatPlateRejectionPeriodInSeconds) > DateTime.Now)
