@@ -353,6 +353,8 @@ namespace LPRCommon.LPRDataUpload
                 // DoesRemoteDirectoryExist changes the current directory as it probes.
                 String cwdir = client.GetCurrentDirectory();
 
+                bool bAllFoldersCreated = true;
+
                 while ((dirlist.Count > 0) && (this.bQuitUploadThread == false))
                 {
                     // Get the first directory from the selection
@@ -382,7 +384,10 @@ namespace LPRCommon.LPRDataUpload
 
                     // A remote folder that cannot be created ends the whole walk.
                     if (this.CheckAndCreateRemoteDirectory(client, subpath) == false)
+                    {
+                        bAllFoldersCreated = false;
                         break;
+                    }
 
                     foreach (String FN in Directory.GetFiles(cd))
                     {
@@ -403,7 +408,7 @@ namespace LPRCommon.LPRDataUpload
 
                 client.Close();
 
-                if (this.bQuitUploadThread == false) // Lets delete the directory only if all items uploaded successfully
+                if (this.bQuitUploadThread == false && bAllFoldersCreated) // Lets delete the directory only if all items uploaded successfully
                     Directory.Delete(path_date_upload, true);
             }
             catch (Exception E)
