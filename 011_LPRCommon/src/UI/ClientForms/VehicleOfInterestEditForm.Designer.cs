@@ -41,7 +41,7 @@ namespace LPRCommon.UI.ClientForms
             }
 
             //if user has no permission set for this level, set view only property
-            if (!CurrentUser.CanUpdateVOIList()) foreach (int level in Vehicle.Levels)
+            if (CurrentUser.CanUpdateVOIList()) foreach (int level in Vehicle.Levels)
                 {
                     switch (level)
                     {
@@ -278,6 +278,7 @@ namespace LPRCommon.UI.ClientForms
             if (f.ShowDialog() == DialogResult.OK)
             {
                 var result = f.SelectedOptions;
+                if (result == "[All Levels]") result = string.Join(",", options.Select(o => o.Key));
                 if (result.Contains("Resident"))
                 {
                     if (result != "Resident")
@@ -285,13 +286,13 @@ namespace LPRCommon.UI.ClientForms
                         MessageBox.Show("You cannot select 'Resident' and any other levels at the same time.");
                         return;
                     }
-                    tbLevels.Text = f.SelectedOptions;
+                    tbLevels.Text = result;
                     gbIncident.Visible = false;
                     gbResident.Visible = true;
                 }
                 else
                 {
-                    tbLevels.Text = f.SelectedOptions;
+                    tbLevels.Text = result;
                     gbResident.Visible = false;
                     gbIncident.Visible = true;
                 }
