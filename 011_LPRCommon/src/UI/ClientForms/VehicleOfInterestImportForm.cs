@@ -298,6 +298,8 @@ namespace LPRCommon.UI.ClientForms
             {
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Error Importing file.", ex);
                 MessageBox.Show("Unable to import file:\n" + ex.ToString());
+                btImport.Enabled = false;
+                return;
             }
             btImport.Enabled = true;
         }
