@@ -455,17 +455,17 @@ namespace LPRCommon.UI
         }
 
         /// <summary>
-        /// Zooms only when a polygon list exists, using the polygon's bounds or, if the list is
-        /// empty, the bounding box; the outline is drawn in either case.
+        /// Zooms using the polygon's bounds or, if the list is null or empty, the bounding box;
+        /// the outline is drawn in either case.
         /// </summary>
         public void ShowNumberPlate()
         {
             //first step: zoom and display the image by _NumberPlatePolygon
-            if (_NumberPlatePolygon != null)
+            if (_pictureImage != null)
             {
                 System.Drawing.RectangleF platePolygon = System.Drawing.RectangleF.Empty;
                 //find bounding box to the polygon
-                if (_NumberPlatePolygon.Count > 0)
+                if (_NumberPlatePolygon != null && _NumberPlatePolygon.Count > 0)
                 {
                     float minX = _NumberPlatePolygon.Min(p => p.X);
                     float minY = _NumberPlatePolygon.Min(p => p.Y);
@@ -475,7 +475,7 @@ namespace LPRCommon.UI
                 }
                 if (platePolygon == System.Drawing.RectangleF.Empty)
                 {
-                    // An empty polygon list falls back to the bounding box, which is read back
+                    // A missing or empty polygon list falls back to the bounding box, which is read back
                     // from the pixel box.
                     if (NumberPlateBoundingBox != System.Drawing.RectangleF.Empty)
                     {
