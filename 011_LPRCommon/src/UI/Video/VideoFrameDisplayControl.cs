@@ -94,11 +94,12 @@ namespace LPRCommon.UI.Video
         private Bitmap PreviousFrame;
         /// <summary>
         /// Cached overlay images with rounded translucent backgrounds. Draw rebuilds them when the
-        /// measured text size changes, and rebuilds the stats image also when ForceLPRStatsUpdate
-        /// is set.
+        /// measured text size changes, rebuilds the plate image also when its text changes, and
+        /// rebuilds the stats image also when ForceLPRStatsUpdate is set.
         /// </summary>
         private Bitmap DisplayNameBitmap;
         private Bitmap NumberPlateBitmap;
+        private string NumberPlateText;
         private Bitmap LPRStatsBitmap;
         private object CurrentFrameLock = new object();
         /// <summary>
@@ -403,9 +404,10 @@ namespace LPRCommon.UI.Video
                 OffscreenImage = new Image<Bgr, byte>(imageBox1.Width, imageBox1.Height);
             }
 
-            // When the video is stopped or display is disabled, the buffer is filled with
-            // BackColor and a centred red notice is drawn. Stopped takes precedence over disabled.
-            if (_RenderDisabled || _VideoStopped)
+            // When the video is stopped, display is disabled or a status notice is set, the buffer
+            // is filled with BackColor and a centred red notice is drawn. Stopped takes precedence
+            // over disabled, and disabled over the status notice.
+            if (_RenderDisabled || _VideoStopped || DisplayStatusMessage)
             {
                 Graphics graphics = Graphics.FromImage(OffscreenImage.Bitmap);
                 OffscreenImage.SetValue(new Bgr(this.BackColor));
@@ -417,6 +419,9 @@ namespace LPRCommon.UI.Video
                     centerFormat.Alignment = StringAlignment.Center;
                     centerFormat.LineAlignment = StringAlignment.Center;
                     graphics.DrawString("Video Stopped", fonttype, brush, rect, centerFormat);
+                    fonttype.Dispose();
+                    brush.Dispose();
+                    centerFormat.Dispose();
                 }
                 else if (_RenderDisabled)
                 {
@@ -428,6 +433,10 @@ namespace LPRCommon.UI.Video
                     centerFormat.Alignment = StringAlignment.Center;
                     centerFormat.LineAlignment = StringAlignment.Center;
                     graphics.DrawString("Display Disabled", fonttype, brush, rect, centerFormat);
+                    bmp.Dispose();
+                    fonttype.Dispose();
+                    brush.Dispose();
+                    centerFormat.Dispose();
                 }
                 else if(DisplayStatusMessage)
                 {
@@ -437,7 +446,11 @@ namespace LPRCommon.UI.Video
                     centerFormat.Alignment = StringAlignment.Center;
                     centerFormat.LineAlignment = StringAlignment.Center;
                     graphics.DrawString(StatusMessage, fonttype, brush, rect, centerFormat);
+                    fonttype.Dispose();
+                    brush.Dispose();
+                    centerFormat.Dispose();
                 }
+                graphics.Dispose();
             }
             else if( CurrentFrame != null && Monitor.TryEnter(CurrentFrameLock, 1))
             {
@@ -495,6 +508,9 @@ namespace LPRCommon.UI.Video
                         SolidBrush brush = new SolidBrush(Color.FromArgb(80, (int)pen.Color.R, (int)pen.Color.G, (int)pen.Color.B));
                         graphics.DrawPolygon(pen, points);
                         graphics.FillPolygon(brush, points);
+                        brush.Dispose();
+                        pen.Dispose();
+                        graphics.Dispose();
                     }
 
                     // Setting the ROI to the target rectangle makes CopyTo write only into that
@@ -503,6 +519,7 @@ namespace LPRCommon.UI.Video
                     OffscreenImage.ROI = new Rectangle(x, y, width, height);
                     img.CopyTo(OffscreenImage);
                     OffscreenImage.ROI = System.Drawing.Rectangle.Empty;
+                    img.Dispose();
                 }
                 catch (Exception ex)
                 {
@@ -559,6 +576,9 @@ namespace LPRCommon.UI.Video
                         centerFormat.Alignment = StringAlignment.Center;
                         centerFormat.LineAlignment = StringAlignment.Center;
                         namegraphics.DrawString(label, fonttype, brush, new RectangleF(0, 0, width, height), centerFormat);
+                        namegraphics.Dispose();
+                        brush.Dispose();
+                        centerFormat.Dispose();
                     }
                     if (DisplayNameBitmap != null)
                     {
@@ -571,7 +591,7 @@ namespace LPRCommon.UI.Video
                     {
                         width = (int)(strSize.Width + 4);
                         height = (int)(strSize.Height + 4);
-                        if (NumberPlateBitmap == null || NumberPlateBitmap.Width != width || NumberPlateBitmap.Height != height)
+                        if (NumberPlateBitmap == null || NumberPlateBitmap.Width != width || NumberPlateBitmap.Height != height || NumberPlateText != _NumberPlate)
                         {
                             if (NumberPlateBitmap != null)
                             {
@@ -591,6 +611,10 @@ namespace LPRCommon.UI.Video
                             centerFormat.Alignment = StringAlignment.Center;
                             centerFormat.LineAlignment = StringAlignment.Center;
                             namegraphics.DrawString(_NumberPlate, fonttype, brush, new RectangleF(0, 0, width, height), centerFormat);
+                            NumberPlateText = _NumberPlate;
+                            namegraphics.Dispose();
+                            brush.Dispose();
+                            centerFormat.Dispose();
                         }
                         // Places the plate in the bottom-right corner with a 5 px margin.
                         location = new PointF(rect.Width - 5 - width, rect.Height - 5 - height);
@@ -635,6 +659,9 @@ namespace LPRCommon.UI.Video
                     // edge.
                     int scaledlevel = (int)((float)queuelevel / (float)LPRQueueMax * rect.Height);
                     graphics.FillRectangle(queueBrush, 2, rect.Height - scaledlevel, 4, scaledlevel);
+                    queueBrush.Dispose();
+                    gaugeBrush.Dispose();
+                    gaugePen.Dispose();
 
                     // If there's any stats, draw them in the lower left corner
                     string strStats = "";
@@ -675,6 +702,9 @@ namespace LPRCommon.UI.Video
                                 centerFormat.Alignment = StringAlignment.Center;
                                 centerFormat.LineAlignment = StringAlignment.Center;
                                 statsgraphics.DrawString(strStats, fonttype, brush, new RectangleF(0, 0, width, height), centerFormat);
+                                statsgraphics.Dispose();
+                                brush.Dispose();
+                                centerFormat.Dispose();
                             }
                             if (LPRStatsBitmap != null)
                             {
@@ -697,6 +727,7 @@ namespace LPRCommon.UI.Video
                     SolidBrush brush = new SolidBrush(Color.Red);
                     // Draws the motion dot 20 px from the right edge, near the top.
                     graphics.FillEllipse(brush, imageBox1.Width - 20, 10, 10, 10);
+                    brush.Dispose();
                 }
 
                 if (ShowFrameReceiveUpdate)
@@ -724,7 +755,10 @@ namespace LPRCommon.UI.Video
                     }
 
                     graphics.FillEllipse(brush, imageBox1.Width - 50, 10, 10, 10);
+                    brush.Dispose();
                 }
+                fonttype.Dispose();
+                graphics.Dispose();
             }
 
             // Show if selected for dragging
@@ -760,6 +794,7 @@ namespace LPRCommon.UI.Video
         {
             Image<Bgr, byte> imageFrame = new Image<Bgr, byte>(Frame);
             SetFrame(sender, imageFrame);
+            imageFrame.Dispose();
         }
 
         /// <summary>
@@ -811,7 +846,12 @@ namespace LPRCommon.UI.Video
                     // Scales the frame to fit within 640x480 with its aspect ratio kept (the last
                     // argument is true), using cubic interpolation. FrameCount resets only when a
                     // frame is actually stored.
+                    Image<Bgr, byte> previousFrame = CurrentFrame;
                     CurrentFrame = Frame.Resize(640, 480, Emgu.CV.CvEnum.INTER.CV_INTER_CUBIC, true);
+                    if (previousFrame != null)
+                    {
+                        previousFrame.Dispose();
+                    }
                     FrameCount = 0;
                 }
                 finally
