@@ -401,7 +401,10 @@ namespace LPRCommon.VehicleRecognition
                             if (GetFailedAPICalls() >= MAX_API_CALL_FAILURES)
                             {
                                 GlobalErrorHandler.LogMessage(LogLevelEnum.Debug, $"Stopping LPR Entry queue refresh for {QUEUE_CHECK_SHUTDOWN_TIME_MS} ms, Time Stopped ({DateTime.Now})");
+                                var discardedEntries = LPREntryQueue;
                                 LPREntryQueue = new ConcurrentQueue<LPREntryDTO>();
+                                foreach (var discardedEntry in discardedEntries)
+                                    ProcessedLPREntryIDs.TryRemove(discardedEntry.ID, out byte discardedRemoveResult);
                                 StopLPREntryQueueCheck();
                                 StartLPRQueueRefresh();
                             }
@@ -428,7 +431,7 @@ namespace LPRCommon.VehicleRecognition
                             // success, or string.Empty on a non-OK response or a null image.
                             UploadImageToVehicleRecognition(lprEntryImageDTO, bearerToken.AccessToken);
 
-                            if (lprEntryImageDTO.VehicleRecognitionImageID == string.Empty)
+                            if (String.IsNullOrEmpty(lprEntryImageDTO.VehicleRecognitionImageID))
                             {
                                 ProcessedLPREntryIDs.TryRemove(entry.ID, out byte tryRemoveResult);
                                 continue;
@@ -439,6 +442,7 @@ namespace LPRCommon.VehicleRecognition
                         catch (Exception ex)
                         {
                             GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Error Uploading image to VehicleRecognition API: ", ex);
+                            ProcessedLPREntryIDs.TryRemove(entry.ID, out byte catchRemoveResult);
                         }
                     }
                 }
@@ -525,6 +529,7 @@ namespace LPRCommon.VehicleRecognition
                         catch (Exception ex)
                         {
                             GlobalErrorHandler.LogMessage(LogLevelEnum.Error, $"Error fetching result for LPREntry: LPREntryID = {image.LPREntryID} ", ex);
+                            ProcessedLPREntryIDs.TryRemove(image.LPREntryID, out byte catchRemoveResult);
                         }
                     }
                 }
