@@ -154,7 +154,8 @@ namespace LPRCommon.VideoSource.Cathexis
                 return;
             }
 
-            if (tbPort.Text.Length == 0)
+            ushort port;
+            if (!ushort.TryParse(tbPort.Text, out port))
             {
                 MessageBox.Show("Please enter a valid port.");
                 return;
@@ -230,6 +231,13 @@ namespace LPRCommon.VideoSource.Cathexis
         /// <param name="e"></param>
         private void btnView_Click(object sender, EventArgs e)
         {
+            ushort viewPort;
+            if (!ushort.TryParse(tbPort.Text, out viewPort))
+            {
+                MessageBox.Show("Please enter a valid port.");
+                return;
+            }
+
             // An open connection is dropped first. Disconnect clears the flag, so the block below
             // always reconnects.
             if (Server.IsConnected)
