@@ -79,6 +79,8 @@ namespace NetSDKCS
         {
             return IntPtr.Zero;
         }
+
+        public static bool StopRealPlay(IntPtr realHandle) { return realHandle != IntPtr.Zero; }
     }
 
     public static class OriginalSDK

@@ -5,7 +5,7 @@
  * opens PlaySDK port 0 in a fixed order. Raw stream bytes arrive in RealDataCallBack and are fed
  * to port 0, and PlaySDK calls displayFunc with each decoded frame. displayFunc drops frames that
  * arrive too soon, converts the rest to BGR, checks for a frozen picture and queues the frame. A
- * frozen picture makes displayFunc stop and restart capture from inside the callback.
+ * frozen picture makes displayFunc queue a stop and restart of capture on a worker thread.
  */
 using System;
 using System.Collections.Generic;
@@ -90,6 +90,7 @@ namespace LPRCommon.VideoSource.Dahua
         /// </summary>
         private fRealDataCallBackEx cbRealData;
         private fDisConnectCallBack disConnect;
+        private static fDisConnectCallBack sdkDisConnect;
         private fRealPlayDisConnectCallBack realplayDisconnect;
         private PlaySDK.DisplayCBFun dCBFun;
 
@@ -173,6 +174,7 @@ namespace LPRCommon.VideoSource.Dahua
             if (!bSDKInit)
             {
                 disConnect = new fDisConnectCallBack(DisConnectCB);//断线时，将会收到通知
+                sdkDisConnect = disConnect;
                 bSDKInit = NETClient.Init(disConnect, IntPtr.Zero);
 
                 if (!bSDKInit)
@@ -325,10 +327,17 @@ namespace LPRCommon.VideoSource.Dahua
                 // frames reach the program only through the display callback registered below.
                 uRealHandle = NETClient.StartRealPlay(LoginID, nChannelID, windowHandle, EM_RealPlayType.Realplay, cbRealData, realplayDisconnect, IntPtr.Zero, 1000);
 
-                // The PlaySDK steps run in this order on port 0: open the stream, switch to
-                // real-time mode, start playback, then register the display callback. The first
-                // failure logs, flags a shutdown error and logs out, leaving bCapturing false.
-                if(!PlaySDK.NETPlay.NETPlayControl(PlaySDK.PLAY_COMMAND.OpenStream, 0, IntPtr.Zero, 0, 921600))
+                // Real play must have started; then the PlaySDK steps run in this order on port 0:
+                // open the stream, switch to real-time mode, start playback, then register the
+                // display callback. The first failure logs, flags a shutdown error and logs out,
+                // leaving bCapturing false.
+                if (uRealHandle == IntPtr.Zero)
+                {
+                    GlobalErrorHandler.LogMessage(LogLevelEnum.Critical, "DahuaConnectorClass: Failed to start real play!");
+                    GlobalErrorHandler.ShutdownErrorOccurred = true;
+                    Disconnect();
+                }
+                else if(!PlaySDK.NETPlay.NETPlayControl(PlaySDK.PLAY_COMMAND.OpenStream, 0, IntPtr.Zero, 0, 921600))
                 {
                     GlobalErrorHandler.LogMessage(LogLevelEnum.Critical, "DahuaConnectorClass: Failed to open stream play!");
                     GlobalErrorHandler.ShutdownErrorOccurred = true;
@@ -376,6 +385,12 @@ namespace LPRCommon.VideoSource.Dahua
             // Stops playback and closes the stream on port 0 only when capture had fully started;
             // frame processing is stopped either way.
             GlobalErrorHandler.LogMessage(LogLevelEnum.Debug, "DahuaConnectorClass: Stop video capture.");
+
+            if (uRealHandle != IntPtr.Zero)
+            {
+                NETClient.StopRealPlay(uRealHandle);
+                uRealHandle = IntPtr.Zero;
+            }
 
             if (IsConnected && bCapturing)
             {
@@ -454,10 +469,15 @@ namespace LPRCommon.VideoSource.Dahua
                 if (NoLongTermMovement(frame.Bitmap))
                 {
                     GlobalErrorHandler.LogMessage(LogLevelEnum.Info, "DahuaConnectorClass: Too many consecutive identical frames detected.");
-                    // Restarting from inside the callback closes and reopens port 0 and starts a
-                    // new real-play session on the same login; the frozen frame is not queued.
-                    StopVideoCapture();
-                    StartVideoCapture();
+                    // Restarting closes and reopens port 0 and starts a new real-play session on
+                    // the same login, so it runs on a worker thread rather than inside the
+                    // callback; the frozen frame is not queued.
+                    NumberOfConsecutiveFramesWithNoMovement = 0;
+                    ThreadPool.QueueUserWorkItem(state =>
+                    {
+                        StopVideoCapture();
+                        StartVideoCapture();
+                    });
                     return;
                 }
 
@@ -494,7 +514,7 @@ namespace LPRCommon.VideoSource.Dahua
 
             for (int i = 0; i < CheckPoints.Length; ++i)
             {
-                Bgr pix = img[CheckPoints[i].x, CheckPoints[i].y];
+                Bgr pix = img[CheckPoints[i].y % img.Height, CheckPoints[i].x % img.Width];
                 int color = ((int)pix.Blue << 16) + ((int)pix.Green << 8) + (int)pix.Red;
 
                 diff += Math.Abs(color - CheckPoints[i].color);

@@ -54,7 +54,7 @@ namespace LPRCommon.LPR.CameraLPR.Dahua
         /// Delegates are held in fields so the garbage collector cannot collect them while native
         /// code still holds the callback pointer.
         /// </summary>
-        private fDisConnectCallBack DisconnectCallback;
+        private static fDisConnectCallBack DisconnectCallback;
         private fAnalyzerDataCallBack AnalyserCallback;
         protected bool bConnected;
         protected DahuaLPRCameraConfig Config;
