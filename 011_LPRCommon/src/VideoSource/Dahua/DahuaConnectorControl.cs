@@ -142,8 +142,8 @@ namespace LPRCommon.VideoSource.Dahua
         {
             List<DahuaConnectorClass.ChannelDetails> cameras;
 
-            // All four fields must be non-empty before a login is tried; the first empty one is
-            // reported and the click ends.
+            // All four fields must be non-empty, and the port a number from 0 to 65535, before a
+            // login is tried; the first invalid one is reported and the click ends.
             if (tbServerAddress.Text.Length == 0)
             {
                 System.Windows.Forms.MessageBox.Show("Please enter a valid server/DVR address.");
@@ -159,7 +159,8 @@ namespace LPRCommon.VideoSource.Dahua
                 System.Windows.Forms.MessageBox.Show("Please enter a valid password.");
                 return;
             }
-            if (tbPort.Text.Length == 0)
+            ushort port;
+            if (!UInt16.TryParse(tbPort.Text, out port))
             {
                 System.Windows.Forms.MessageBox.Show("Please enter a valid port.");
                 return;
