@@ -111,6 +111,7 @@ namespace LPRCommon.VideoSource.Milestone
                     _LiveSource = null;
                 }
 
+                _selectItem1 = null;
                 // Find our camera on the server
                 List<Item> cameraList = MilestoneServer.RemoveDuplicates(FindAllCameras(Configuration.Instance.GetItemsByKind(Kind.Camera)));
                 foreach (Item cameraitem in cameraList)
@@ -218,6 +219,13 @@ namespace LPRCommon.VideoSource.Milestone
             // This will limit the FPS
             if (FPSTimer.ElapsedMilliseconds < MinimumTimeBetweenFramesInMilliseconds)
             {
+                LiveContentEventArgs skipArgs = e as LiveContentEventArgs;
+                MediaLiveSourceBitmapContent skipContent = skipArgs != null ? skipArgs.LiveContent as MediaLiveSourceBitmapContent : null;
+                if (skipContent != null)
+                {
+                    _LiveSource.ReleaseObject(skipContent);
+                    skipContent.Dispose();
+                }
                 return;
      
             }
