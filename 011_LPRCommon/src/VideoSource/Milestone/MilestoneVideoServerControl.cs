@@ -109,7 +109,12 @@ namespace LPRCommon.VideoSource.Milestone
                 MessageBox.Show("Please enter a valid password.");
                 return;
             }
-            Uri url = new Uri("http://" + tbServerAddress.Text + "/");
+            Uri url;
+            if (!Uri.TryCreate("http://" + tbServerAddress.Text + "/", UriKind.Absolute, out url))
+            {
+                MessageBox.Show("Please enter a valid server address.");
+                return;
+            }
 
             // Add the server we'd like to login to.
             NetworkCredential netCredential = new NetworkCredential(tbUsername.Text, tbPassword.Text);
