@@ -285,11 +285,11 @@ namespace LPRCommon.VideoSource.Nuuo
                         {
                             Np_Device_CS device = (Np_Device_CS)Marshal.PtrToStructure(Item, typeof(Np_Device_CS));
 
-                            Item = (IntPtr)((int)Item + Marshal.SizeOf(typeof(Np_Device_CS)));
+                            Item = (IntPtr)((long)Item + Marshal.SizeOf(typeof(Np_Device_CS)));
                         }
 
                         /* Goto the next logical group */
-                        ListItem = (IntPtr)((int)ListItem + Marshal.SizeOf(typeof(Np_DeviceGroup_CS)));
+                        ListItem = (IntPtr)((long)ListItem + Marshal.SizeOf(typeof(Np_DeviceGroup_CS)));
                     }
 
                     // Cleared only here, after the fetch has succeeded, so the list is rebuilt
@@ -322,11 +322,11 @@ namespace LPRCommon.VideoSource.Nuuo
 
                             // Stepping by Marshal.SizeOf follows the unmanaged element layout, not
                             // the managed size of the struct.
-                            Item = (IntPtr)((int)Item + Marshal.SizeOf(typeof(Np_Device_CS)));
+                            Item = (IntPtr)((long)Item + Marshal.SizeOf(typeof(Np_Device_CS)));
                         }
 
                         /* Goto the next group */
-                        ListItem = (IntPtr)((int)ListItem + Marshal.SizeOf(typeof(Np_DeviceGroup_CS)));
+                        ListItem = (IntPtr)((long)ListItem + Marshal.SizeOf(typeof(Np_DeviceGroup_CS)));
                     }
                 }
             }
@@ -355,11 +355,11 @@ namespace LPRCommon.VideoSource.Nuuo
             // from this stream also overwrites the shared result fields.
             vs.StreamConnectionStatus += new NuuoVideoStream.NuuoVideoStreamConnectionStatus(vs_StreamConnectionStatus);
 
+            StreamConnectionComplete = false;
             vs.Connect();
 
             // Polls every 10 ms until vs_StreamConnectionStatus sets the flag. There is no time
             // limit, so a stream that never reports holds this thread indefinitely.
-            StreamConnectionComplete = false;
             while (!this.StreamConnectionComplete)
             {
                 Thread.Sleep(10);
