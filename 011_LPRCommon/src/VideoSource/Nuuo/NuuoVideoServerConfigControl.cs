@@ -20,10 +20,10 @@ namespace LPRCommon.VideoSource.Nuuo
         public string UserName { get { return tbUsername.Text; } }
         public string Password { get { return tbPassword.Text; } }
         /// <summary>
-        /// Convert.ToInt16 throws a FormatException for non-numeric text and an OverflowException
-        /// for values outside the Int16 range.
+        /// Convert.ToUInt16 throws a FormatException for non-numeric text and an OverflowException
+        /// for values outside 0 to 65535.
         /// </summary>
-        public ushort LiveViewPort { get { return (ushort)Convert.ToInt16(tbLiveViewPort.Text); } }
+        public ushort LiveViewPort { get { return Convert.ToUInt16(tbLiveViewPort.Text); } }
 
         /// <summary>
         /// Returns -1 when no camera is selected, the same value SetConfig treats as "no saved
@@ -97,7 +97,7 @@ namespace LPRCommon.VideoSource.Nuuo
         public void UpdateConfig(NuuoServerConfig config)
         {
             config.ServerName = tbServerName.Text;
-            config.LiveViewPort = (ushort)Convert.ToInt16(tbLiveViewPort.Text);
+            config.LiveViewPort = Convert.ToUInt16(tbLiveViewPort.Text);
             config.Username = tbUsername.Text;
             config.Password = tbPassword.Text;
 
@@ -205,12 +205,13 @@ namespace LPRCommon.VideoSource.Nuuo
             {
                 // The control stays disabled until Server_ServerConnectionComplete re-enables it.
                 // This blocks a second connection from starting while the first is pending.
+                ushort port = Convert.ToUInt16(tbLiveViewPort.Text);
                 this.Enabled = false;
                 Server = new NuuoVideoServer();
                 Server.UserName = tbUsername.Text;
                 Server.ServerName = tbServerName.Text;
                 Server.Password = tbPassword.Text;
-                Server.Port = (ushort)Convert.ToInt16(tbLiveViewPort.Text);
+                Server.Port = port;
                 // The handler is attached before Connect so the completion event cannot be missed.
                 Server.ServerConnectionComplete += new NuuoVideoServer.ConnectionCompleteEventHandler(Server_ServerConnectionComplete);
                 Server.Connect();
