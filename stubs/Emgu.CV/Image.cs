@@ -222,6 +222,15 @@ namespace Emgu.CV
             return res;
         }
 
+        /// <summary>A new image holding a copy of the whole image, with the same ROI.</summary>
+        public Image<TColor, TDepth> Clone()
+        {
+            var res = new Image<TColor, TDepth>(_buf.Width, _buf.Height);
+            Buffer.BlockCopy(_buf.Data, 0, res._buf.Data, 0, _buf.Data.Length);
+            res._roi = _roi;
+            return res;
+        }
+
         /// <summary>Copies this ROI into the destination's ROI; the sizes must match.</summary>
         public void CopyTo(Image<TColor, TDepth> destination)
         {

@@ -291,7 +291,9 @@ namespace LPRCommon.VideoSource.Nuuo
 
             // The stride is width * 3 bytes per row for RGB24; for a 1920-wide frame that is 5760
             // bytes.
-            Image<Bgr, byte> Bitmap = new Image<Bgr, byte>(width, height, width * 3, pBuffer);
+            Image<Bgr, byte> Bitmap;
+            using (Image<Bgr, byte> Wrapped = new Image<Bgr, byte>(width, height, width * 3, pBuffer))
+                Bitmap = Wrapped.Clone();
             VideoFrame.Bitmap = Bitmap;
 
             EnqueuePendingFrame(VideoFrame);
