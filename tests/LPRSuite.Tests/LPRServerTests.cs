@@ -12,6 +12,7 @@ using System.Windows.Forms;
 using LPRCommon.Config;
 using LPRCommon.LPR;
 using LPRCommon.Networking;
+using LPRCommon.VideoSource.Nuuo;
 using LPRServer;
 using Xunit;
 
@@ -155,6 +156,16 @@ namespace LPRSuite.Tests
                 config.SetValue(null, before);
                 Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public void ANuuoLiveViewPortAbove32767IsKeptWhenTheSettingsAreApplied()
+        {
+            NuuoVideoServerConfigControl control = new NuuoVideoServerConfigControl();
+            control.SetConfig(new NuuoServerConfig { LiveViewPort = 40000 });
+            NuuoServerConfig applied = new NuuoServerConfig();
+            control.UpdateConfig(applied);
+            Assert.Equal(40000, applied.LiveViewPort);
         }
 
         [Fact]
