@@ -20,7 +20,9 @@ using LPRCommon.Database;
 using LPRCommon.DataServer;
 using LPRCommon.DataServer.UI;
 using LPRCommon.Licensing;
+using LPRCommon.LPR.CameraLPR.Axis;
 using MySql.Data.MySqlClient;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -260,6 +262,19 @@ namespace LPRSuite.Tests
             DetectionResult stored = Assert.Single(server.Stored("AX123"));
             Assert.Equal("Axis gate", stored.CameraName);
             Assert.Equal("Axis", stored.LPRServerType);
+        }
+
+        [Fact]
+        public void AnAxisEventWithoutAGeotagIsPublishedWhenTheCameraGPSIsChosen()
+        {
+            AxisLPRCameraClass camera = new AxisLPRCameraClass(new AxisLPRCameraConfig { CameraName = "Axis GPS", SensorID = "AXIS-3", UseCameraGPS = true }, null);
+            DetectionResult published = null;
+            ManualResetEvent received = new ManualResetEvent(false);
+            camera.NewDetectionResultCallback += dr => { published = dr; received.Set(); };
+            camera.NewDetectionResult(JsonConvert.DeserializeObject<AxisLPRCameraClass.AxisResponse>("{\"sensorProviderID\":\"axis-3\",\"plateASCII\":\"AX456\",\"carVerticalDirection\":\"up\"," +
+                "\"timeDetection\":\"" + DateTime.Now.ToString("yyyyMMdd HHmmss") + "000\"}"), null);
+            Assert.True(received.WaitOne(5000), "the detection was not published");
+            Assert.Equal("AX456", published.NumberPlate);
         }
 
         [Fact]
