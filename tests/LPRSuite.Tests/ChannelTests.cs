@@ -148,6 +148,21 @@ namespace LPRSuite.Tests
         }
 
         [Fact]
+        public void MotionIsMeasuredOnAFrameWhoseSizeIsNotAMultipleOfFour()
+        {
+            CameraConfig cam = new CameraConfig();
+            foreach (PointF p in new[] { new PointF(0, 0), new PointF(1, 0), new PointF(1, 1), new PointF(0, 1) })
+                cam.LPRConfig.DetectionPolygon.Add(p);
+            MotionDetectionProcessorClass motion = new MotionDetectionProcessorClass();
+            motion.Config = cam;
+            int levels = 0;
+            motion.MotionDetectionLevel += (level, detected, trigger) => levels++;
+            using (Bitmap b = new Bitmap(854, 480))
+                motion.AddFrame(new VideoFrameClass { FrameNumber = 0, TimeStamp = DateTime.Now, Bitmap = new Image<Bgr, byte>(b) });
+            Assert.Equal(1, levels);
+        }
+
+        [Fact]
         public void APlateIsReportedAgainOnlyAfterItsRepeatTimeOut()
         {
             RepeatFilter filter = new RepeatFilter();
