@@ -539,6 +539,41 @@ namespace LPRSuite.Tests
         }
 
         [Fact]
+        public void AVehicleOfInterestGivenAllTheLevelsOnOfferKeepsThemOnTheServer()
+        {
+            UserDetails user = new UserDetails { Username = "lv" + Guid.NewGuid().ToString("N").Substring(0, 6), Password = "lv_password" };
+            user.SetPermission(DetectionDatabase.PermissionEnum.GetVOIList_L1, true);
+            user.SetPermission(DetectionDatabase.PermissionEnum.UpdateVOIList_L1, true);
+            Assert.True(ds.Server.Database.UpdateUser(user));
+            using (Client client = new Client(ds, user.Username, "lv_password"))
+            {
+                Assert.True(client.Connect());
+                client.On<VehiclesOfInterestDisplay>(list =>
+                {
+                    Get<Button>(list, "btnAdd").PerformClick();
+                    list.Close();
+                });
+                client.On<VehicleOfInterestEditForm>(edit =>
+                {
+                    Get<TextBox>(edit, "tbNumberPlate").Text = "ALL 111";
+                    Get<Button>(edit, "btSelectLevels").PerformClick();
+                    Get<Button>(edit, "btSave").PerformClick();
+                });
+                // the only level offered (L1) is chosen with Select All
+                client.On<MultipleSelectForm>(levels =>
+                {
+                    Get<Button>(levels, "btnSelectAll").PerformClick();
+                    Get<Button>(levels, "btnOK").PerformClick();
+                });
+                client.Menu("localVehiclesOfInterestToolStripMenuItem");
+                Assert.Empty(client.Messages);
+
+                VehicleOfInterest kept = Assert.Single(ds.Server.Database.GetVehiclesOfInterest("locallist"), v => v.NumberPlate == "ALL111");
+                Assert.Equal(new[] { 1 }, kept.Levels);
+            }
+        }
+
+        [Fact]
         public void APlateAddedToTheIgnoreListIsListedAgainByTheServer()
         {
             using (Client client = new Client(ds, "admin", "admin_password"))
