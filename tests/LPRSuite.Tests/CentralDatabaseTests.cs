@@ -396,6 +396,36 @@ namespace LPRSuite.Tests
             }
         }
 
+        [Fact]
+        public void AUserWithoutTheRightCannotChangeAnotherUser()
+        {
+            BlockingCollection<string> refusals = new BlockingCollection<string>();
+            NewErrorHandlerEventHandler listener = (level, message, details, ex) => { if (level <= LogLevelEnum.Warning && message.StartsWith("Status:")) refusals.Add(message); };
+            CentralDatabaseAdminClientClass admin = Connect("administrator", "p4ssw0rd");
+            CentralDatabaseAdminClientClass typist = null;
+            GlobalErrorHandler.NewLoggerEvent += listener;
+            try
+            {
+                admin.UpdateAddUser(new User { UserName = "typist", Password = "typist-pw", FirstName = "A", Surname = "Typist" });
+                User administrator = admin.GetUserList().Users.Find(u => u.DatabaseID == Server.SuperAdminID);
+                typist = Connect("typist", "typist-pw");
+
+                // The administrator's record as listed, with another surname.
+                administrator.Surname = "Changed";
+                typist.UpdateAddUser(administrator);
+                string message;
+                Assert.True(refusals.TryTake(out message, 15000), "no refusal came back");
+                Assert.Equal("Status:Permission denied.", message);
+                Assert.NotEqual("Changed", admin.GetUserList().Users.Find(u => u.DatabaseID == Server.SuperAdminID).Surname);
+            }
+            finally
+            {
+                GlobalErrorHandler.NewLoggerEvent -= listener;
+                typist?.Shutdown();
+                admin.Shutdown();
+            }
+        }
+
         /// <summary>A packet on the socket server's wire format (BinaryFormatter), as the clients send them.</summary>
         private static void Send(TcpClient tcp, string command, string payload)
         {
