@@ -426,6 +426,26 @@ namespace LPRSuite.Tests
             }
         }
 
+        [Fact]
+        public void WebSocketKeepsTextOutsideAscii()
+        {
+            ObvoBexWebSocketConnectionClass ws = new ObvoBexWebSocketConnectionClass { URL = WebSocketURL };
+            try
+            {
+                Assert.True(ws.Connect());
+                Assert.Equal("ok", ws.Login("administrator", "p4ssw0rd").Status);
+                WSSite site = new WSSite { Name = "Caf\u00e9 Z\u00fcrich" };
+                Assert.Equal(WSStatusMessage.STATUS_OK, ws.UpdateAddSite(site).Status);
+                WSSite listed = ws.GetSiteList().Sites.Find(s => s.GUID == site.GUID);
+                Assert.Equal("Caf\u00e9 Z\u00fcrich", listed.Name);
+                Assert.Equal(WSStatusMessage.STATUS_OK, ws.DeleteSite(listed).Status);
+            }
+            finally
+            {
+                ws.Disconnect();
+            }
+        }
+
         /// <summary>A packet on the socket server's wire format (BinaryFormatter), as the clients send them.</summary>
         private static void Send(TcpClient tcp, string command, string payload)
         {
