@@ -10,6 +10,7 @@ using LPRCommon;
 using LPRCommon.CentralDatabase.CDBClient;
 using LPRCommon.CentralDatabase.CDBServer;
 using LPRCommon.CentralDatabase.Database;
+using LPRCommon.CentralDatabase.Database.DataStore;
 using LPRCommon.CentralDatabase.Types;
 using LPRCommon.CentralDatabase.VOIManagement;
 using LPRCommon.Config;
@@ -273,6 +274,21 @@ namespace LPRSuite.Tests
             {
                 admin.Shutdown();
             }
+        }
+
+        [Fact]
+        public void SiteDetectionStoreSearchWithoutFiltersFindsTheDetection()
+        {
+            // The site's detection tables in the fixture's database, with its account.
+            MySQLVehicleDetectionDataStoreClass store = new MySQLVehicleDetectionDataStoreClass(new VehicleDetectionDataStoreConfiguration { Name = "Detections" },
+                new MySQLVehicleDetectionDataStoreConfiguration { ServerAddress = "127.0.0.1", DatabaseName = CentralDatabaseFixture.DatabaseName, Username = CentralDatabaseFixture.DatabaseName, Password = "cdbtest_pw" });
+            Site site = new Site { Name = "Yard", DatabaseID = 9001 };
+            store.CheckDatabase(site);
+            store.StoreVehicleDetection(new VehicleDetection { NumberPlate = "YRD123", CameraID = 1, DetectionID = 5, DetectionTime = DateTime.Now }, site);
+
+            // No time range, no plate and no sites: every detection of the site.
+            VehicleSearchResult found = store.FindVehicleDetections(new VehicleSearchParameters { NumberPlate = "" }, site);
+            Assert.Equal("YRD123", Assert.Single(found.Records).NumberPlate);
         }
 
         [Fact]
