@@ -292,6 +292,19 @@ namespace LPRSuite.Tests
         }
 
         [Fact]
+        public void VOIDetailFormKeepsTheEmailAddressesOnOK()
+        {
+            VOI voi = new VOI { NumberPlate = "EML123", PrimaryEmail = "owner@example.com", SecondaryEmail = "fleet@example.com" };
+            using (VOIDetailForm form = new VOIDetailForm(voi, null))
+            {
+                form.Shown += (s, e) => ((Button)form.Controls.Find("btnOK", true)[0]).PerformClick();
+                Assert.Equal(DialogResult.OK, form.ShowDialog());
+            }
+            Assert.Equal("owner@example.com", voi.PrimaryEmail);
+            Assert.Equal("fleet@example.com", voi.SecondaryEmail);
+        }
+
+        [Fact]
         public void LoginsAreRecordedAsAuditedSessions()
         {
             CentralDatabaseAdminClientClass admin = Connect("administrator", "p4ssw0rd");
