@@ -200,5 +200,19 @@ namespace LPRSuite.Tests
                 ui.Join(10000);
             }
         }
+
+        [Fact]
+        public void ApplyingACamerasSettingsKeepsItsLocalSourceAndRecordingCodec()
+        {
+            // The dialog's device and codec lists are not filled, so nothing is chosen in them.
+            CameraConfig cam = new CameraConfig { CameraName = "Gate", VideoSource = "local", LocalSource = "USB Camera", RecordVideoCodec = "MJPG" };
+            using (LPRControl control = new LPRControl(null, cam, new DataServerConnectionConfig()))
+            using (LPRControlConfig dialog = new LPRControlConfig(control, cam))
+            {
+                typeof(LPRControlConfig).GetMethod("ApplySettings", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, null);
+                Assert.Equal("USB Camera", cam.LocalSource);
+                Assert.Equal("MJPG", cam.RecordVideoCodec);
+            }
+        }
     }
 }
