@@ -380,6 +380,39 @@ namespace LPRSuite.Tests
         }
 
         [Fact]
+        public void AnUpdateOfAVehicleOfInterestFromAnOlderVersionIsRefused()
+        {
+            VehicleOfInterest voi = new VehicleOfInterest { NumberPlate = "OV123", Levels = new List<int> { 1 } };
+            Assert.True(ds.Server.Database.AddVehicleOfInterest(voi));
+            Assert.True(ds.Server.Database.UpdateVehicleOfInterest(voi, voi.DatabaseID));
+            Assert.False(ds.Server.Database.UpdateVehicleOfInterest(voi, voi.DatabaseID));
+        }
+
+        [Fact]
+        public void TheRemoteControlClientIsAnsweredAgainAfterItDisconnectsAndConnectsAgain()
+        {
+            DataServerRemoteControlClientClass admin = new DataServerRemoteControlClientClass();
+            ManualResetEvent reportEvent = new ManualResetEvent(false);
+            admin.ReportDataReceived += r => reportEvent.Set();
+            int port = ds.Server.Configuration.RemoteManagerPort;
+            try
+            {
+                Assert.True(admin.Connect("127.0.0.1", port, "admin", "admin_password"));
+                admin.Disconnect();
+                Assert.True(admin.Connect("127.0.0.1", port, "admin", "admin_password"));
+                admin.RequestReport(new ReportDataRequestClass
+                {
+                    ReportType = ReportDataRequestClass.ReportTypeEnum.VOIDetectionReport, StartTime = DateTime.Now.AddHours(-1), EndTime = DateTime.Now.AddHours(1)
+                });
+                Assert.True(reportEvent.WaitOne(20000), "no report came back after the reconnect");
+            }
+            finally
+            {
+                admin.Disconnect();
+            }
+        }
+
+        [Fact]
         public void AStaticImageTheEngineCannotReadIsAnsweredWithTheUnknownPlate()
         {
             MultipartFormDataContent form = new MultipartFormDataContent
