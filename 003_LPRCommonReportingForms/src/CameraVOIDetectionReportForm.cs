@@ -167,7 +167,7 @@ namespace LPRCommon.Reporting.Forms
                 // button is still re-enabled below.
                 if (cameraresult != null)
                 {
-                    CurrentReportData = (CameraVOIDetections_ReportDataClass)cameraresult;
+                    CurrentReportData = cameraresult;
                     
                     string interval = StartDateTime.Value.ToString("yyyy/MM/dd HH:mm") + " - " + EndDateTime.Value.ToString("yyyy/MM/dd HH:mm");
                     ReportDataSource rs = new ReportDataSource();
@@ -185,7 +185,7 @@ namespace LPRCommon.Reporting.Forms
                     // Swapping the binding source from the row type to the actual record list
                     // makes the refreshed report read the new rows. That list's current item is
                     // also what the subreport handler sees.
-                    CameraRecordBindingSource.DataSource = ((CameraVOIDetections_ReportDataClass)cameraresult).Records;
+                    CameraRecordBindingSource.DataSource = cameraresult.Records;
 
                     reportViewer1.RefreshReport();
                     reportViewer1.Visible = true;

@@ -232,7 +232,7 @@ namespace LPRCommon.Database
                             else
                                 cmd.Parameters.AddWithValue("previousframeid", null);
                             cmd.ExecuteNonQuery();
-                            dr.DatabaseID = (long)cmd.LastInsertedId;
+                            dr.DatabaseID = cmd.LastInsertedId;
                         }//using (MySqlCommand cmd = new MySqlCommand(query, conn))
                         udpsuccess = true;
                         conn.Close();

@@ -270,7 +270,7 @@ namespace LPRCommon.DataServer.REST
         foreach (LPRCommon.DetectionResult dr in parms.SearchResults.Results)
         {
           LPRCommon.DataServer.REST.ReturnObjects.SearchResult result = new ReturnObjects.SearchResult();
-          result.DetectionID = (Int64)(dr.DatabaseID);
+          result.DetectionID = dr.DatabaseID;
           result.NumberPlate = dr.NumberPlate;
           result.DetectionTime = dr.DetectionTime;
           result.NumberPlatePolygon = dr.NumberPlatePolygon;

@@ -246,10 +246,10 @@ namespace LPRCommon.LPR.CameraLPR
                                 foreach (ImageAnnotationField field in CameraConfiguration.ImageAnnotation.Fields)
                                 {
                                     // where shall we draw? centered on X,Y
-                                    float h = (float)field.PositionX * improved_image.Width;
+                                    float h = field.PositionX * improved_image.Width;
                                     // Positions scale the frame size: PositionX 0.5 and PositionY
                                     // 0.9 on a 1920x1080 frame give h = 960 and v = 972.
-                                    float v = (float)field.PositionY * improved_image.Height;
+                                    float v = field.PositionY * improved_image.Height;
                                     // retrieve font from the image annotation field - cached.
                                     Font f = field.GetFont();
                                     // get a brush to draw with.

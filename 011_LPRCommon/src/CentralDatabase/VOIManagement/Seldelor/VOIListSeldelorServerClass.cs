@@ -393,7 +393,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement.Seldelor
                 {
                     // A body that is not valid JSON lands in the catch below and leaves lookup
                     // null, which ends the method with null.
-                    lookup = (LookupResponse)JsonConvert.DeserializeObject<LookupResponse>(response.Content);
+                    lookup = JsonConvert.DeserializeObject<LookupResponse>(response.Content);
                 }
                 catch (JsonException je)
                 {
@@ -562,7 +562,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement.Seldelor
                         po.decision = "match";
                         IRestResponse response = PutPlateVerification(query, po, UID);
 
-                        PlateVerificationResponse vresp = (PlateVerificationResponse)JsonConvert.DeserializeObject<PlateVerificationResponse>(response.Content);
+                        PlateVerificationResponse vresp = JsonConvert.DeserializeObject<PlateVerificationResponse>(response.Content);
                         // Status is compared in lower case; only "y" produces a VOI, "e" is
                         // counted as an error, and "u", "n" or any other value return null.
                         switch (vresp.status.ToLower())
@@ -626,7 +626,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement.Seldelor
                         // returns, result stays null.
                         po.verified = "N";
                         IRestResponse response = PutPlateVerification(query, po, UID);
-                        PlateVerificationResponse lookup = (PlateVerificationResponse)JsonConvert.DeserializeObject<PlateVerificationResponse>(response.Content);
+                        PlateVerificationResponse lookup = JsonConvert.DeserializeObject<PlateVerificationResponse>(response.Content);
                         switch (lookup.status.ToLower())
                         {
                             case "y":

@@ -614,7 +614,7 @@ namespace LPRCommon.LPR.CameraLPR.Dahua
             Console.WriteLine("New data " + dwBufSize.ToString() + " " + param.ToString());
             try
             {
-                NETPlay.NETPlayControl(PLAY_COMMAND.SET_SRCBUF, 0, (System.IntPtr)pBuffer, dwBufSize);
+                NETPlay.NETPlayControl(PLAY_COMMAND.SET_SRCBUF, 0, pBuffer, dwBufSize);
             }
             catch (Exception e)
             {
