@@ -1095,7 +1095,7 @@ namespace DataServerClient
         private void cbTimePeriods_SelectedIndexChanged(object sender, EventArgs e)
         {
             string selected = cbTimePeriods.SelectedItem.ToString().ToLower();
-            bool ceable = false;
+            bool customPeriod = false;
             DateTime start = StartDateTime.Value, end = EndDateTime.Value;
 
             switch (selected)
@@ -1126,7 +1126,7 @@ namespace DataServerClient
                     end = new DateTime(sdt.Year, sdt.Month, sdt.Day, 23, 59, 59);
                     break;
                 case "custom":
-                    ceable = true;
+                    customPeriod = true;
                     break;
                 default:
                     DateTime dt = DateTime.Now;
@@ -1135,8 +1135,8 @@ namespace DataServerClient
                     break;
 
             }
-            StartDateTime.Enabled = ceable;
-            EndDateTime.Enabled = ceable;
+            StartDateTime.Enabled = customPeriod;
+            EndDateTime.Enabled = customPeriod;
             StartDateTime.Value = start;
             EndDateTime.Value = end;
         }

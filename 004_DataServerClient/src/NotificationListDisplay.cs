@@ -452,8 +452,8 @@ namespace DataServerClient
             XmlWriter writer = new XmlTextWriter(stream, System.Text.Encoding.Unicode);
             ((XmlTextWriter)writer).Formatting = Formatting.Indented;
 
-            Type tyepee = notification.GetType();
-            XmlSerializer xsDetection = new XmlSerializer(tyepee);
+            Type notificationType = notification.GetType();
+            XmlSerializer xsDetection = new XmlSerializer(notificationType);
             xsDetection.Serialize(writer, notification);
 
             ByteArrayContent contentStreamContent = new ByteArrayContent(stream.GetBuffer());

@@ -48,9 +48,9 @@ namespace LPRCommon.Alerts.PhpBB
         {
             if (this.GetTemplate(ShortTemplateGuid) == null)
             {
-                PhpBBTemplateClass xxx = new PhpBBTemplateClass();
-                xxx.Subject = "{VOI_LEVEL} {NUMBERPLATE} {CAMERANAME}";
-                xxx.Body = @"
+                PhpBBTemplateClass template = new PhpBBTemplateClass();
+                template.Subject = "{VOI_LEVEL} {NUMBERPLATE} {CAMERANAME}";
+                template.Body = @"
 Licence plate detected:
 Level:{VOI_LEVEL}
 Date:{DETECTIONDATE}
@@ -61,15 +61,15 @@ Notes:{VOI_NOTES}
 
 {FRAME}
 ";
-                xxx.GUID = ShortTemplateGuid;
-                xxx.Name = "Short Default Template";
-                this.TemplateList.Add(xxx);
+                template.GUID = ShortTemplateGuid;
+                template.Name = "Short Default Template";
+                this.TemplateList.Add(template);
             }
             if (this.GetTemplate(DetailTemplateCriminalGuid) == null)
             {
-                var myplate = new PhpBBTemplateClass();
-                myplate.Subject = "{NUMBERPLATE} {VOI_LEVEL}  {DATASERVERNAME}/{CAMERANAME}";
-                myplate.Body = @"
+                var template = new PhpBBTemplateClass();
+                template.Subject = "{NUMBERPLATE} {VOI_LEVEL}  {DATASERVERNAME}/{CAMERANAME}";
+                template.Body = @"
 [b][u]License plate detected: [/u][/b]
 Plate:{NUMBERPLATE}
 Date:{DETECTIONDATE} 
@@ -88,16 +88,16 @@ Previous:{FRAMEPREVIOUS_QUARTER}
 Next:{FRAMENEXT_QUARTER}
 
 This message brought to you by [url]http://www.alertvendor.example/[/url]";
-                myplate.GUID = DetailTemplateCriminalGuid;
-                myplate.Name = "Detailed message for VOI - Criminal";
+                template.GUID = DetailTemplateCriminalGuid;
+                template.Name = "Detailed message for VOI - Criminal";
 
-                this.TemplateList.Add(myplate);
+                this.TemplateList.Add(template);
             }
             if (this.GetTemplate(DetailTemplateNonCriminalGuid) == null)
             {
-                var myplate = new PhpBBTemplateClass();
-                myplate.Subject = "{NUMBERPLATE} {VOI_LEVEL}  {DATASERVERNAME}/{CAMERANAME}";
-                myplate.Body = @"
+                var template = new PhpBBTemplateClass();
+                template.Subject = "{NUMBERPLATE} {VOI_LEVEL}  {DATASERVERNAME}/{CAMERANAME}";
+                template.Body = @"
 [b][u]Vehicle Detected: [/u][/b]
 Plate:{NUMBERPLATE}
 Date:{DETECTIONDATE}
@@ -112,10 +112,10 @@ Notes:[quote]{VOI_NOTES}[/quote]
 {FRAMEPREVIOUS_QUARTER}{FRAMENEXT_QUARTER}
 
 This message brought to you by [url]http://www.alertvendor.example/[/url]";
-                myplate.GUID = DetailTemplateNonCriminalGuid;
-                myplate.Name = "Detailed message for VOI - Non-Criminal";
+                template.GUID = DetailTemplateNonCriminalGuid;
+                template.Name = "Detailed message for VOI - Non-Criminal";
 
-                this.TemplateList.Add(myplate);
+                this.TemplateList.Add(template);
             }
         }
 
