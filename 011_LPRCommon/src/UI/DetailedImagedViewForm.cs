@@ -76,8 +76,7 @@ namespace LPRCommon.UI
                 Task<HttpResponseMessage> response = h.SendAsync(req);
                 response.Wait();
 
-                Bitmap bmp = (Bitmap)Image.FromStream(response.Result.Content.ReadAsStreamAsync().Result);
-                return bmp;
+                return (Bitmap)Image.FromStream(response.Result.Content.ReadAsStreamAsync().Result);
             }
             catch (Exception ex)
             {

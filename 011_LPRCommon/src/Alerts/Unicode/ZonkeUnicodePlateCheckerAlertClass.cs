@@ -525,8 +525,7 @@ namespace LPRCommon.Alerts.Unicode
             restRequest.AddJsonBody(lookupObject);
             restRequest.RequestFormat = DataFormat.Json;
 
-            IRestResponse restResponse = Execute(restRequest);
-            return restResponse;
+            return Execute(restRequest);
         }
 
         protected IRestResponse PutPlateVerification(PlateVerificationObject plateverification, String uuid)

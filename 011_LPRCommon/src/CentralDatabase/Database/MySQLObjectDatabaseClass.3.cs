@@ -809,8 +809,7 @@ namespace LPRCommon.CentralDatabase.Database
             string json_str = SelectFromObjectTable(session, ID, type, localconnection);
             if (json_str != null)
             {
-                ObjectType ret = JsonConvert.DeserializeObject<ObjectType>(json_str);
-                return ret;
+                return JsonConvert.DeserializeObject<ObjectType>(json_str);
             }
             return default(ObjectType);
         }

@@ -209,8 +209,7 @@ namespace LPRCommon.CentralDatabase.Database
         /// </summary>
         public override string ActionDescription()
         {
-            string str = $"Database Action:|{base.ActionDescription()}";
-            return str;
+            return $"Database Action:|{base.ActionDescription()}";
         }
     }
 

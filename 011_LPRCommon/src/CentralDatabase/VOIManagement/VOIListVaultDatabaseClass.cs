@@ -744,8 +744,7 @@ namespace LPRCommon.CentralDatabase.VOIManagement
         /// </summary>
         public override WSDashboardVOIDatabaseStatus GetStats()
         {
-            WSDashboardVOIDatabaseStatus ret = new WSDashboardVOIDatabaseStatus() { PendingQueries = PendingQueries, DiscardedQueries = DiscardedQueries, TotalQueries = TotalQueries, Errors = ErrorQueries, Status = "OK", GUID = ActiveVOIDatabase.GUID, Name = ActiveVOIDatabase.Name };
-            return ret;
+            return new WSDashboardVOIDatabaseStatus() { PendingQueries = PendingQueries, DiscardedQueries = DiscardedQueries, TotalQueries = TotalQueries, Errors = ErrorQueries, Status = "OK", GUID = ActiveVOIDatabase.GUID, Name = ActiveVOIDatabase.Name };
         }
     }
 }

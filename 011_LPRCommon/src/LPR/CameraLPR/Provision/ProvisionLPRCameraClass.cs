@@ -922,8 +922,7 @@ namespace LPRCommon.LPR.CameraLPR.Provision
         public static string EncodeTo64(string toEncode)
         {
             var toEncodeAsBytes = Encoding.ASCII.GetBytes(toEncode);
-            var returnValue = System.Convert.ToBase64String(toEncodeAsBytes);
-            return returnValue;
+            return System.Convert.ToBase64String(toEncodeAsBytes);
         }
 
         /// <summary>
