@@ -668,9 +668,9 @@ namespace LPRCommon.CentralDatabase.CDBClient
         /// <summary>
         /// Check if the current user has permission to perform said action. 
         /// </summary>
-        /// <param name="tmp"></param>
+        /// <param name="permission"></param>
         /// <returns></returns>
-        public bool CheckUserPermission(string tmp)
+        public bool CheckUserPermission(string permission)
         {
             if (IsSuperAdmin)
                 return true;
@@ -681,11 +681,11 @@ namespace LPRCommon.CentralDatabase.CDBClient
             //
             // check if the permission is parent
             //
-            bool x = UserPermissions.Exists(p => p == tmp);
+            bool x = UserPermissions.Exists(p => p == permission);
 
             if (!x)
                 // check if the permission is a group
-                x = UserPermissions.Exists(p => p.StartsWith(tmp));
+                x = UserPermissions.Exists(p => p.StartsWith(permission));
 
             return x;
 

@@ -2071,7 +2071,7 @@ namespace ObvoBex.WebClient.Connection
 		/// <summary>
 		/// Returns true if the current user has access to the specified function
 		/// </summary>
-		public Boolean CheckUserPermission(String tmp)
+		public Boolean CheckUserPermission(String permission)
 			{
 			// With no session every check fails.
 			if(SessionDetails == null)
@@ -2084,7 +2084,7 @@ namespace ObvoBex.WebClient.Connection
 			// Exists on a null list throws out of this method.
 			Boolean ok = SessionDetails.Permissions.Exists(delegate (String p)
 			{
-				return p == tmp;
+				return p == permission;
 			});
 
 			if(!ok)
@@ -2094,7 +2094,7 @@ namespace ObvoBex.WebClient.Connection
 				// matches any entry, so it succeeds whenever the list is not empty.
 				ok = SessionDetails.Permissions.Exists(delegate (String p)
 				{
-					return p.StartsWith(tmp);
+					return p.StartsWith(permission);
 				});
 				}
 
