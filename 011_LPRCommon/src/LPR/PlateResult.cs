@@ -140,8 +140,8 @@ namespace LPRCommon.LPR
             }
             catch (CvException exc)
             {
-                String stuff = exc.Message + ":" + exc.ErrorMessage + ":" + exc.ErrorStr + ":" + exc.FunctionName;
-                GlobalErrorHandler.LogMessage(LogLevelEnum.Critical, "Emgu Exception: " + stuff, exc);
+                String details = exc.Message + ":" + exc.ErrorMessage + ":" + exc.ErrorStr + ":" + exc.FunctionName;
+                GlobalErrorHandler.LogMessage(LogLevelEnum.Critical, "Emgu Exception: " + details, exc);
                 LPRCommon.LPR.PlateResultStatic.ConsecutiveEmguExceptions++;
                 if (LPRCommon.LPR.PlateResultStatic.ConsecutiveEmguExceptions > 5)
                 {
@@ -207,8 +207,8 @@ namespace LPRCommon.LPR
             }
             catch (CvException exc)
             {
-                String stuff = exc.Message + ":" + exc.ErrorMessage + ":" + exc.ErrorStr + ":" + exc.FunctionName;
-                GlobalErrorHandler.LogMessage(LogLevelEnum.Critical, "Emgu Exception: " + stuff, exc);
+                String details = exc.Message + ":" + exc.ErrorMessage + ":" + exc.ErrorStr + ":" + exc.FunctionName;
+                GlobalErrorHandler.LogMessage(LogLevelEnum.Critical, "Emgu Exception: " + details, exc);
                 // This constructor does not use the consecutive-exception counter. An Emgu failure
                 // sets ShutdownErrorOccurred at once.
                 GlobalErrorHandler.ShutdownErrorOccurred = true;
