@@ -1,7 +1,8 @@
 /*
  * Builds the controls that DataServerConfigureForm declares, one tab page per settings area, and wires
- * them to the handlers in DataServerConfigureForm.2-.4. Controls sit on numbered rows (label on the left,
- * editor on the right); list pages have their list on the left and their buttons on the right.
+ * them to the handlers in DataServerConfigureForm.CamerasAndBridges, .SyncAndFiltering and .ListItems.
+ * Controls sit on numbered rows (label on the left, editor on the right); list pages have their list on
+ * the left and their buttons on the right.
  */
 using System.ComponentModel;
 using System.Drawing;
