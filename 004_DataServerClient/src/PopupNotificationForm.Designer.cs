@@ -16,8 +16,6 @@ namespace DataServerClient
 
             vehicleNotificationControl1.SoundEffect = Program.Config.DataServers[Program.Config.CurrentDataserver].AlertSound;
             vehicleNotificationControl1.Volume = ((float)Program.Config.DataServers[Program.Config.CurrentDataserver].AlertSoundVolume) / 100.0F;
-            vehicleNotificationControl1.NumberPlateImageVerification -= new LPRCommon.Alerts.VehicleNotificationControl.NumberPlateImageVerificationCallback(vehicleNotificationControl1_NumberPlateImageVerification);
-            vehicleNotificationControl1.NumberPlateImageVerification += new LPRCommon.Alerts.VehicleNotificationControl.NumberPlateImageVerificationCallback(vehicleNotificationControl1_NumberPlateImageVerification);
 
             vehicleNotificationControl1.AddClient(client);
         }
