@@ -293,8 +293,6 @@ namespace LPRCommon.CentralDatabase.VOIManagement
             CurrentVOI.ResidentDetails.FirstName = tbResidentFirstName.Text;
             CurrentVOI.ResidentDetails.Surname = tbResidentSurname.Text;
             CurrentVOI.ResidentDetails.Telephone = tbResidentTelephone.Text;
-            CurrentVOI.PrimaryEmail = tbPrimaryEmail.Text;
-            CurrentVOI.SecondaryEmail = tbSecondaryEmail.Text;
             // Parses the format written by the constructor and the picker. "L2,L5" yields 2 and 5,
             // and "Resident" yields 49. Empty text splits to a single "" that matches neither
             // branch, which leaves Levels empty.
