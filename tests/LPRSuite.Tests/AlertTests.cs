@@ -287,6 +287,27 @@ namespace LPRSuite.Tests
         }
 
         [Fact]
+        public void APostRuleSendsThePreviousAndNextFramesEachUnderItsOwnName()
+        {
+            f.SetRules(new HttpPostNotificationConfig { NotificationName = "frames", Server = "127.0.0.1", Port = f.HttpPort, Path = "frames", IncludePreviousFrame = true, IncludeNextFrame = true });
+            DetectionResult dr = AlertServerFixture.Detection();
+            using (Bitmap previous = new Bitmap(100, 50))
+            using (Bitmap next = new Bitmap(200, 100))
+            {
+                dr.PreviousFrameJPG = new JpgConversion().ConvertImageToJpg(previous, 75);
+                dr.NextFrameJPG = new JpgConversion().ConvertImageToJpg(next, 75);
+            }
+
+            f.Server.RecordDetection(dr);
+
+            MultipartFormDataParser form = new MultipartFormDataParser(new MemoryStream(f.Received("/frames").Body));
+            using (Image image = Image.FromStream(form.Files.Single(p => p.Name == "PREVIOUSFRAME").Data))
+                Assert.Equal(new Size(100, 50), image.Size);
+            using (Image image = Image.FromStream(form.Files.Single(p => p.Name == "NEXTFRAME").Data))
+                Assert.Equal(new Size(200, 100), image.Size);
+        }
+
+        [Fact]
         public void SmsCameraGateKeeperAndDataServerForwardRulesEachReachTheirAddress()
         {
             CameraNotificationConfig camera = new CameraNotificationConfig { NotificationName = "camera" };
