@@ -350,7 +350,7 @@ namespace LPRCommon.Alerts
 		}
 
 
-		private sealed class NotificationBinder : SerializationBinder
+		internal sealed class NotificationBinder : SerializationBinder
 		{
 			public override Type BindToType(string assemblyName, string typeName)
 			{

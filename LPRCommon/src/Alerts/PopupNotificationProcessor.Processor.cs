@@ -278,6 +278,7 @@ namespace LPRCommon.Alerts
 
                                     NetworkClientConfiguration clientconfig = new NetworkClientConfiguration();
                                     BinaryFormatter binaryformatter = new BinaryFormatter();
+                                    binaryformatter.Binder = new PopupNotificationClient.NotificationBinder();
                                     NetworkStream networkstream = new NetworkStream(cl.ClientSocket);
                                     clientconfig = (NetworkClientConfiguration)binaryformatter.Deserialize(networkstream);
 
@@ -341,6 +342,7 @@ namespace LPRCommon.Alerts
                     {
                         NetworkClientConfiguration clientconfig = new NetworkClientConfiguration();
                         BinaryFormatter binaryformatter = new BinaryFormatter();
+                        binaryformatter.Binder = new PopupNotificationClient.NotificationBinder();
                         NetworkStream networkstream = new NetworkStream(cl.ClientSocket);
                         clientconfig = (NetworkClientConfiguration)binaryformatter.Deserialize(networkstream);
 
