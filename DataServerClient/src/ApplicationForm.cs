@@ -1070,7 +1070,7 @@ namespace DataServerClient
                 }
                 else if ( format == "binary")
                 {
-                    BinaryFormatter bf = new BinaryFormatter();
+                    BinaryFormatter bf = new BinaryFormatter() { Binder = new LPRCommon.Networking.NetworkTypeBinder() };
                     target = (T)bf.Deserialize(inputstream);
                 }
                 else if (format == "binary-gzip")
@@ -1078,7 +1078,7 @@ namespace DataServerClient
                     MemoryStream tempdmem = new MemoryStream();
                     inputstream.CopyTo(tempdmem);
                     MemoryStream dms = new MemoryStream(this.Decompress(tempdmem.ToArray()));
-                    BinaryFormatter bf = new BinaryFormatter();
+                    BinaryFormatter bf = new BinaryFormatter() { Binder = new LPRCommon.Networking.NetworkTypeBinder() };
                     target = (T)bf.Deserialize(dms);
                 }
             }

@@ -484,7 +484,7 @@ namespace LPRSingleChannelClient
                 {
                     if ((ClientConnection != null) && (ClientConnection.Available > 0))
                     {
-                        BinaryFormatter binaryFormatter = new BinaryFormatter();
+                        BinaryFormatter binaryFormatter = new BinaryFormatter() { Binder = new NetworkTypeBinder() };
                         NetworkStream Stream = ClientConnection.GetStream();
                         packet = (LPRNetworkPacket)binaryFormatter.Deserialize(Stream);
                     }

@@ -5,8 +5,6 @@ using System.Net.Http;
 using System.Threading;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
-using System.Collections.Generic;
-using System.Runtime.Serialization;
 using LPRCommon.Utility.SystemTools;
 using LPRCommon.Utility.ErrorHandler;
 
@@ -76,7 +74,7 @@ namespace LPRCommon.Alerts
 								if (ClientConnection.Available > 0)
 								{
 									BinaryFormatter formatter = new BinaryFormatter();
-									formatter.Binder = new NotificationBinder();
+									formatter.Binder = new LPRCommon.Networking.NetworkTypeBinder();
 
 									NetworkStream networkStream = new NetworkStream(ClientConnection);
 									networkStream.ReadTimeout = 15000;
@@ -349,47 +347,6 @@ namespace LPRCommon.Alerts
 			}
 		}
 
-
-		internal sealed class NotificationBinder : SerializationBinder
-		{
-			public override Type BindToType(string assemblyName, string typeName)
-			{
-				Type type = Type.GetType(typeName + ", " + assemblyName, false);
-				if (type == null || !IsAllowed(type))
-				{
-					throw new SerializationException("Unexpected type in notification stream: " + typeName);
-				}
-				return type;
-			}
-
-			private static bool IsAllowed(Type type)
-			{
-				if (type.IsArray)
-				{
-					return IsAllowed(type.GetElementType());
-				}
-				if (type.IsGenericType)
-				{
-					Type def = type.GetGenericTypeDefinition();
-					if (def != typeof(List<>) && def != typeof(Nullable<>))
-					{
-						return false;
-					}
-					foreach (Type arg in type.GetGenericArguments())
-					{
-						if (!IsAllowed(arg))
-						{
-							return false;
-						}
-					}
-					return true;
-				}
-				return type.Assembly == typeof(NetworkClientNotification).Assembly || type.IsPrimitive || type.IsEnum
-					|| type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime)
-					|| type == typeof(TimeSpan) || type == typeof(Guid)
-					|| type == typeof(System.Drawing.PointF) || type == typeof(System.Drawing.RectangleF);
-			}
-		}
 
         public void RequestVerificationTimeToBeExtended(long seconds)
         { 

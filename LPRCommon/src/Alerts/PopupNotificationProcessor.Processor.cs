@@ -278,7 +278,7 @@ namespace LPRCommon.Alerts
 
                                     NetworkClientConfiguration clientconfig = new NetworkClientConfiguration();
                                     BinaryFormatter binaryformatter = new BinaryFormatter();
-                                    binaryformatter.Binder = new PopupNotificationClient.NotificationBinder();
+                                    binaryformatter.Binder = new LPRCommon.Networking.NetworkTypeBinder();
                                     NetworkStream networkstream = new NetworkStream(cl.ClientSocket);
                                     clientconfig = (NetworkClientConfiguration)binaryformatter.Deserialize(networkstream);
 
@@ -342,7 +342,7 @@ namespace LPRCommon.Alerts
                     {
                         NetworkClientConfiguration clientconfig = new NetworkClientConfiguration();
                         BinaryFormatter binaryformatter = new BinaryFormatter();
-                        binaryformatter.Binder = new PopupNotificationClient.NotificationBinder();
+                        binaryformatter.Binder = new LPRCommon.Networking.NetworkTypeBinder();
                         NetworkStream networkstream = new NetworkStream(cl.ClientSocket);
                         clientconfig = (NetworkClientConfiguration)binaryformatter.Deserialize(networkstream);
 

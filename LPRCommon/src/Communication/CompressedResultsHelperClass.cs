@@ -60,7 +60,7 @@ namespace LPRCommon.Communication
                 }
                 else if (format == "binary")
                 {
-                    BinaryFormatter binformatter = new BinaryFormatter();
+                    BinaryFormatter binformatter = new BinaryFormatter() { Binder = new LPRCommon.Networking.NetworkTypeBinder() };
 
                     ResultList = (T)binformatter.Deserialize(inputstream);                    
                 }
@@ -71,7 +71,7 @@ namespace LPRCommon.Communication
 
                     MemoryStream binmemstream = new MemoryStream(Decompress(inputmemstream.ToArray()));
 
-                    BinaryFormatter binformatter = new BinaryFormatter();
+                    BinaryFormatter binformatter = new BinaryFormatter() { Binder = new LPRCommon.Networking.NetworkTypeBinder() };
                     ResultList = (T)binformatter.Deserialize(binmemstream);                    
                 }
             }

@@ -124,7 +124,7 @@ namespace LPRCommon.Networking {
 			lock(NetworkConnectionLockObject) {
 				try {
 					if(NetworkConnection!=null && NetworkConnection.Available>0) {
-						BinaryFormatter bf=new BinaryFormatter();
+						BinaryFormatter bf=new BinaryFormatter(){Binder=new NetworkTypeBinder()};
 						NetworkStream stream=NetworkConnection.GetStream();
 						packet=(LPRNetworkPacket)(bf.Deserialize(stream));
 					}

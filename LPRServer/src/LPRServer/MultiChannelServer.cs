@@ -285,7 +285,7 @@ namespace LPRServer
                 client.NoDelay = true;
                 NetworkStream stream = client.GetStream();
                 stream.ReadTimeout = FirstPacketTimeoutMilliseconds;
-                LPRNetworkPacket packet = (LPRNetworkPacket)new BinaryFormatter().Deserialize(stream);
+                LPRNetworkPacket packet = (LPRNetworkPacket)new BinaryFormatter() { Binder = new NetworkTypeBinder() }.Deserialize(stream);
                 stream.ReadTimeout = Timeout.Infinite;
 
                 LPRNetworkClientConnection connection = GetClientConnection(packet.ID);

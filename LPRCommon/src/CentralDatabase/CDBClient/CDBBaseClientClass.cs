@@ -416,7 +416,7 @@ namespace LPRCommon.CentralDatabase.CDBClient
                         {
                             if (ClientConnection != null && ClientConnection.Client.Available > 0)
                             {
-                                BinaryFormatter bf = new BinaryFormatter();
+                                BinaryFormatter bf = new BinaryFormatter() { Binder = new LPRCommon.Networking.NetworkTypeBinder() };
                                 NetworkStream ns = ClientConnection.GetStream();
                                 p = bf.Deserialize(ns) as CDBCommunicationPacket;
                             }

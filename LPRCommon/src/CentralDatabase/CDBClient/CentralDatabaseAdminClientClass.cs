@@ -735,7 +735,7 @@ namespace LPRCommon.CentralDatabase.CDBClient
                     {
                         if (ClientConnection.Client.Available > 0)
                         {
-                            BinaryFormatter formatter = new BinaryFormatter();
+                            BinaryFormatter formatter = new BinaryFormatter() { Binder = new LPRCommon.Networking.NetworkTypeBinder() };
                             NetworkStream oNs = ClientConnection.GetStream();
 
                             packet = formatter.Deserialize(oNs) as CDBCommunicationPacket;
@@ -789,7 +789,7 @@ namespace LPRCommon.CentralDatabase.CDBClient
                     {
                         if (ClientConnection.Client.Available > 0)
                         {
-                            BinaryFormatter formatter = new BinaryFormatter();
+                            BinaryFormatter formatter = new BinaryFormatter() { Binder = new LPRCommon.Networking.NetworkTypeBinder() };
                             NetworkStream oNs = ClientConnection.GetStream();
 
                             packet = formatter.Deserialize(oNs) as CDBCommunicationPacket;
@@ -845,7 +845,7 @@ namespace LPRCommon.CentralDatabase.CDBClient
                     {
                         if (ClientConnection.Client.Available > 0)
                         {
-                            BinaryFormatter formatter = new BinaryFormatter();
+                            BinaryFormatter formatter = new BinaryFormatter() { Binder = new LPRCommon.Networking.NetworkTypeBinder() };
                             NetworkStream oNs = ClientConnection.GetStream();
 
                             packet = formatter.Deserialize(oNs) as CDBCommunicationPacket;

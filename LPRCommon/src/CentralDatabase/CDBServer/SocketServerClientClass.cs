@@ -1330,7 +1330,7 @@ LPR Vault Team<br/>
 								// Object serialiser
 								if (ClientSocket.GetStream() != null)
 								{
-									System.Runtime.Serialization.Formatters.Binary.BinaryFormatter recBinFor = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+									System.Runtime.Serialization.Formatters.Binary.BinaryFormatter recBinFor = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter() { Binder = new LPRCommon.Networking.NetworkTypeBinder() };
 									System.IO.Stream recStream = ClientSocket.GetStream();
 									try
 									{
