@@ -236,6 +236,19 @@ namespace LPRSuite.Tests
             HttpResponseMessage status = Post("/status/getcamerastatus", "Username", "admin", "Password", "admin_password");
             Assert.Equal(HttpStatusCode.OK, status.StatusCode);
             Assert.Contains("Test site", System.Text.Encoding.Unicode.GetString(Body(status)));
+
+            // the REST server's user list goes only to a user allowed to list users
+            using (HttpClient rest = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
+            {
+                string url = "http://127.0.0.1:" + ds.Server.RESTPort + "/user/getlist";
+                Assert.Equal(HttpStatusCode.Unauthorized, rest.GetAsync(url).Result.StatusCode);
+                MultipartFormDataContent server = new MultipartFormDataContent { { new StringContent("lprserver"), "Username" }, { new StringContent("lprserver_password"), "Password" } };
+                Assert.Equal(HttpStatusCode.Forbidden, rest.PostAsync(url, server).Result.StatusCode);
+                MultipartFormDataContent admin = new MultipartFormDataContent { { new StringContent("admin"), "Username" }, { new StringContent("admin_password"), "Password" } };
+                HttpResponseMessage users = rest.PostAsync(url, admin).Result;
+                Assert.Equal(HttpStatusCode.OK, users.StatusCode);
+                Assert.Contains("\"lprserver\"", users.Content.ReadAsStringAsync().Result);
+            }
         }
 
         [Fact]

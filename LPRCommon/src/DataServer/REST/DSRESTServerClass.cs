@@ -405,7 +405,13 @@ namespace LPRCommon.DataServer.REST
 
     protected void GetUserList(HttpListenerContext context)
     {
-
+      var parser = new MultipartFormDataParser(context.Request.InputStream);
+      int userid = DataServer.Database.GetUserID(parser.GetParameter("Username") ?? "", parser.GetParameter("Password") ?? "");
+      if (userid < 0 || !DataServer.Database.CheckPermissions(userid, DetectionDatabase.PermissionEnum.GetUserList))
+      {
+        context.Response.StatusCode = (int)(userid < 0 ? HttpStatusCode.Unauthorized : HttpStatusCode.Forbidden);
+        return;
+      }
 
       var data = DataServer.Database.GetUserList();
       // Convert the Results object to Json and return it to the caller
