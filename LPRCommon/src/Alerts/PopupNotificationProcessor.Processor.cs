@@ -280,6 +280,7 @@ namespace LPRCommon.Alerts
                                     BinaryFormatter binaryformatter = new BinaryFormatter();
                                     binaryformatter.Binder = new LPRCommon.Networking.NetworkTypeBinder();
                                     NetworkStream networkstream = new NetworkStream(cl.ClientSocket);
+                                    networkstream.ReadTimeout = 15000;
                                     clientconfig = (NetworkClientConfiguration)binaryformatter.Deserialize(networkstream);
 
                                     cl.ClientName = clientconfig.ClientName;
@@ -344,6 +345,7 @@ namespace LPRCommon.Alerts
                         BinaryFormatter binaryformatter = new BinaryFormatter();
                         binaryformatter.Binder = new LPRCommon.Networking.NetworkTypeBinder();
                         NetworkStream networkstream = new NetworkStream(cl.ClientSocket);
+                        networkstream.ReadTimeout = 15000;
                         clientconfig = (NetworkClientConfiguration)binaryformatter.Deserialize(networkstream);
 
                         cl.ClientName = clientconfig.ClientName + "(" + clientconfig.Username + ")";
