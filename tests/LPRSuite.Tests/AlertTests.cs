@@ -287,6 +287,33 @@ namespace LPRSuite.Tests
         }
 
         [Fact]
+        public void AVehicleImportedIntoTheListIsAlertedWithoutARestart()
+        {
+            HttpGetNotificationConfig get = Get("imported", f.Http + "/imported?plate={NUMBERPLATE}");
+            get.ConditionVehicleOfInterest = true;
+            f.SetRules(get);
+
+            // the list as the import form posts it to /client/updatevoilist
+            List<VehicleOfInterest> vois = new List<VehicleOfInterest> { new VehicleOfInterest { NumberPlate = "IMP4567", Make = "Ford", Levels = new List<int> { 1 }, VehicleGUID = Guid.NewGuid().ToString() } };
+            MemoryStream xml = new MemoryStream();
+            new System.Xml.Serialization.XmlSerializer(vois.GetType()).Serialize(new System.Xml.XmlTextWriter(xml, Encoding.Unicode), vois);
+            System.Net.Http.MultipartFormDataContent form = new System.Net.Http.MultipartFormDataContent
+            {
+                { new System.Net.Http.StringContent("admin"), "Username" }, { new System.Net.Http.StringContent("admin_password"), "Password" },
+                { new System.Net.Http.StringContent("locallist"), "ListName" }, { new System.Net.Http.StringContent("no"), "DeleteMissing" },
+                { new System.Net.Http.ByteArrayContent(xml.ToArray()), "voilist", "voilist.xml" }
+            };
+            using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
+                Assert.Equal(HttpStatusCode.OK, client.PostAsync("http://127.0.0.1:" + f.Server.Configuration.ListenPort + "/client/updatevoilist", form).Result.StatusCode);
+            DataServerTests.WaitForThreads("Update vehicle of interest");
+
+            DetectionResult dr = AlertServerFixture.Detection();
+            dr.NumberPlate = "IMP4567";
+            f.Server.RecordDetection(dr);
+            Assert.Equal("/imported?plate=IMP4567", f.Received("/imported").Url);
+        }
+
+        [Fact]
         public void APostRuleSendsThePreviousAndNextFramesEachUnderItsOwnName()
         {
             f.SetRules(new HttpPostNotificationConfig { NotificationName = "frames", Server = "127.0.0.1", Port = f.HttpPort, Path = "frames", IncludePreviousFrame = true, IncludeNextFrame = true });

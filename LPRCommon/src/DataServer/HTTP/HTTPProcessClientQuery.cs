@@ -610,6 +610,7 @@ namespace LPRCommon.DataServer.HTTP
 									ListenerContext.Response.StatusCode = (int)HttpStatusCode.BadRequest;
 							}
 						}
+						DataServer.AlertProcessor.UpdateVehiclesOfInterest();
 					}
 				}
 
