@@ -263,9 +263,14 @@ namespace LPRSuite.Tests
             };
 
             DataServerRemoteControlClientClass intruder = new DataServerRemoteControlClientClass(), lpr = new DataServerRemoteControlClientClass(), admin = new DataServerRemoteControlClientClass();
+            DataServerRemoteControlClientClass noPin = new DataServerRemoteControlClientClass();
             int intruderAnswers = 0;
             intruder.ReportDataReceived += r => intruderAnswers++;
             intruder.PermissionDenied += r => intruderAnswers++;
+            noPin.ReportDataReceived += r => intruderAnswers++;
+            noPin.PermissionDenied += r => intruderAnswers++;
+            // a user saved without a PIN
+            Assert.True(ds.Server.Database.UpdateUser(new UserDetails { Username = "np" + Guid.NewGuid().ToString("N").Substring(0, 6), Password = "np_password" }));
             PermissionDeniedResponseClass denied = null;
             ManualResetEvent deniedEvent = new ManualResetEvent(false), reportEvent = new ManualResetEvent(false);
             lpr.PermissionDenied += r => { denied = r; deniedEvent.Set(); };
@@ -275,6 +280,8 @@ namespace LPRSuite.Tests
             {
                 Assert.True(intruder.Connect("127.0.0.1", port, "admin", "wrong"));
                 intruder.RequestReport(request);
+                Assert.True(noPin.Connect("127.0.0.1", port, ""));
+                noPin.RequestReport(request);
                 Assert.True(lpr.Connect("127.0.0.1", port, "lprserver", "lprserver_password"));
                 lpr.RequestReport(request);
                 Assert.True(admin.Connect("127.0.0.1", port, "admin", "admin_password"));
@@ -294,6 +301,7 @@ namespace LPRSuite.Tests
             finally
             {
                 intruder.Disconnect();
+                noPin.Disconnect();
                 lpr.Disconnect();
                 admin.Disconnect();
             }

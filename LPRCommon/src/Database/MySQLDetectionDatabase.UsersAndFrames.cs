@@ -185,6 +185,11 @@ namespace LPRCommon.Database
 
         public override UserDetails GetUser(string pin)
         {
+            // A user saved without a PIN holds the encrypted empty PIN, so an empty PIN names no one.
+            if (String.IsNullOrEmpty(pin))
+            {
+                return null;
+            }
             MySqlConnection connection = null;
             string encryptedpin = StringEncryptor.Encrypt(pin);
 
