@@ -35,13 +35,19 @@ namespace LPRSuite.Tests
             public readonly LicenceManagerClass Licence;
             public readonly DataServerClass Server;
             public readonly bool Started;
+            readonly string user;
 
-            public RunningServer()
+            public RunningServer() : this(null)
             {
+            }
+
+            internal RunningServer(string databaseUser)
+            {
+                user = databaseUser ?? Database;
                 Directory.CreateDirectory(Images);
                 DataServerConfig config = new DataServerConfig
                 {
-                    DatabaseDatabase = Database, DatabaseUsername = Database, DatabasePassword = "ds_password", ImageStorageDirectory = Images, DataServerName = "Test site"
+                    DatabaseDatabase = Database, DatabaseUsername = user, DatabasePassword = "ds_password", ImageStorageDirectory = Images, DataServerName = "Test site"
                 };
                 Licence = Licensed();
                 Server = StartServer(config, Licence, out Started);
@@ -51,7 +57,7 @@ namespace LPRSuite.Tests
             public void Dispose()
             {
                 Server.Stop();
-                Sql("DROP DATABASE IF EXISTS `" + Database + "`; DROP USER IF EXISTS `" + Database + "`;");
+                Sql("DROP DATABASE IF EXISTS `" + Database + "`; DROP USER IF EXISTS `" + user + "`;");
                 Directory.Delete(Images, true);
             }
         }
@@ -362,6 +368,13 @@ namespace LPRSuite.Tests
                 GlobalErrorHandler.NewLoggerEvent -= listener;
                 Sql("DROP DATABASE IF EXISTS `" + database + "`;");
             }
+        }
+
+        [Fact]
+        public void ANewDatabaseIsCreatedForAnApplicationUserWhoseNameHasAHyphen()
+        {
+            using (RunningServer hyphenated = new RunningServer("lpr-" + Guid.NewGuid().ToString("N").Substring(0, 8)))
+                Assert.True(hyphenated.Started);
         }
 
         [Fact]

@@ -1288,7 +1288,7 @@ namespace LPRCommon.Database
             // The password is escaped as a string literal, with null treated as empty. CREATE USER
             // IF NOT EXISTS leaves an existing account and its password as they are.
             sql += "CREATE USER IF NOT EXISTS `" + this.Username + @"` IDENTIFIED BY '" + MySqlHelper.EscapeString(this.Password ?? "") + "';";
-            sql += "GRANT ALL PRIVILEGES ON `" + Database + "`.* TO " + this.Username + ";";
+            sql += "GRANT ALL PRIVILEGES ON `" + Database + "`.* TO `" + this.Username + "`;";
             sql += "FLUSH PRIVILEGES;";
 
             MySqlConnection connection;
