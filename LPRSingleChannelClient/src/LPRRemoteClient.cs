@@ -123,7 +123,7 @@ namespace LPRSingleChannelClient
                     }
                 }
 
-                return true;
+                return ProcessingThread != null;
             }
             catch (SocketException e)
             {

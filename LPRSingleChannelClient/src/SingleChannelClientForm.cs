@@ -79,12 +79,12 @@ namespace LPRSingleChannelClient
                 null, null);
 
             // When automatic connection is on and ConnectToServer reports failure, the form asks
-            // to close itself once it has loaded.
+            // to close itself once it is shown (closing it while it loads fails under Mono).
             if (Program.AutomaticConnect)
             {
                 if (!Program.RemoteClient.ConnectToServer())
                 {
-                    Load += (sender, e) => Close();
+                    Shown += (sender, e) => Close();
                 }
             }
 

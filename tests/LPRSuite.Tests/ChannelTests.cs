@@ -214,5 +214,11 @@ namespace LPRSuite.Tests
                 server.Stop();
             }
         }
+
+        [Fact]
+        public void TheRemoteClientReportsFailureWhenNoServerListens()
+        {
+            Assert.False(new LPRRemoteClient("127.0.0.1", (ushort)FreePort(), 7).ConnectToServer());
+        }
     }
 }
