@@ -144,7 +144,10 @@ namespace LPRSingleChannelClient
             try
             {
                 bMotionDetected = MotionDetected;
-                MotionLevels.Add(level);
+                lock (MotionLevels)
+                {
+                    MotionLevels.Add(level);
+                }
                 MotionTriggerLevel = TriggerLevel;
             }
             catch (Exception e)
@@ -276,11 +279,14 @@ namespace LPRSingleChannelClient
                     packet.MaxLPRFrameQueueSize = Program.MaxFrameBufferSize;
                     packet.DroppedFrames = Program.Manager.DroppedFrames;
 
-                    foreach (var l in MotionLevels)
+                    lock (MotionLevels)
                     {
-                        packet.MotionDetectionLevels.Add(l);
+                        foreach (var l in MotionLevels)
+                        {
+                            packet.MotionDetectionLevels.Add(l);
+                        }
+                        MotionLevels.Clear();
                     }
-                    MotionLevels.Clear();
 
                     packet.MotionDetected = bMotionDetected;
                     packet.MotionTriggerLevel = MotionTriggerLevel;
@@ -358,11 +364,14 @@ namespace LPRSingleChannelClient
                         packet.MaxLPRFrameQueueSize = Program.MaxFrameBufferSize;
                         packet.DroppedFrames = Program.Manager.DroppedFrames;
 
-                        foreach (var l in MotionLevels)
+                        lock (MotionLevels)
                         {
-                            packet.MotionDetectionLevels.Add(l);
+                            foreach (var l in MotionLevels)
+                            {
+                                packet.MotionDetectionLevels.Add(l);
+                            }
+                            MotionLevels.Clear();
                         }
-                        MotionLevels.Clear();
                         packet.MotionDetected = bMotionDetected;
 
                         if (SendPacket(packet) == false)
