@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -413,6 +414,37 @@ namespace LPRSuite.Tests
             // The server drops a client that has gone at its next keep-alive.
             f.WaitForPopupClients(false);
             Assert.Empty(f.Server.AlertProcessor.GetNotificationClients());
+        }
+
+        [Fact]
+        public void APlateImageMarkedIncorrectIsNotVerifiedAutomaticallyWhenItsTimeoutEnds()
+        {
+            HttpGetNotificationConfig confirmed = Get("confirmed", f.Http + "/confirmed?plate={NUMBERPLATE}");
+            confirmed.Automatic = false;
+            f.SetRules(new PopupNotificationConfig { NotificationName = "popup", ConditionVehicleOfInterest = true, VerificationRequired = true, VerificationNotification = "confirmed", CheckPlateImageFirst = true, AutomaticVerificationTimeout = 1 }, confirmed);
+            List<NetworkClientNotification> received = new List<NetworkClientNotification>();
+            PopupNotificationClient client = f.ConnectPopupClient(received);
+            try
+            {
+                f.WaitForPopupClients(true);
+                f.Server.RecordDetection(AlertServerFixture.Detection());
+                NetworkClientNotification check = AlertServerFixture.WaitFor(received, n => n.NotificationStatus == NetworkClientNotification.CHECKPLATE);
+                Assert.NotNull(check);
+
+                // Marked incorrect as the client's ApplicationForm posts it.
+                MultipartFormDataContent form = new MultipartFormDataContent { { new StringContent("admin"), "Username" }, { new StringContent("admin_password"), "Password" },
+                    { new StringContent(check.Detection.VerificationID.ToString()), "VerificationID" }, { new StringContent(check.VerificationNotification), "VerificationNotification" }, { new StringContent("incorrect"), "ImageVerificationStatus" } };
+                using (HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
+                    Assert.Equal(HttpStatusCode.OK, http.PostAsync("http://127.0.0.1:" + f.Server.Configuration.ListenPort + "/client/verifynumberplate", form).Result.StatusCode);
+
+                // The 1-second timeout, then the processor's auto check every 3 seconds, with a margin.
+                Assert.Null(f.WaitForRequest("/confirmed", 6000));
+            }
+            finally
+            {
+                client.RequestStop();
+            }
+            f.WaitForPopupClients(false);
         }
 
         [Fact]

@@ -719,7 +719,7 @@ namespace LPRCommon.Alerts
 
             if(VNotification != null)
             {
-                if(VNotification.NotificationTimeOut > 0)
+                if(NumberPlateIsCorrect && VNotification.NotificationTimeOut > 0)
                 {
                     lock(AutoNotificationsLock)
                     {
