@@ -139,7 +139,7 @@ namespace LPRCommon
             float right = dr.NumberPlateBoundingBox.Right;
             float top = dr.NumberPlateBoundingBox.Top;
             float bottom = dr.NumberPlateBoundingBox.Bottom;
-            string NumberPlateBoundingBox = left.ToString("0.0000000") + " " + top.ToString("0.0000000") + " " + right.ToString("0.0000000") + " " + bottom.ToString("0.0000000");
+            string NumberPlateBoundingBox = left.ToString("0.0000000", System.Globalization.CultureInfo.InvariantCulture) + " " + top.ToString("0.0000000", System.Globalization.CultureInfo.InvariantCulture) + " " + right.ToString("0.0000000", System.Globalization.CultureInfo.InvariantCulture) + " " + bottom.ToString("0.0000000", System.Globalization.CultureInfo.InvariantCulture);
             MultipartFormDataContent multiPartContent = new MultipartFormDataContent();
             multiPartContent.Add(new StringContent(DSConnectionConfig.Username), "Username");
             multiPartContent.Add(new StringContent(DSConnectionConfig.Password), "Password");
@@ -156,7 +156,7 @@ namespace LPRCommon
             multiPartContent.Add(new StringContent(dr.Latitude.ToString("0.0000000", System.Globalization.CultureInfo.InvariantCulture)), "Latitude");
             multiPartContent.Add(new StringContent(dr.Longitude.ToString("0.0000000", System.Globalization.CultureInfo.InvariantCulture)), "Longitude");
             multiPartContent.Add(new StringContent(dr.ConfidenceLevel.ToString()), "ConfidenceLevel");
-            multiPartContent.Add(new StringContent(dr.DetectionTime.ToString("yyyy.MM.dd HH.mm.ss")), "DetectionTime");
+            multiPartContent.Add(new StringContent(dr.DetectionTime.ToString("yyyy.MM.dd HH.mm.ss", System.Globalization.CultureInfo.InvariantCulture)), "DetectionTime");
             multiPartContent.Add(new StringContent(NumberPlatePolygon), "NumberPlatePolygon");
             multiPartContent.Add(new StringContent(NumberPlateBoundingBox), "NumberPlateBoundingBox");
             multiPartContent.Add(new StringContent(dr.XMLExtra), "XMLExtra");

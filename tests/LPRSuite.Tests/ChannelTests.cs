@@ -95,6 +95,8 @@ namespace LPRSuite.Tests
                 cam.LPRConfig.DetectionPolygon.Add(p);
             DataServerConnectionConfig ds = new DataServerConnectionConfig { Server = "127.0.0.1", Port = (ushort)port, Username = "u", Password = "p" };
             LicManagerClass.SetLicensedForTests(true);
+            // a machine whose regional format counts years in another calendar
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("th-TH");
             ImageAquisitionAndProcessorClass channel = null;
             try
             {
@@ -112,12 +114,14 @@ namespace LPRSuite.Tests
                 context.Response.Close();
                 Assert.Equal("CA123456", post.GetParameter("NumberPlate"));
                 Assert.Equal("Gate", post.GetParameter("CameraName"));
+                Assert.Equal(DateTime.Now.Year, DateTime.ParseExact(post.GetParameter("DetectionTime"), "yyyy.MM.dd HH.mm.ss", System.Globalization.CultureInfo.InvariantCulture).Year);
                 Assert.Single(post.Files);
                 Assert.True(moving > 0);
                 Assert.Equal("CA123456", detected);
             }
             finally
             {
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = null;
                 LicManagerClass.SetLicensedForTests(false);
                 channel?.Shutdown();
                 listener.Close();

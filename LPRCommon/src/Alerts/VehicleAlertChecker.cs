@@ -157,10 +157,10 @@ namespace LPRCommon.Alerts
             {
                 if (i > 0)
                     NumberPlatePolygonString = NumberPlatePolygonString + "|";
-                NumberPlatePolygonString = NumberPlatePolygonString + dr.NumberPlatePolygon[i].X.ToString() + "," + dr.NumberPlatePolygon[i].Y.ToString();
+                NumberPlatePolygonString = NumberPlatePolygonString + dr.NumberPlatePolygon[i].X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + dr.NumberPlatePolygon[i].Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
 
-            string NumberPlateBoundingBoxString = dr.NumberPlateBoundingBox.Left.ToString() + " " + dr.NumberPlateBoundingBox.Top.ToString() + " " + dr.NumberPlateBoundingBox.Right.ToString() + " " + dr.NumberPlateBoundingBox.Bottom.ToString();
+            string NumberPlateBoundingBoxString = dr.NumberPlateBoundingBox.Left.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + dr.NumberPlateBoundingBox.Top.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + dr.NumberPlateBoundingBox.Right.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + dr.NumberPlateBoundingBox.Bottom.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             MultipartFormDataContent form = new MultipartFormDataContent();
 
@@ -182,7 +182,7 @@ namespace LPRCommon.Alerts
             form.Add(new StringContent(dr.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture)), "Latitude");
             form.Add(new StringContent(dr.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture)), "Longitude");
             form.Add(new StringContent(dr.ConfidenceLevel.ToString()), "ConfidenceLevel");
-            form.Add(new StringContent(dr.DetectionTime.ToString("yyyy.MM.dd HH.mm.ss")), "DetectionTime");
+            form.Add(new StringContent(dr.DetectionTime.ToString("yyyy.MM.dd HH.mm.ss", System.Globalization.CultureInfo.InvariantCulture)), "DetectionTime");
 
             form.Add(new StringContent(NumberPlatePolygonString), "NumberPlatePolygon");
             form.Add(new StringContent(NumberPlateBoundingBoxString), "NumberPlateBoundingBox");

@@ -165,10 +165,10 @@ namespace LPRCommon.DataServer.HTTP
                             string[] numberPlateBoundingBox = param.Value.Data.ToString().Split(' ');
                             if (numberPlateBoundingBox.Count() == 4)
                             {
-                                float left = float.Parse(numberPlateBoundingBox[0]);
-                                float top = float.Parse(numberPlateBoundingBox[1]);
-                                float width = float.Parse(numberPlateBoundingBox[2]) - left;
-                                float height = float.Parse(numberPlateBoundingBox[3]) - top;
+                                float left = float.Parse(numberPlateBoundingBox[0], CultureInfo.InvariantCulture);
+                                float top = float.Parse(numberPlateBoundingBox[1], CultureInfo.InvariantCulture);
+                                float width = float.Parse(numberPlateBoundingBox[2], CultureInfo.InvariantCulture) - left;
+                                float height = float.Parse(numberPlateBoundingBox[3], CultureInfo.InvariantCulture) - top;
 
                                 detectionResult.NumberPlateBoundingBox = new RectangleF(left, top, width, height);
                             }
