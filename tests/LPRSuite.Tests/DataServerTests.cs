@@ -172,16 +172,20 @@ namespace LPRSuite.Tests
         public void ADetectionPostedByTheChannelIsStoredAndFoundBySearchAndItsFrameByGetFrame()
         {
             ManualResetEvent recorded = new ManualResetEvent(false), connected = new ManualResetEvent(false);
-            WhileWatchingDetections(dr => { if (dr.NumberPlate == "CA123456") recorded.Set(); }, () =>
+            DetectionResult.ConfidenceLevelEnum confidence = DetectionResult.ConfidenceLevelEnum.Unknown;
+            WhileWatchingDetections(dr => { if (dr.NumberPlate == "CA123456") { confidence = dr.ConfidenceLevel; recorded.Set(); } }, () =>
             {
                 DataServerWorkerThread poster = new DataServerWorkerThread { Config = Connection("lprserver", "lprserver_password") };
                 poster.UpdateStatus += status => { if (status == "Connected") connected.Set(); };
                 poster.Start();
                 try
                 {
-                    poster.AddResult(Detection("CA123456", "Gate"));
+                    DetectionResult posted = Detection("CA123456", "Gate");
+                    posted.ConfidenceLevel = DetectionResult.ConfidenceLevelEnum.Moderate;
+                    poster.AddResult(posted);
                     Assert.True(connected.WaitOne(20000), "the post was not accepted");
                     Assert.True(recorded.WaitOne(20000), "the detection was not recorded");
+                    Assert.Equal(DetectionResult.ConfidenceLevelEnum.Moderate, confidence);
                 }
                 finally
                 {

@@ -127,6 +127,7 @@ namespace LPRCommon.DataServer.HTTP
                                 detectionResult.ConfidenceLevel = DetectionResult.ConfidenceLevelEnum.Fair;
                                 break;
                             case "average":
+                            case "moderate":
                                 detectionResult.ConfidenceLevel = DetectionResult.ConfidenceLevelEnum.Moderate;
                                 break;
                             case "excellent":
