@@ -123,6 +123,19 @@ namespace LPRSuite.Tests
             return list.DatabaseList.Find(d => d.GUID == guid);
         }
 
+        /// <summary>Sends a read from camera 1 and waits for its own result (skipping any other, as a result can come twice).</summary>
+        private static PlateQueryResult Read(CentralDatabaseDataServerClientClass site, BlockingCollection<PlateQueryResult> results, string plate, long id)
+        {
+            Assert.True(site.NewLPRResult(new DetectionResult { NumberPlate = plate, CameraID = "1", DatabaseID = id }, false));
+            PlateQueryResult result;
+            do
+            {
+                Assert.True(results.TryTake(out result, 20000), "no result for read " + id);
+            }
+            while (result.DetectionID != id);
+            return result;
+        }
+
         [Fact]
         public void SeededAdministratorLogsInAndWrongPasswordIsRefused()
         {
@@ -224,6 +237,15 @@ namespace LPRSuite.Tests
                 // Deleting the VOI empties the list.
                 admin.DeleteVOI(vois.VehicleList[0]);
                 Assert.Empty(admin.GetVOIList(db.DatabaseID.ToString()).VehicleList);
+
+                // A bulk import (VOIImportForm) is checked by the site once its worker has stored it.
+                admin.UpdateBulkVOI(new List<VOI> { new VOI { NumberPlate = "BULK1", SubType = db.DatabaseID.ToString() } });
+                bool found = false;
+                for (int i = 0; i < 40 && !found; i++, Thread.Sleep(250))
+                {
+                    found = Read(siteclient, results, "BULK1", 50 + i).Result;
+                }
+                Assert.True(found, "the site does not check the bulk-imported plate");
             }
             finally
             {

@@ -456,6 +456,7 @@ namespace LPRCommon.CentralDatabase.CDBServer
 
                     System.Console.WriteLine("Store Object: " + msw1.ElapsedMilliseconds.ToString());
                 }
+                CDBServer.VOIDatamanager.ReloadDatabase(voidb.DatabaseID);
 
                 if (bSuccess)
                 {
