@@ -188,6 +188,7 @@ namespace LPRSuite.Tests
         {
             CentralDatabaseAdminClientClass admin = Connect("administrator", "p4ssw0rd");
             CentralDatabaseDataServerClientClass siteclient = null;
+            ObvoBexWebSocketConnectionClass ws = new ObvoBexWebSocketConnectionClass { URL = WebSocketURL };
             try
             {
                 // The list and the site name each other, as the admin forms set them.
@@ -246,9 +247,28 @@ namespace LPRSuite.Tests
                     found = Read(siteclient, results, "BULK1", 50 + i).Result;
                 }
                 Assert.True(found, "the site does not check the bulk-imported plate");
+
+                // A list the web client makes for the site is checked by it at once, and no longer once taken from it.
+                // (The web login closes the admin's socket session, so the site is given the list first.)
+                WSVOIDatabase wslist = new WSVOIDatabase { Name = "Web stolen" };
+                wslist.ValidSiteGUIDs.Add(site.GUID);
+                Site stored = Find(admin, site.GUID);
+                stored.VOIDatabaseGuids.Add(wslist.GUID);
+                admin.UpdateAddSite(stored);
+                Assert.NotNull(Find(admin, site.GUID));
+                Assert.True(ws.Connect());
+                Assert.Equal("ok", ws.Login("administrator", "p4ssw0rd").Status);
+                Assert.Equal(WSStatusMessage.STATUS_OK, ws.UpdateAddVOIDatabase(wslist).Status);
+                Assert.Equal(WSStatusMessage.STATUS_OK, ws.UpdateAddVOI(new WSVOI { NumberPlate = "WEB1" }, wslist.GUID).Status);
+                Assert.True(Read(siteclient, results, "WEB1", 91).Result, "the site does not check the list made for it");
+                wslist.DatabaseID = ws.GetVOIDatabaseList(new WSVOIDatabaseFilter()).DatabaseList.Find(d => d.GUID == wslist.GUID).DatabaseID;
+                wslist.ValidSiteGUIDs.Clear();
+                Assert.Equal(WSStatusMessage.STATUS_OK, ws.UpdateAddVOIDatabase(wslist).Status);
+                Assert.False(Read(siteclient, results, "WEB1", 92).Result, "the site still checks the list taken from it");
             }
             finally
             {
+                ws.Disconnect();
                 siteclient?.Shutdown();
                 admin.Shutdown();
             }

@@ -58,6 +58,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                                 if (objectList != null)
                                                 {
                                                     responsePacket = CreateStatusPacket(WSStatusMessage.STATUS_OK, "The VOI Database has been created.", "The VOI Database '" + voiDatabase.Name + "' has been stored on the server.", packet);
+                                                    VaultServer.ActiveSitesManager.CheckSitesUsingVOIDatabase(voiDatabase);
                                                     VaultServer.VOIDatamanager.ReloadDatabase(voiDatabase.DatabaseID);
                                                 }
                                                 else
@@ -84,6 +85,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                                 if (objectList != null)
                                                 {
                                                     responsePacket = CreateStatusPacket(WSStatusMessage.STATUS_OK, "The VOI Database has been update.", "The VOI Database '" + voiDatabase.Name + "' has been stored on the server.", packet);
+                                                    VaultServer.ActiveSitesManager.CheckSitesUsingVOIDatabase(voiDatabase);
                                                     VaultServer.VOIDatamanager.ReloadDatabase(voiDatabase.DatabaseID);
                                                 }
                                                 else
