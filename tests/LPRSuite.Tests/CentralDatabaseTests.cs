@@ -123,7 +123,7 @@ namespace LPRSuite.Tests
             return list.DatabaseList.Find(d => d.GUID == guid);
         }
 
-        /// <summary>Sends a read from camera 1 and waits for its own result (skipping any other, as a result can come twice).</summary>
+        /// <summary>Sends a read from camera 1 and waits for its own result, skipping any result for another read.</summary>
         private static PlateQueryResult Read(CentralDatabaseDataServerClientClass site, BlockingCollection<PlateQueryResult> results, string plate, long id)
         {
             Assert.True(site.NewLPRResult(new DetectionResult { NumberPlate = plate, CameraID = "1", DatabaseID = id }, false));

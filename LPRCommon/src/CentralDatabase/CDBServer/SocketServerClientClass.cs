@@ -1570,8 +1570,7 @@ LPR Vault Team<br/>
 							pr.Result = false;
 							pr.DetectionID = pq.DetectionID;
 						}
-						retval = CreateResponseStringWithHeader(PLATEQUERYRESULT, pr, 0);
-						SendData(retval);
+						SendData(CreateResponseStringWithHeader(PLATEQUERYRESULT, pr, 0));
 						bDone = true;
 					}
 					catch (Exception e) 
@@ -1604,8 +1603,7 @@ LPR Vault Team<br/>
 							PlateQueryResult pr = new PlateQueryResult();
 							pr.Result = false;
 							pr.DetectionID = pq.DetectionID;
-							retval = CreateResponseStringWithHeader(PLATEQUERYRESULT, pr, 0);
-							SendData(retval);
+							SendData(CreateResponseStringWithHeader(PLATEQUERYRESULT, pr, 0));
 						}
 						catch (Exception e)
 						{
