@@ -382,7 +382,7 @@ namespace LPRSuite.Tests
         }
 
         [Fact]
-        public void ARemoteSitesLocalListIsDownloadedIntoTheListNamedAfterTheSite()
+        public void ARemoteSitesLocalListIsDownloadedIntoTheListNamedByTheSitesGuid()
         {
             using (RunningServer remote = new RunningServer())
             {
@@ -397,7 +397,7 @@ namespace LPRSuite.Tests
                 {
                     Assert.Equal(HttpStatusCode.OK, Post("/client/downloadremotelist", "Username", "admin", "Password", "admin_password", "Guid", site.GuidID.ToString()).StatusCode);
                     Assert.Equal("Updated 1 entries", site.LastUpdateStatus);
-                    Assert.Equal("RS123", Assert.Single(ds.Server.Database.GetVehiclesOfInterest("Remote site")).NumberPlate);
+                    Assert.Equal("RS123", Assert.Single(ds.Server.Database.GetVehiclesOfInterest(site.GuidID.ToString())).NumberPlate);
                 }
                 finally
                 {

@@ -306,7 +306,8 @@ namespace LPRCommon.DataServer
 
         /// <summary>
         /// Downloads the vehicles of interest of a remote data server (the levels the site allows) and
-        /// keeps a copy of them as the list named after the site.
+        /// keeps a copy of them as the list named by the site's GUID, the name that the site's list view,
+        /// its deletion and the alert rules' "database name" condition use.
         /// </summary>
         public bool UpdateRemoteVOIList(RemoteVOIListSiteConfig remote)
         {
@@ -323,7 +324,7 @@ namespace LPRCommon.DataServer
                 List<VehicleOfInterest> list = DataServerQueryClass.RetrieveVOI(conn, user, "locallist", DetectionDatabase.CreateLevelsString(GetRemoteLevels(remote)));
                 List<int> allowed = GetRemoteLevels(remote);
                 List<VehicleOfInterest> keep = list.FindAll(v => v.IsLevel(allowed));
-                ok = Database.UpdateVehicleOfInterestList(keep, remote.Name, true);
+                ok = Database.UpdateVehicleOfInterestList(keep, remote.GuidID.ToString(), true);
                 remote.LastUpdateStatus = ok ? "Updated " + keep.Count + " entries" : "Unable to store the list";
                 if (ok && AlertProcessor != null)
                     AlertProcessor.UpdateVehiclesOfInterest();
