@@ -105,6 +105,16 @@ namespace LPRSuite.Tests
                 t.Join(30000);
         }
 
+        /// <summary>
+        /// Waits for the server's remote-control connections to end: each notices its client has gone at its next ping
+        /// and logs that at Critical, which a later test that watches the log must not see.
+        /// </summary>
+        private static void WaitForRemoteClientsToEnd()
+        {
+            foreach (TrackedThread t in TrackedThread.ThreadListClone.Where(t => t.Name != null && t.Name.StartsWith("Remote client: ")))
+                t.Join(30000);
+        }
+
         private static List<string> Sql(string sql, string database = null, string schema = null)
         {
             List<string> rows = new List<string>();
@@ -314,6 +324,7 @@ namespace LPRSuite.Tests
                 noPin.Disconnect();
                 lpr.Disconnect();
                 admin.Disconnect();
+                WaitForRemoteClientsToEnd();
             }
         }
 
@@ -447,6 +458,7 @@ namespace LPRSuite.Tests
             finally
             {
                 admin.Disconnect();
+                WaitForRemoteClientsToEnd();
             }
         }
 
