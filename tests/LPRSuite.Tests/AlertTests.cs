@@ -181,6 +181,13 @@ namespace LPRSuite.Tests
                 Thread.Sleep(100);
         }
 
+        /// <summary>Posts a client's form to the data server and answers its status.</summary>
+        public HttpStatusCode Post(string path, MultipartFormDataContent form)
+        {
+            using (HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
+                return http.PostAsync("http://127.0.0.1:" + Server.Configuration.ListenPort + path, form).Result.StatusCode;
+        }
+
         /// <summary>Sets the rules and clears what earlier tests recorded.</summary>
         public void SetRules(params NotificationConfig[] rules)
         {
@@ -298,14 +305,13 @@ namespace LPRSuite.Tests
             List<VehicleOfInterest> vois = new List<VehicleOfInterest> { new VehicleOfInterest { NumberPlate = "IMP4567", Make = "Ford", Levels = new List<int> { 1 }, VehicleGUID = Guid.NewGuid().ToString() } };
             MemoryStream xml = new MemoryStream();
             new System.Xml.Serialization.XmlSerializer(vois.GetType()).Serialize(new System.Xml.XmlTextWriter(xml, Encoding.Unicode), vois);
-            System.Net.Http.MultipartFormDataContent form = new System.Net.Http.MultipartFormDataContent
+            MultipartFormDataContent form = new MultipartFormDataContent
             {
-                { new System.Net.Http.StringContent("admin"), "Username" }, { new System.Net.Http.StringContent("admin_password"), "Password" },
-                { new System.Net.Http.StringContent("locallist"), "ListName" }, { new System.Net.Http.StringContent("no"), "DeleteMissing" },
-                { new System.Net.Http.ByteArrayContent(xml.ToArray()), "voilist", "voilist.xml" }
+                { new StringContent("admin"), "Username" }, { new StringContent("admin_password"), "Password" },
+                { new StringContent("locallist"), "ListName" }, { new StringContent("no"), "DeleteMissing" },
+                { new ByteArrayContent(xml.ToArray()), "voilist", "voilist.xml" }
             };
-            using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
-                Assert.Equal(HttpStatusCode.OK, client.PostAsync("http://127.0.0.1:" + f.Server.Configuration.ListenPort + "/client/updatevoilist", form).Result.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, f.Post("/client/updatevoilist", form));
             DataServerTests.WaitForThreads("Update vehicle of interest");
 
             DetectionResult dr = AlertServerFixture.Detection();
@@ -434,8 +440,7 @@ namespace LPRSuite.Tests
                 // Marked incorrect as the client's ApplicationForm posts it.
                 MultipartFormDataContent form = new MultipartFormDataContent { { new StringContent("admin"), "Username" }, { new StringContent("admin_password"), "Password" },
                     { new StringContent(check.Detection.VerificationID.ToString()), "VerificationID" }, { new StringContent(check.VerificationNotification), "VerificationNotification" }, { new StringContent("incorrect"), "ImageVerificationStatus" } };
-                using (HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
-                    Assert.Equal(HttpStatusCode.OK, http.PostAsync("http://127.0.0.1:" + f.Server.Configuration.ListenPort + "/client/verifynumberplate", form).Result.StatusCode);
+                Assert.Equal(HttpStatusCode.OK, f.Post("/client/verifynumberplate", form));
 
                 // The 1-second timeout, then the processor's auto check every 3 seconds, with a margin.
                 Assert.Null(f.WaitForRequest("/confirmed", 6000));
