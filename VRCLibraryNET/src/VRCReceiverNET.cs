@@ -212,10 +212,10 @@ namespace VRCLibrary.NET
                     if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14059, ReceivedRuffer) == 0) IDChanged = tmp_Int;
                     if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14060, ReceivedRuffer) == 0) IDDelayLastChangeMs = tmp_Int;
                     if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14062, ReceivedRuffer) == 0) ID0Status = tmp_Int;
-                    if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14062, ReceivedRuffer) == 0) ID1Status = tmp_Int;
-                    if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14062, ReceivedRuffer) == 0) ID2Status = tmp_Int;
-                    if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14062, ReceivedRuffer) == 0) ID3Status = tmp_Int;
-                    if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14062, ReceivedRuffer) == 0) ID3Status = tmp_Int;
+                    if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14063, ReceivedRuffer) == 0) ID1Status = tmp_Int;
+                    if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14064, ReceivedRuffer) == 0) ID2Status = tmp_Int;
+                    if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14065, ReceivedRuffer) == 0) ID3Status = tmp_Int;
+                    if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14065, ReceivedRuffer) == 0) ID3Status = tmp_Int;
                     if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14074, ReceivedRuffer) == 0) ID0LogicDeltaMs = tmp_Int;
                     if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14075, ReceivedRuffer) == 0) ID1LogicDeltaMs = tmp_Int;
                     if (ntcpsdk.NET.BufferInterface.Interpreter_GetInt32(ref tmp_Int, 14076, ReceivedRuffer) == 0) ID2LogicDeltaMs = tmp_Int;

@@ -87,6 +87,7 @@ namespace LPRCommon.Database
                     // MemoryStream becomes that stream.
                     MemoryStream stream = new MemoryStream();
                     indata.CopyTo(stream);
+                    stream.Position = 0;
 
                  
                     // Close the file.

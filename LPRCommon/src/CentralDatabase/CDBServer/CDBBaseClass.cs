@@ -287,9 +287,14 @@ namespace LPRCommon.CentralDatabase.CDBServer
 
         /// <summary>
         /// Separator expected after every packet in a received stream. SplitIntoPackets cuts the
-        /// text at each occurrence and treats anything after the last one as incomplete.
+        /// text at each occurrence and keeps anything after the last one as incomplete.
         /// </summary>
         public static string PacketDivider = "0xABCDEFEDCBAx0";
+
+        /// <summary>
+        /// Text after the last divider of a read, which SplitIntoPackets puts in front of the next one.
+        /// </summary>
+        protected string UnfinishedPacket = "";
 
         /// <summary>
         /// Every handler receives the lowercased command, the decoded payload object (null when the
@@ -606,11 +611,15 @@ namespace LPRCommon.CentralDatabase.CDBServer
             // the result is ["{a}","{b}"].
             List<String> Packets = new List<string>();
 
+            // A partial packet kept from the last read is completed by this one.
+            data = UnfinishedPacket + data;
+            UnfinishedPacket = "";
+
             // data must not be null, because IndexOf is called on it directly.
             int index = data.IndexOf(PacketDivider);
 
-            // A missing trailing divider is only logged. The text after the last divider is never
-            // returned, so a partial packet is dropped rather than kept for the next read.
+            // A missing trailing divider is only logged. The text after the last divider is not
+            // returned here but kept for the next read.
             if (!data.EndsWith(PacketDivider))
             {
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Fragmented packet found.");
@@ -632,9 +641,14 @@ namespace LPRCommon.CentralDatabase.CDBServer
             }
             else
             {
-                // With no divider at all the list stays empty, so a single unterminated packet
-                // yields nothing.
+                // With no divider at all the list stays empty, and the unterminated packet waits
+                // for the rest of it.
                 GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Packet divider not found.");
+            }
+
+            if (index < 0)
+            {
+                UnfinishedPacket = data;
             }
 
             return Packets;

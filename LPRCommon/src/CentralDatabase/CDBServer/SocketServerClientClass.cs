@@ -577,12 +577,12 @@ namespace LPRCommon.CentralDatabase.CDBServer
 						{
 							Boolean bMatch = true;
 							if (voiFilter.NumberPlate != null && voiFilter.NumberPlate.Length > 0
-								&& !System.Text.RegularExpressions.Regex.Match(voi.NumberPlate, voiFilter.NumberPlate + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Success)
+								&& !System.Text.RegularExpressions.Regex.Match(voi.NumberPlate, voiFilter.NumberPlate + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1)).Success)
 							{
 								bMatch = false;
 							}
 							if (voiFilter.VehicleFeatures != null
-								&& !System.Text.RegularExpressions.Regex.Match(voi.VehicleFeatures, voiFilter.VehicleFeatures + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Success)
+								&& !System.Text.RegularExpressions.Regex.Match(voi.VehicleFeatures, voiFilter.VehicleFeatures + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1)).Success)
 							{
 								bMatch = false;
 							}

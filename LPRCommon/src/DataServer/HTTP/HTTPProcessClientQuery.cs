@@ -227,7 +227,7 @@ namespace LPRCommon.DataServer.HTTP
 					{
 						if (file.Name.ToLower() == "query")
 						{
-							XmlReader reader = new XmlTextReader(file.Data);
+							XmlReader reader = new XmlTextReader(file.Data) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 							XmlSerializer ser = new XmlSerializer(queryParameters.GetType());
 
 							queryParameters = (DBSearchQueryParameters)ser.Deserialize(reader);
@@ -529,7 +529,7 @@ namespace LPRCommon.DataServer.HTTP
 					{
 						if (file.Name.ToLower() == "voilist")
 						{
-							XmlReader reader = new XmlTextReader(file.Data);
+							XmlReader reader = new XmlTextReader(file.Data) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 							XmlSerializer ser = new XmlSerializer(vois.GetType());
 
 							vois = (List<VehicleOfInterest>)ser.Deserialize(reader);
@@ -653,7 +653,7 @@ namespace LPRCommon.DataServer.HTTP
 					{
 						if (file.Name.ToLower() == "voi")
 						{
-							XmlReader reader = new XmlTextReader(file.Data);
+							XmlReader reader = new XmlTextReader(file.Data) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 							XmlSerializer ser = new XmlSerializer(voi.GetType());
 
 							voi = (VehicleOfInterest)ser.Deserialize(reader);
@@ -1295,7 +1295,7 @@ namespace LPRCommon.DataServer.HTTP
 					{
 						if (file.Name.ToLower() == "notification")
 						{
-							XmlReader reader = new XmlTextReader(file.Data);
+							XmlReader reader = new XmlTextReader(file.Data) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 
 							if (type == "LPRCommon.Config.EmailNotificationConfig")
 							{
@@ -1891,7 +1891,7 @@ namespace LPRCommon.DataServer.HTTP
 					{
 						if (file.Name.ToLower() == "user")
 						{
-							XmlReader reader = new XmlTextReader(file.Data);
+							XmlReader reader = new XmlTextReader(file.Data) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 							XmlSerializer ser = new XmlSerializer(user.GetType());
 
 							user = (UserDetails)ser.Deserialize(reader);
@@ -2169,7 +2169,7 @@ namespace LPRCommon.DataServer.HTTP
 					{
 						if (file.Name.ToLower() == "remotevoilistentry")
 						{
-							XmlReader reader = new XmlTextReader(file.Data);
+							XmlReader reader = new XmlTextReader(file.Data) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 							XmlSerializer ser = new XmlSerializer(typeof(RemoteVOIListSiteConfig));
 
 							remote = (RemoteVOIListSiteConfig)ser.Deserialize(reader);
@@ -2450,7 +2450,7 @@ namespace LPRCommon.DataServer.HTTP
 					{
 						if (file.Name.ToLower() == "emailtemplate")
 						{
-							XmlReader reader = new XmlTextReader(file.Data);
+							XmlReader reader = new XmlTextReader(file.Data) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 							XmlSerializer ser = new XmlSerializer(template.GetType());
 
 							template = (EmailTemplate)ser.Deserialize(reader);
@@ -2641,7 +2641,7 @@ namespace LPRCommon.DataServer.HTTP
 					{
 						if (file.Name.ToLower() == "forumtemplate")
 						{
-							XmlReader reader = new XmlTextReader(file.Data);
+							XmlReader reader = new XmlTextReader(file.Data) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 							XmlSerializer ser = new XmlSerializer(typeof(PhpBBTemplateClass));
 
 							template = (PhpBBTemplateClass)ser.Deserialize(reader);
@@ -2827,7 +2827,7 @@ namespace LPRCommon.DataServer.HTTP
 					{
 						if (file.Name.ToLower() == "contact")
 						{
-							XmlReader reader = new XmlTextReader(file.Data);
+							XmlReader reader = new XmlTextReader(file.Data) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 							XmlSerializer ser = new XmlSerializer(contact.GetType());
 
 							contact = (Contact)ser.Deserialize(reader);
@@ -2951,7 +2951,7 @@ namespace LPRCommon.DataServer.HTTP
 					{
 						if (file.Name.ToLower() == "contactgroup")
 						{
-							XmlReader reader = new XmlTextReader(file.Data);
+							XmlReader reader = new XmlTextReader(file.Data) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 							XmlSerializer ser = new XmlSerializer(typeof(ContactGroup));
 
 							group = (ContactGroup)ser.Deserialize(reader);

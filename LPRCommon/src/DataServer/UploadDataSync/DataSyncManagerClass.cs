@@ -307,7 +307,7 @@ namespace LPRCommon.DataServer.UploadDataSync
 		
         /// <summary>
         /// Runs one database pass when more than 60 seconds have passed since the last one, and
-        /// otherwise polls every 250 ms. Any exception in a pass is logged and the loop continues.
+        /// otherwise polls every 250 ms. An exception in a pass is logged and the next pass waits too.
         /// </summary>
         protected void HistoricalDetectionProcessing()
         {
@@ -420,8 +420,8 @@ namespace LPRCommon.DataServer.UploadDataSync
 
                         }
 
-                        // Set only after a complete pass, including a pass cut short by shutdown,
-                        // which starts the next 60-second wait.
+                        // Set after a complete pass, including a pass cut short by shutdown, and
+                        // after a failed one, which starts the next 60-second wait.
                         LastHistoricalSynchronisationTime = DateTime.Now;
                     }
                     else
@@ -432,6 +432,7 @@ namespace LPRCommon.DataServer.UploadDataSync
                 catch (Exception ex)
                 {
                     GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "Historical Update Thread:" + ex.Message, ex);
+                    LastHistoricalSynchronisationTime = DateTime.Now;
                 }
             }
         }
@@ -669,7 +670,7 @@ namespace LPRCommon.DataServer.UploadDataSync
                 VehicleOfInterestDetectionDetails voiDetectionDetails;
                 VehicleVerificationDetails vvdetails = DataServer.Database.GetVehicleVerification(vvd.ID, out voiDetectionDetails);
                 sendMessage = new VOIDetectionVerificationClass();
-                sendMessage.VOIDetectionDatabaseID = vvd.VehicleOfInterestID;
+                sendMessage.VOIDetectionDatabaseID = vvd.ID;
                 sendMessage.VOIDetectionVerificationDetails = new VOIDetectionVerificationDetailsClass();
                 sendMessage.VOIDetectionVerificationDetails.CameraID = voiDetectionDetails.CameraID;
                 sendMessage.VOIDetectionVerificationDetails.CameraName = detection.CameraName;

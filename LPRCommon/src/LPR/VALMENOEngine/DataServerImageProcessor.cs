@@ -5,7 +5,7 @@
  * plates. It turns each plate, or a single unknown-plate placeholder when none appears, into a
  * DetectionResult. Each result goes first to the processor's NewDetectionResult subscribers and
  * then to the frame's own callback. The engine is created and tuned in the constructor, and
- * RequestStop releases it, stops the worker and empties the queue.
+ * RequestStop stops the worker before it releases the engine, and empties the queue.
  */
 using System;
 using System.Collections.Generic;
@@ -152,18 +152,13 @@ namespace LPRCommon.LPR.VALMENOEngine
         }
 
         /// <summary>
-        /// Releases the engine and then signals the loop to end. With a positive WaitForMS it joins
+        /// Signals the loop to end and then releases the engine. With a positive WaitForMS it joins
         /// for up to that many milliseconds, aborts the thread if it is still alive and then pauses
-        /// two seconds. With zero or less it returns without waiting. Frames still queued are
-        /// discarded either way.
+        /// two seconds, before the release. With zero or less it does not wait. Frames still
+        /// queued are discarded either way.
         /// </summary>
         public void RequestStop(int WaitForMS = 1000)
         {
-            if (StaticLPREngine != null)
-            {
-                VALMENOEngineClass.DestroyEngine(StaticLPREngine);
-                StaticLPREngine = null;
-            }
             Quit = true;
             if (WaitForMS > 0)
             {
@@ -174,6 +169,11 @@ namespace LPRCommon.LPR.VALMENOEngine
                     GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "LPR Worker Thread aborted.");
                     Thread.Sleep(2000);
                 }
+            }
+            if (StaticLPREngine != null)
+            {
+                VALMENOEngineClass.DestroyEngine(StaticLPREngine);
+                StaticLPREngine = null;
             }
             UploadedPendingFrames.Clear();
         }

@@ -136,10 +136,10 @@ namespace LPRCommon.Utility.SystemTools
         {
             get
             {
-                // Wraps the live list rather than copying it, so readers outside the lock see
-                // later additions and removals.
+                // Wraps a copy taken under the lock, so readers outside it can enumerate while
+                // threads come and go.
                 lock (threadList)
-                    return new ReadOnlyCollection<TrackedThread>(threadList);
+                    return new ReadOnlyCollection<TrackedThread>(new List<TrackedThread>(threadList));
             }
         }
 

@@ -20,7 +20,7 @@ namespace Aldedor.COM.IOleCommandTarget
         /// returned int.
         /// </summary>
         [PreserveSig()]
-        int QueryStatus(ref Guid pguidCmdGroup, uint cCmds, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] OLECMD prgCmds, ref System.IntPtr pCmdText);
+        int QueryStatus(ref Guid pguidCmdGroup, uint cCmds, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] OLECMD[] prgCmds, ref System.IntPtr pCmdText);
         /// <summary>
         /// pvaIn and pvaOut marshal as VARIANTs for command arguments and results.
         /// </summary>

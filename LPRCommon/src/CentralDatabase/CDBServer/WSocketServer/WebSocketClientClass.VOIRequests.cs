@@ -391,7 +391,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                 {
                                     if (VOIFilter.NumberPlate != null && VOIFilter.NumberPlate.Length > 0)
                                     {
-                                        if (Regex.Match(voi.NumberPlate, VOIFilter.NumberPlate + "$", RegexOptions.IgnoreCase).Success == false)
+                                        if (Regex.Match(voi.NumberPlate, VOIFilter.NumberPlate + "$", RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1)).Success == false)
                                             AddToResult = false;
                                     }
                                     if (VOIFilter.SearchText != null)
@@ -399,11 +399,11 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                                         bool AllowSearch = false;
                                         try
                                         {
-                                            AllowSearch = AllowSearch || Regex.Match(voi.VehicleFeatures, VOIFilter.SearchText + "$", RegexOptions.IgnoreCase).Success;
-                                            AllowSearch = AllowSearch || Regex.Match(voi.Notes, VOIFilter.SearchText + "$", RegexOptions.IgnoreCase).Success;
-                                            AllowSearch = AllowSearch || Regex.Match(voi.Make, VOIFilter.SearchText + "$", RegexOptions.IgnoreCase).Success;
-                                            AllowSearch = AllowSearch || Regex.Match(voi.Model, VOIFilter.SearchText + "$", RegexOptions.IgnoreCase).Success;
-                                            AllowSearch = AllowSearch || Regex.Match(voi.Color, VOIFilter.SearchText + "$", RegexOptions.IgnoreCase).Success;
+                                            AllowSearch = AllowSearch || Regex.Match(voi.VehicleFeatures, VOIFilter.SearchText + "$", RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1)).Success;
+                                            AllowSearch = AllowSearch || Regex.Match(voi.Notes, VOIFilter.SearchText + "$", RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1)).Success;
+                                            AllowSearch = AllowSearch || Regex.Match(voi.Make, VOIFilter.SearchText + "$", RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1)).Success;
+                                            AllowSearch = AllowSearch || Regex.Match(voi.Model, VOIFilter.SearchText + "$", RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1)).Success;
+                                            AllowSearch = AllowSearch || Regex.Match(voi.Color, VOIFilter.SearchText + "$", RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1)).Success;
                                         }
                                         catch (Exception ex)
                                         {
@@ -456,6 +456,7 @@ namespace LPRCommon.CentralDatabase.CDBServer.WSocketServer
                 catch (Exception ex)
                 {
                     GlobalErrorHandler.LogMessage(LogLevelEnum.Error, "WebsocketClient.ProcessGetVOIListRequest:" + ex.Message, ex);
+                    Send(CreateStatusPacket(WSStatusMessage.STATUS_ERROR, "There was an error processing the request.", "Error:" + ex.Message, packet), WebSocketMessageType.Text, true, CancellationToken.None);
                 }
 
             }) { Name = "WebsocketClient.ProcessGetVOIListRequest: " + WebConnection.CurrentSession.SessionName };
