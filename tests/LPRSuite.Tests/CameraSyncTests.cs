@@ -289,6 +289,17 @@ namespace LPRSuite.Tests
         }
 
         [Fact]
+        public void ATattileReadingKeepsTheStatusOfEachDigitalInput()
+        {
+            byte[] reading = null;
+            int length = 0;
+            for (int input = 0; input < 4; input++)
+                ntcpsdk.NET.BufferInterface.Interpreter_SetInt32(ref reading, ref length, input == 2 ? 1 : 0, 14062 + input);
+            var result = new VRCLibrary.NET.VRCReceiverNET.DecodedEventArgs(reading, VRCLibrary.NET.VRCReceiverNET.ReceiverProtocol.V1, Encoding.ASCII).StandardResult;
+            Assert.Equal(new[] { 0, 0, 1, 0 }, new[] { result.ID0Status, result.ID1Status, result.ID2Status, result.ID3Status });
+        }
+
+        [Fact]
         public void CamerasAndHandheldsBeyondTheLicenceAreNotStarted()
         {
             Assert.Equal(3, server.DS.LPRCameraManager.CameraCount);

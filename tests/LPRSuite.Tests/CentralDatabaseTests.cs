@@ -7,13 +7,16 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Windows.Forms;
 using LPRCommon;
+using LPRCommon.Alerts;
 using LPRCommon.CentralDatabase.CDBClient;
 using LPRCommon.CentralDatabase.CDBServer;
 using LPRCommon.CentralDatabase.Database;
 using LPRCommon.CentralDatabase.Database.DataStore;
+using LPRCommon.CentralDatabase.SiteManagement;
 using LPRCommon.CentralDatabase.Types;
 using LPRCommon.CentralDatabase.VOIManagement;
 using LPRCommon.Config;
+using LPRCommon.Database;
 using LPRCommon.Security;
 using LPRCommon.Utility.ErrorHandler;
 using MySql.Data.MySqlClient;
@@ -274,6 +277,52 @@ namespace LPRSuite.Tests
             }
         }
 
+        [Fact]
+        public void AVerificationOutcomeWithNoPendingRequestReachesTheSiteUnderTheVerificationsID()
+        {
+            CentralDatabaseAdminClientClass admin = Connect("administrator", "p4ssw0rd");
+            Site site = new Site { Name = "Verifying gate", Token = Guid.NewGuid().ToString() };
+            try
+            {
+                admin.UpdateAddSite(site);
+            }
+            finally
+            {
+                admin.Shutdown();
+            }
+            using (DataServerTests.RunningServer ds = new DataServerTests.RunningServer())
+            {
+                Assert.True(ds.Started, "the data server did not start");
+                // The data server's vault sync logs in with the site's token.
+                ds.Server.Configuration.OutgoingDataSyncSettings.Servers.Add(new DataSync_UploadObvoBex
+                {
+                    Name = "Vault", Enabled = true, UniqueID = 1, Config = new ObvoBexConnectionConfig { ServerAddress = "127.0.0.1", Port = SocketPort, Enabled = true, UserToken = site.Token }
+                });
+                ds.Server.DataSyncManager.UpdateConfig(ds.Server.Configuration);
+
+                // A stored verification, none pending for it (as after a restart), whose ID is not its vehicle's.
+                DetectionResult dr = new DetectionResult { NumberPlate = "VER123", CameraName = "Gate", LPRServerName = "LPR1", DetectionFrameJPG = DataServerTests.Jpeg(320, 240) };
+                ds.Server.RecordDetection(dr);
+                Assert.True(ds.Server.Database.AddVehicleOfInterest(new VehicleOfInterest { NumberPlate = "VER000", Levels = new List<int> { 1 } }));
+                VehicleOfInterest voi = new VehicleOfInterest { NumberPlate = "VER123", Levels = new List<int> { 1 } };
+                Assert.True(ds.Server.Database.AddVehicleOfInterest(voi));
+                Assert.True(ds.Server.Database.RecordVehicleOfInterestDetection(voi, dr, out VehicleVerificationDetails vvd));
+                Assert.NotEqual(vvd.VehicleOfInterestID, vvd.ID);
+
+                // An outcome still open stays in the site's list; it is sent again until the sync has logged in.
+                vvd.VerificationStatus = "inprogress";
+                ActiveSiteClass active = Server.ActiveSitesManager.GetSiteByToken(site.Token);
+                VOIDetectionVerificationClass received = null;
+                for (int i = 0; i < 80 && received == null; i++, Thread.Sleep(250))
+                {
+                    ds.Server.AlertProcessor.NotifyClientsOfVehicleVerification(vvd);
+                    received = active.GetAllPendingVOIRequests().Find(r => r.VOIDetectionGUID == vvd.VOIDetectionGUID);
+                }
+                Assert.NotNull(received);
+                Assert.Equal(vvd.ID, received.VOIDetectionDatabaseID);
+            }
+        }
+
         /// <summary>Answers the next VOIDatabaseDetailsForm shown on this thread as the user would: its fields by name, then OK.</summary>
         private static void OnDetailsForm(string field, string text)
         {
@@ -400,6 +449,10 @@ namespace LPRSuite.Tests
                 // and the list form, asking for every status, lists it (it is stored Verified)
                 using (VOIListForm form = new VOIListForm(ws, null, new VOIDatabase { Name = list.Name, GUID = list.GUID }))
                     Assert.Equal("WS123", Assert.Single(((ListView)form.Controls.Find("lvVOI", true)[0]).Items.Cast<ListViewItem>()).Text);
+                // a plate filter that is not a valid pattern is answered with an error, not left to the client's 30 s wait
+                DateTime asked = DateTime.Now;
+                Assert.Null(ws.GetVOIList(new WSVOIFilter { NumberPlate = "CA(12" }, list.GUID));
+                Assert.True(DateTime.Now - asked < TimeSpan.FromSeconds(10), "no answer to a VOI list request with the plate filter CA(12");
             }
             finally
             {
