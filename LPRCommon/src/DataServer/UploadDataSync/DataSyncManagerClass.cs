@@ -420,8 +420,9 @@ namespace LPRCommon.DataServer.UploadDataSync
 
                         }
 
-                        // Set after a complete pass, including a pass cut short by shutdown, and
-                        // after a failed one, which starts the next 60-second wait.
+                        // Set after a complete pass, including a pass cut short by shutdown,
+                        // which starts the next 60-second wait; the catch below sets it after a
+                        // failed pass too.
                         LastHistoricalSynchronisationTime = DateTime.Now;
                     }
                     else
