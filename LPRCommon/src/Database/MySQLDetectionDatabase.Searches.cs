@@ -288,7 +288,7 @@ namespace LPRCommon.Database
             // search to that one entry.
             if (qp.DetectionDatabaseID >= 0)
             {
-                WhereClauses.Add("ID = " + qp.DetectionDatabaseID.ToString());
+                WhereClauses.Add("LPREntry.ID = " + qp.DetectionDatabaseID.ToString());
             }
 
             // The time range applies only when both bounds are set; setting just one bound adds no

@@ -1834,10 +1834,10 @@ namespace LPRCommon.CentralDatabase.Database
             switch (period)
             {
                 case CameraStatisticPeriod.hour:
-                    // Sums today's hour columns from four hours before the current hour through
-                    // the current hour, so at 14:xx it reads Reads_10 to Reads_14. Before 04:00
-                    // the start is clamped to Reads_00.
-                    cameracounts = GetTotalCameraReads(DateTime.Now, currentHour - 4, currentHour);
+                    // Sums today's hour columns for the previous hour and the current hour, so at
+                    // 14:xx it reads Reads_13 and Reads_14. Before 01:00 the start is clamped to
+                    // Reads_00.
+                    cameracounts = GetTotalCameraReads(DateTime.Now, currentHour - 1, currentHour);
                     break;
                 case CameraStatisticPeriod.day:
                     cameracounts = GetTotalCameraReads(DateTime.Now.AddDays(-1), DateTime.Now);
